@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using welveren.Statistics;
+
+namespace welveren.Model
+{
+    /// <summary>
+    /// Inputs chosen before fitting a model. PeriodTV and PeriodPD are stored here as given, with
+    /// no checks.
+    /// </summary>
+    internal sealed record ModelSetupParameters(
+        string TargetVariable,
+        IReadOnlyList<string> PotentialDrivers,
+        MultipleLinearRegression.SolverType SolverType,
+        int PeriodTV,
+        int PeriodPD)
+    {
+    }
+}
