@@ -50,12 +50,12 @@ public static class KendallTau
         var allPairs = (long)length * (length - 1) / 2;
         if (allPairs == 0) return null;
         var index = Enumerable.Range(0, length).ToArray();
-        Array.Sort(index, (i, j) => database[i].x.CompareTo(database[j].x));
-        // Listing y in x order turns each discordant pair into an inversion.
+        Array.Sort(index, (i, j) => database[i].CompareTo(database[j]));
+        // Listing y in (x, y) order turns each discordant pair, and only those, into an inversion.
         var inv = CountInversions(RankEncode(index.Select(i => database[i].y).ToArray(), ct), ct);
-        // With no ties, D equals the inversion count and C = P - inv, so C - D = P - 2·inv. For
-        // example, n = 4, P = 6 and inv = 1 give 4/6 ≈ 0.667.
-        return (1.0) * (allPairs - 2 * inv) / allPairs;
+        // D equals the inversion count and C = P - ties - inv, so C - D = P - ties - 2·inv. For
+        // example, n = 4, P = 6, no ties and inv = 1 give 4/6 ≈ 0.667.
+        return (1.0) * (allPairs - Ties(database) - 2 * inv) / allPairs;
     }
 
     public static double? TauB_Naive(double?[] x, double?[] y, CancellationToken ct = default)
@@ -157,10 +157,10 @@ public static class KendallTau
         if (length < 2) return null;
         var allPairs = (long)length * (length - 1) / 2;
         var index = Enumerable.Range(0, length).ToArray();
-        Array.Sort(index, (i, j) => database[i].x.CompareTo(database[j].x));
+        Array.Sort(index, (i, j) => database[i].CompareTo(database[j]));
         var inv = CountInversions(RankEncode(index.Select(i => database[i].y).ToArray(), ct), ct);
-        // 2·(P - 2·inv) is 2·(C - D) on the same no-tie reasoning as TauA_Fast.
-        var numerator = 2 * (allPairs - 2 * inv);
+        // 2·(P - ties - 2·inv) is 2·(C - D) on the same reasoning as TauA_Fast.
+        var numerator = 2 * (allPairs - Ties(database) - 2 * inv);
         var distinctX = database.Select(p => p.x).Distinct().Count();
         var distinctY = database.Select(p => p.y).Distinct().Count();
         var min = Math.Min(distinctX, distinctY);
@@ -182,6 +182,14 @@ public static class KendallTau
             .Select(p => (x: p.xi.Value, y: p.yi.Value))
             .ToArray();
     }
+
+    /// <summary>
+    /// Number of pairs tied on x, on y or on both, each pair counted once.
+    /// </summary>
+    static long Ties((double x, double y)[] database) =>
+        Pairs(database.GroupBy(p => p.x)) + Pairs(database.GroupBy(p => p.y)) - Pairs(database.GroupBy(p => p));
+
+    static long Pairs<K>(IEnumerable<IGrouping<K, (double x, double y)>> groups) => groups.Sum(g => (long)g.Count() * (g.Count() - 1) / 2);
 
     /// <summary>
     /// This method assigns each distinct value a dense 0-based rank in ascending order, and 

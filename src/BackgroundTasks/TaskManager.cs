@@ -194,7 +194,7 @@ namespace BackgroundTasks
                 }
             }
 
-            // Linked to the master token, so CancelAll and Dispose reach every task while each
+            // Linked to the master token, so Dispose reaches every task while each
             // task can still be cancelled on its own.
             var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(_masterCts.Token);
 
@@ -269,9 +269,8 @@ namespace BackgroundTasks
         /// </summary>
         public void CancelAll()
         {
-            // Cancels every linked token at once. TaskCancellationRequested is not raised, and the
-            // manager refuses any further RunTask calls.
-            _masterCts.Cancel();
+            // Cancels each running task; the master token stays live, so later RunTask calls work.
+            foreach (var taskId in _activeTasks.Keys) CancelTask(taskId);
         }
 
         /// <summary>
@@ -446,7 +445,7 @@ namespace BackgroundTasks
                 // removed from both the queue and the dictionary.
                 while (_completedTaskQueue.Count > _completedTaskHistoryLimit)
                 {
-                    if (_completedTaskQueue.TryDequeue(out var oldestTaskId))
+                    if (_completedTaskQueue.Dequeue() is var oldestTaskId)
                     {
                         _completedTasks.TryRemove(oldestTaskId, out _);
                     }

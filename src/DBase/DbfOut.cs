@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -60,19 +61,25 @@ namespace DBase
             AddColumn(name, (byte)type, (byte)width, (byte)prec);
         }
 
-        public void Write(string[] values)
+        private void WriteHeader()
         {
-            if (values?.Length != columns.Count)
-                throw new InvalidOperationException();
             if (!writeFlag)
             {
                 // Lays the columns out one after another after the deletion byte. The running
                 // total becomes the record size. Example: widths 10 and 5 give starts 1 and 11,
                 // and a record size of 16.
                 ushort fieldStart = 1;
+                var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 for (int i = 0, e = columns.Count; i < e; i++)
                 {
                     var col = columns[i];
+                    // Names are cut to 10 characters; a cut name that repeats an earlier one ends
+                    // in a number instead, for example POPULATION_2020 and _2021 give POPULATION
+                    // and POPULATI_2.
+                    var name = col.name.Length > 10 ? col.name.Substring(0, 10) : col.name;
+                    for (int n = 2; !names.Add(name); n++)
+                        name = col.name.Substring(0, Math.Min(col.name.Length, 9 - n.ToString().Length)) + "_" + n;
+                    col.name = name;
                     col.fieldStart = fieldStart;
                     hdr.recordSize = fieldStart = (ushort)(fieldStart + col.fieldWidth);
                     columns[i] = col;
@@ -93,6 +100,13 @@ namespace DBase
                 w.Write(buffer, 0, hdr.headerSize);
                 writeFlag = true;
             }
+        }
+
+        public void Write(string[] values)
+        {
+            if (values?.Length != columns.Count)
+                throw new InvalidOperationException();
+            WriteHeader();
 
             // Blank-fills the record, which also leaves byte 0 as a space, marking the record as
             // not deleted. Values that are too short stay space-padded.
@@ -116,6 +130,7 @@ namespace DBase
         /// </summary>
         public void Close()
         {
+            WriteHeader(); // A table with no records still needs its header.
             w.Write((byte)0x1a); // End of DBF
             hdr.recordCount = recordCount;
             hdr.Write(buffer, 0);

@@ -4,6 +4,53 @@ using System.Collections.Generic;
 namespace DataContainers
 {
     /// <summary>
+    /// Same single-entry rules as the four-argument version, with one argument.
+    /// </summary>
+    public class ArgumentBasedCache<TArg1, TValue>
+    {
+        private readonly Func<TArg1, TValue> _valueFactory;
+        private readonly IEqualityComparer<TArg1> _arg1Comparer;
+        
+        private readonly object _lock = new();
+        
+        private TArg1 _lastArg1;
+        private TValue _cachedValue;
+        private bool _isInitialized;
+        
+        public ArgumentBasedCache(
+            Func<TArg1, TValue> valueFactory,
+            IEqualityComparer<TArg1> arg1Comparer = null)
+        {
+            _valueFactory = valueFactory ?? throw new ArgumentNullException(nameof(valueFactory));
+            _arg1Comparer = arg1Comparer ?? EqualityComparer<TArg1>.Default;
+        }
+        
+        public TValue GetValue(TArg1 newArg1)
+        {
+            if (_isInitialized && 
+                _arg1Comparer.Equals(_lastArg1, newArg1))
+            {
+                return _cachedValue;
+            }
+            
+            lock (_lock)
+            {
+                if (!_isInitialized || 
+                    !_arg1Comparer.Equals(_lastArg1, newArg1))
+                {
+                    _cachedValue = _valueFactory(newArg1);
+                    
+                    _lastArg1 = newArg1;
+                    
+                    _isInitialized = true;
+                }
+                
+                return _cachedValue;
+            }
+        }
+    }
+    
+    /// <summary>
     /// Keeps exactly one entry: the last arguments and the value computed from them. Calls that
     /// alternate between two argument sets run the factory every time. For example, calls with
     /// (1,2,3,4), (1,2,3,4), (1,2,3,5) and then (1,2,3,4) run the factory three times, because the

@@ -525,7 +525,7 @@ namespace DataFileTools
                 // until enumeration ends or is disposed.
                 using var dbfStream = new DBase.DbfIn(entry.Name, entry.Open(), false);
 
-                foreach (var fields in dbfStream.Records(null))
+                foreach (var fields in dbfStream.Records())
                 {
                     yield return fields;
                 }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
+using Timer = System.Threading.Timer;
 using System.Threading.Tasks;
 
 namespace DataView
@@ -46,7 +47,7 @@ namespace DataView
                 if (cts?.IsCancellationRequested == false)
                     ReadRowCountChanged?.Invoke(this, EventArgs.Empty);
             },
-                null, millisecondsDueTime: 300, millisecondsPeriod: 500);
+                null, dueTime: 300, period: 500);
             // Runs once the scan finishes, whether it completed, failed or was cancelled. It
             // releases the scan resources and raises the event one last time so listeners see the
             // final count.

@@ -32,7 +32,7 @@ namespace DataView
         {
             var res = dbf.GetColumn(index, out key, out var t, out _, out _, out _);
             // Only type 'C' maps to text; every other DBF type is shown as Float.
-            type = t == 'C' ? DataType.Text : DataType.Float;
+            type = t == 'C' ? DataType.String : DataType.Float;
             name = null;
             countNames?.TryGetValue(key, out name);
             return res;

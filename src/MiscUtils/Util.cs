@@ -509,12 +509,11 @@ namespace MiscUtils {
         /// </summary>
         public static IEnumerable<T> SkipDuplicates<T>(this IEnumerable<T> list) where T : IEquatable<T> {
             bool first = true;
-            // prev is not set for the first item; it stays default until the second item is read.
-            // This means the second item is compared with default(T), not with the first item.
             T prev = default(T);
             foreach (T item in list) {
                 if (first) {
                     first = false;
+                    prev = item;
                     yield return item;
                     continue;
                 }
@@ -738,12 +737,12 @@ namespace MiscUtils {
             return replaceWith;
         }
 
-        public static int CompareArrays<T>(IReadOnlyCollection<T> first, IReadOnlyCollection<T> second) where T : IComparable<T> {
+        public static int CompareArrays<T>(this IReadOnlyCollection<T> first, IReadOnlyCollection<T> second) where T : IComparable<T> {
             // A shorter collection sorts first, whatever its contents. Elements are compared only
             // when the counts are equal.
             int num = first.Count.CompareTo(second.Count);
             if (num == 0) {
-                var source = first.Zip(second);
+                var source = first.Zip(second, (First, Second) => (First, Second));
                 foreach (var item in source) {
                     T item2 = item.First;
                     if ((num = item2.CompareTo(item.Second)) != 0) {

@@ -78,13 +78,12 @@ namespace Search
         public RandomAccessibleFile(Stream s, int prefixLength, Func<P, int> recordLengthCalc,
             Func<byte[], P, T> parseFunc, Func<byte[], P> prefixReaderFunc, bool forceInMemory = false)
         {
-            // The in-memory decision uses the whole stream length, prefix included. A single Read
-            // is assumed to fill the buffer; arrays are limited to about 2 GB, so forceInMemory on
-            // larger streams fails here.
+            // The in-memory decision uses the whole stream length, prefix included. Arrays are
+            // limited to about 2 GB, so forceInMemory on larger streams fails here.
             if (forceInMemory || s.Length <= RandomAccessibleFile<T, P>.MaxAutoInMemoryFileFize)
             {
                 this.preloadFileData = new byte[s.Length];
-                s.Read(this.preloadFileData);
+                s.CopyTo(new MemoryStream(this.preloadFileData));
             }
             this.s = s;
             this.prefixLength = prefixLength;
@@ -240,7 +239,7 @@ namespace Search
             if (forceInMemory || s.Length <= RandomAccessibleFile<T>.MAX_MEMORY)
             {
                 this.data = new byte[s.Length];
-                s.Read(this.data);
+                s.CopyTo(new MemoryStream(this.data));
             }
             this.s = s;
             this.recordLength = recordLength;

@@ -443,7 +443,7 @@ namespace Spatial
 		{
 			//	Assign each hole to antihole.
 
-			var matches = holes.Select(h => (antiholes.MaxBy(a => GPC.Intersect(a, h, null, null, null).Square), h)).ToList();
+			var matches = holes.Select(h => (antiholes.OrderByDescending(a => GPC.Intersect(a, h, null, null, null).Square).First(), h)).ToList();
 
 			return antiholes.Select(a => (a, matches.Where(m => m.Item1 == a).Select(m => m.Item2).ToList()));
 		}

@@ -110,7 +110,7 @@ namespace Spatial
 			return x;
 		}
 
-		public static NodeID FromPoint(Point pt, bool splitEqual, int depth = MAX_DEPTH)
+		public static NodeID FromPoint(Point pt, bool splitEqual = true, int depth = MAX_DEPTH)
 			=> new NodeID(GetNodeIdFromPoint(pt, splitEqual, depth));
 
 		public NodeID GetChild(int n)

@@ -41,7 +41,7 @@ namespace Spatial
       FileStream dbf = new FileStream(fileNameDbf , FileMode.Open , FileAccess.Read , FileShare.Read);
       // The index file is opened only when a path is given. Without one, positional access is
       // unavailable.
-      Stream? shx = fileNameShx != null ? Transform(fileNameShx , s => new FileStream(s , FileMode.Open , FileAccess.Read , FileShare.Read)) : null;
+      Stream? shx = fileNameShx != null ? Util.Transform(fileNameShx , s => new FileStream(s , FileMode.Open , FileAccess.Read , FileShare.Read)) : null;
 
       return new ShapeReader(str , shx , dbf , getKey , getName , init , cleanup);
       }

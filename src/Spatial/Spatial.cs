@@ -171,6 +171,9 @@ namespace Spatial {
 		private void SavePolygon( IShape shape ) {
 			if ( shape is not Geography geo )
 				throw new InvalidOperationException();
+			// A geography without parts, such as Geography.Empty with its whole-plane MBR, goes out
+			// as a null shape, so that box reaches neither the record nor the file bounds.
+			if ( geo.parts.Length == 0 ) { WriteNullShape(); return; }
 
 			// 2+22(44byte)+parts*4+points*16
 			var len = (44 + geo.parts.Length * 4 + geo.points.Length * 16) / 2;
@@ -194,7 +197,7 @@ namespace Spatial {
 			wShp.Write( (int)geo.parts.Length );
 			wShp.Write( (int)geo.points.Length );
 			foreach ( var part in geo.parts )
-				wShp.Write( (int)part.off );
+				wShp.Write( (int)part.firstPtidx );
 			var isClosewise = geo.OuterClockwise;
 			foreach ( var (off, cnt) in geo.parts )
 				for ( int i = 0; i <= cnt; ++i ) {
@@ -482,7 +485,7 @@ namespace Spatial {
 					(node.rect.SW, 1),	// 1
 					(node.rect.SE, 2),	// 2
 					(node.rect.NE, 3),	// 3
-				}.MinBy( t => SpatialUtils.HaversineDistance( t.Item1, pt ) ).Item2 ) {
+				}.OrderBy( t => SpatialUtils.HaversineDistance( t.Item1, pt ) ).First().Item2 ) {
 					case 0:
 						nodes = [
 							node,
@@ -518,7 +521,7 @@ namespace Spatial {
 				}
 			}
 
-			return nodes.SelectMany( n => EnumNodeGeos( n.id, true ) ).MinBy( p => SpatialUtils.HaversineDistance( p, pt ) );
+			return nodes.SelectMany( n => EnumNodeGeos( n.id, true ) ).OrderBy( p => SpatialUtils.HaversineDistance( p, pt ) ).First();
 		}
 	}
 	public class SpatialIndex<T>( IEnumerable<T> geos ) : SpatialIndexBase<T>( geos ) where T : IShape {

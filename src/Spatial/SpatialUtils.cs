@@ -46,7 +46,7 @@ namespace Spatial {
 
                     return sb.Append(']');
 
-                }) + "]}}}";
+                }) + "]}}";
                 return res;
             }
 
@@ -158,7 +158,7 @@ namespace Spatial {
         /// Signed area by the shoelace formula over the closed ring from offset to offset + count;
         /// the sign gives the winding. Example: (0,0),(1,0),(1,1),(0,1) gives +1.
         /// </summary>
-        public static double Square(IReadOnlyList<Point> points, int offset=0, int count=-1) {
+        public static double Square(this IReadOnlyList<Point> points, int offset=0, int count=-1) {
 
             // A negative count means up to the end of the list.
             if (count < 0) count = points.Count - offset;
@@ -896,7 +896,7 @@ namespace Spatial {
                                minLat + diffLat * r.NextDouble());
                 if (geo.Contains(point)) return true;
             }
-            point = (0, 0);
+            point = (0d, 0);
             return false;
         }
 
@@ -1103,7 +1103,7 @@ namespace Spatial {
                 (i2, i3, i6),
                 (i2, i4, i5),
                 (i2, i4, i6)
-            }.ToList().Select(t => (pt:(t.Item1 + t.Item2 + t.Item3) / 3, d:(GetLocalDistance(t.Item1, t.Item2) + GetLocalDistance(t.Item1, t.Item3) + GetLocalDistance(t.Item2, t.Item3)) / 3)).MinBy(t => t.d);
+            }.ToList().Select(t => (pt:(t.Item1 + t.Item2 + t.Item3) / 3, d:(GetLocalDistance(t.Item1, t.Item2) + GetLocalDistance(t.Item1, t.Item3) + GetLocalDistance(t.Item2, t.Item3)) / 3)).OrderBy(t => t.d).First();
 
             if (results.d < threshold) {
                 cr = results.pt;

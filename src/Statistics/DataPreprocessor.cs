@@ -21,7 +21,7 @@ public static class DataPreprocessor
         {
             bool isValid = true;
             // If y is not finite the feature scan is skipped, since the row is dropped either way.
-            if (!double.IsFinite(y[i]))
+            if (double.IsNaN(y[i] - y[i]))
             {
                 isValid = false;
             }
@@ -29,7 +29,7 @@ public static class DataPreprocessor
             {
                 for (int j = 0; j < numFeatures; j++)
                 {
-                    if (!double.IsFinite(x[i, j]))
+                    if (double.IsNaN(x[i, j] - x[i, j]))
                     {
                         isValid = false;
                         break;

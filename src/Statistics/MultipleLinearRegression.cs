@@ -753,7 +753,7 @@ namespace Statistics
                 completedWork += workJustDone;
                 // A zero or negative total is treated as already complete.
                 int overallPercentage = _totalWork > 0 ? (int)((completedWork * 100) / _totalWork) : 100;
-                overallPercentage = Math.Clamp(overallPercentage, 0, 100);
+                overallPercentage = Math.Min(Math.Max(overallPercentage, 0), 100);
 
                 // Only raised when the whole percentage increases, which keeps the events to about
                 // one hundred per fit unless forceReport is set.

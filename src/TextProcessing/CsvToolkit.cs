@@ -56,7 +56,7 @@ public static class CsvToolkit
 		if (headerLine == null)
 			return null!;
 			
-		var headerParts = CsvSplit(headerLine, separator, quote);
+		var headerParts = headerLine.CsvSplit(separator, quote);
 		if (headerParts == null)
 			return null!;
 			
@@ -82,7 +82,7 @@ public static class CsvToolkit
 		string? line;
 		while ((line = reader.ReadLine()) != null)
 		{
-			var parts = CsvSplit(line, separator, quote);
+			var parts = line.CsvSplit(separator, quote);
 			// Rows whose field count differs from the header are skipped entirely, so they can
 			// never mark a column as non-empty.
 			if (parts == null || parts.Count != totalColumns) continue;
@@ -127,7 +127,7 @@ public static class CsvToolkit
 		string? line;
 		while ((line = reader.ReadLine()) != null)
 		{
-			var parts = CsvSplit(line, separator, quote);
+			var parts = line.CsvSplit(separator, quote);
 			// A line that cannot be split is dropped from the output rather than copied through.
 			if (parts == null)
 				continue;
@@ -208,7 +208,7 @@ public static class CsvToolkit
 	    var finalLength = value.Length + 2 + numberOfQuotes;
 
 	    // Build the final string directly in memory using a single allocation.
-	    return string.Create(finalLength, (value, quote), static (span, state) =>
+	    return Create(finalLength, (value, quote), static (span, state) =>
 	    {
 		    // The lambda is static and gets its data through state, so it captures nothing.
 		    var (value, quote) = state;
@@ -230,5 +230,14 @@ public static class CsvToolkit
 		    // 3. End quote
 		    span[currentIndex] = quote;
 	    });
+	}
+
+	// net48 has no string.Create (nor SpanAction); this fills a char array through the same callback.
+	private delegate void SpanAction<T, TArg>(Span<T> span, TArg arg);
+	private static string Create<TState>(int length, TState state, SpanAction<char, TState> action)
+	{
+		var chars = new char[length];
+		action(chars, state);
+		return new string(chars);
 	}
 }

@@ -81,6 +81,68 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
         }
     }
 
+    /// <summary>
+    /// Reads back a file written by OnSaveSelection; with both lines in it, the user chooses the
+    /// variables, the geographies or both.
+    /// </summary>
+    private void OnRestoreSelection(object sender, ItemClickEventArgs e)
+    {
+        openDialog.Filter = FILTER_SEL;
+        openDialog.FileName = string.Empty;
+        if (openDialog.ShowDialog() != DialogResult.OK)
+            return;
+        var lines = System.IO.File.ReadAllLines(openDialog.FileName);
+        string? counts = lines.FirstOrDefault(l => l.StartsWith(KEY_COUNTS + "="))?.Substring(KEY_COUNTS.Length + 1);
+        string? geos = lines.FirstOrDefault(l => l.StartsWith(KEY_GEOS + "="))?.Substring(KEY_GEOS.Length + 1);
+        if (counts != null && geos != null)
+        {
+            switch (XtraMessageBox.Show(this, "Restore the variables too?\r\nYes: variables and geographies. No: geographies only. Cancel: variables only.",
+                "Restore Selection", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
+            {
+                case DialogResult.No: counts = null; break;
+                case DialogResult.Cancel: geos = null; break;
+            }
+        }
+        if (counts != null)
+            Host.ApplyCountSelection(SplitSelectionList(counts));
+        if (geos != null)
+            Host.ApplyGeoSelection(geos.Split(','));
+    }
+
+    /// <summary>
+    /// Splits a COUNTS list at the commas that are not inside a calculated column's brackets or quotes.
+    /// </summary>
+    private static string[] SplitSelectionList(string list)
+    {
+        var items = new List<string>();
+        int depth = 0, start = 0;
+        char quote = '\0';
+        for (int i = 0; i < list.Length; i++)
+        {
+            char c = list[i];
+            if (quote != '\0') { if (c == quote) quote = '\0'; }
+            else if (c == '"' || c == '\'') quote = c;
+            else if (c == '(') depth++;
+            else if (c == ')') depth--;
+            else if (c == ',' && depth == 0) { items.Add(list.Substring(start, i - start)); start = i + 1; }
+        }
+        items.Add(list.Substring(start));
+        return items.Where(s => s.Length > 0).ToArray();
+    }
+
+    private void OnRemoveMarkers(object sender, ItemClickEventArgs e)
+    {
+        Host.RemoveAllAddresses();
+    }
+
+    /// <summary>
+    /// Brings the correlation matrix into view once variables were added to it.
+    /// </summary>
+    public void NotifyCorrelationMatrixChanged()
+    {
+        dockPanelCorrelations.Show();
+    }
+
     private void OnBarComboTimeSeriesEditValueChanged(object sender, EventArgs e)
     {
         var dataset = Host?.GetDataset();

@@ -74,7 +74,7 @@ namespace welveren
 
 		private global::DevExpress.XtraBars.BarButtonItem btnInvertSelectionGeos;
 
-		private global::DevExpress.XtraBars.BarSubItem barSubItem4;
+		protected global::DevExpress.XtraBars.BarSubItem barSubItem4;
 
 		private global::DevExpress.XtraBars.BarButtonItem barSelectAllCounts;
 

@@ -69,7 +69,7 @@ namespace welveren {
                     var remainingBytes = response.Content.Headers.ContentLength ?? 100000000L;
                     var totalBytesRead = 0L;
                     CurrentFileName = Path.GetFileName(@"update.zip");
-                    while ((bytesRead = source.ReadAsync(chunk, csrc.Token).Result) != 0) {
+                    while ((bytesRead = source.ReadAsync(chunk, 0, chunk.Length, csrc.Token).GetAwaiter().GetResult()) != 0) {
                         totalBytesRead += bytesRead;
                         target.Write(chunk, 0, bytesRead);
                         CurrentTaskProgress = totalBytesRead * 1.0 / remainingBytes;
@@ -83,12 +83,12 @@ namespace welveren {
                 File.Delete(archiveFilename);
 
                 var startInfo = new ProcessStartInfo() {
-                    Arguments = string.Join(' ', [
-                        @"--pid", Environment.ProcessId.ToString(),
-                        @"--exe", Util.Quote(Environment.ProcessPath, ' ', '"'),
+                    Arguments = string.Join(" ", new string?[] {
+                        @"--pid", Process.GetCurrentProcess().Id.ToString(),
+                        @"--exe", Util.Quote(System.Windows.Forms.Application.ExecutablePath, ' ', '"'),
                         string.IsNullOrEmpty(Program.arguments.productKey) ? null : @"--arg",
                         Program.arguments.productKey
-                    ].Where(s => !string.IsNullOrEmpty(s))),
+                    }.Where(s => !string.IsNullOrEmpty(s))),
                     FileName = Path.Combine(workingDir, @"update.cmd"),
                     UseShellExecute = false,
                     Verb = string.Empty,
@@ -224,12 +224,12 @@ namespace welveren {
                 useBak = File.Exists(task.targetFile);
                 if (useBak) {
                     bak = Path.ChangeExtension(task.targetFile, ".bak");
-                    File.Move(task.targetFile, bak, true);
+                    MoveFile(task.targetFile, bak);
                 }
 
                 if (installParts.Count > 0) {
                     var request = $"{"https://downloads.example/data/"}?key={task.versionKey}&filter="+
-                        $"{string.Join(';', installParts.Select(t => $"{t.datasetName}!!{t.summaryLevelId}"))}";
+                        $"{string.Join(";", installParts.Select(t => $"{t.datasetName}!!{t.summaryLevelId}"))}";
                     using var response = Program.GetResponse(request);
 
                     if (!response.IsSuccessStatusCode)
@@ -241,7 +241,7 @@ namespace welveren {
                         var remainingBytes = response.Content.Headers.ContentLength ?? size;
                         var totalBytesRead = 0L;
                         CurrentFileName = task.targetFile;
-                        while ((bytesRead = source.ReadAsync(chunk, csrc.Token).Result) != 0) {
+                        while ((bytesRead = source.ReadAsync(chunk, 0, chunk.Length, csrc.Token).GetAwaiter().GetResult()) != 0) {
                             totalBytesRead += bytesRead;
                             target.Write(chunk, 0, bytesRead);
                             CurrentTaskProgress = totalBytesRead * 1.0 / remainingBytes;
@@ -269,12 +269,20 @@ namespace welveren {
             };
             Action revert = () => {
                 if (useBak)
-                    File.Move(bak, task.targetFile, true);
+                    MoveFile(bak, task.targetFile);
                 else
                     File.Delete(task.targetFile);
             };
             return new(install, cleanup, revert, size);
         }
+        /// <summary>
+        /// File.Move that replaces the target (net48's File.Move can't).
+        /// </summary>
+        private static void MoveFile(string source, string target) {
+            File.Copy(source, target, true);
+            File.Delete(source);
+        }
+
         private static RacArchive2 OpenArchive(string archive) {
             try { 
                 return File.Exists(archive) ? RacFile2.OpenRead(archive) : null;
@@ -302,7 +310,7 @@ namespace welveren {
                     useBak = File.Exists(task.targetFile);
                     if (useBak) {
                         bak = Path.ChangeExtension(task.targetFile, ".bak");
-                        File.Move(task.targetFile, bak, true);
+                        MoveFile(task.targetFile, bak);
                     }
 
                     var request = @"https://downloads.example/data/?key=" + task.summaryLevelId;
@@ -317,7 +325,7 @@ namespace welveren {
                         var remainingBytes = response.Content.Headers.ContentLength ?? size;
                         var totalBytesRead = 0L;
                         CurrentFileName = task.targetFile;
-                        while ((bytesRead = source.ReadAsync(chunk, csrc.Token).Result) != 0) {
+                        while ((bytesRead = source.ReadAsync(chunk, 0, chunk.Length, csrc.Token).GetAwaiter().GetResult()) != 0) {
                             totalBytesRead += bytesRead;
                             target.Write(chunk, 0, bytesRead);
                             CurrentTaskProgress = totalBytesRead * 1.0 / remainingBytes;
@@ -338,13 +346,13 @@ namespace welveren {
             };
             Action revert = () => {
                 if (task.install & useBak)
-                    File.Move(bak, task.targetFile, true);
+                    MoveFile(bak, task.targetFile);
             };
             return new(install, cleanup, revert, size);
         }
 
         internal static void CreateShortcut(ProductVersion ver, string fileName) {
-            var processPath = Environment.ProcessPath;
+            var processPath = System.Windows.Forms.Application.ExecutablePath;
 
             try {
                 Type? t = Type.GetTypeFromProgID(@"WScript.Shell") ?? throw new Exception();

@@ -13,7 +13,7 @@ using DevExpress.XtraTreeList.Nodes;
 using Lanvedor.Compression.Rac;
 using Lanvedor.Reports;
 using Lanvedor.Reports.Core;
-using InstallHelper;
+using static welveren.InstallHelper;
 using MiscUtils;
 
 #pragma warning disable CA1416 // Validate platform compatibility
@@ -560,7 +560,7 @@ public partial class InstallationDetailsForm : XtraForm
     internal InstallBatch CreateInstallBatch() => new(
         [
             new InstallDataTask(ver.key,
-                 Path.Combine(DataPath, ver.key.ToLowerInvariant() + ".rac"),
+                 Program.registrySettings.GetPath(ver.key) ?? Path.Combine(DataPath, ver.key + ".rac"),
                  [.. tlSumLevels.Nodes.Select(n => ((NodeData)n.Tag).Transform(data => new InstallDataSubtask(data.dataset.name, data.sl.id, (bool)n[COLIDX_DATA])))]
             )
         ],
@@ -681,6 +681,12 @@ public partial class InstallationDetailsForm : XtraForm
             }
         }
     }
+
+    /// <summary>
+    /// Draws a header checkbox; null draws it grayed (mixed).
+    /// </summary>
+    private static void DrawCheckBox(DevExpress.Utils.Drawing.GraphicsCache cache, RepositoryItemCheckEdit edit, Rectangle rect, bool? isChecked)
+        => ControlPaint.DrawCheckBox(cache.Graphics, rect, isChecked switch { true => ButtonState.Checked, false => ButtonState.Normal, null => ButtonState.Checked | ButtonState.Inactive });
 
     private void OnTreeListMouseUp(object? sender, MouseEventArgs e)
     {

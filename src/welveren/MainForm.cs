@@ -5,6 +5,7 @@ namespace welveren
     using DevExpress.XtraEditors;
     using DevExpress.XtraSplashScreen;
     using Lanvedor.Reports.Core;
+    using Lanvedor.Reports.Forms;
     using Microsoft.Win32;
     using System;
     using System.IO;

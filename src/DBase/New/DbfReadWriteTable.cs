@@ -169,7 +169,7 @@ public sealed class DbfReadWriteTable:
         }
 
         // Pad the buffer with spaces, as required by the DBF standard.
-        Array.Fill(_recordBuffer, (byte)' ');
+        _recordBuffer.AsSpan().Fill((byte)' ');
 
         // 0x20 is the "Record is valid" flag.
         _recordBuffer[0] = 0x20;

@@ -145,8 +145,8 @@ public sealed class DbfSchema
         }
 
         byte version = header[0];
-        // The year byte counts from 1900, so 124 means year 2024; a zero month or day throws here.
-        DateTime lastUpdate = new DateTime(1900 + header[1], header[2], header[3]);
+        // The year byte counts from 1900, so 124 means year 2024; a zero month or day reads as 1.
+        DateTime lastUpdate = new DateTime(1900 + header[1], Math.Max((byte)1, header[2]), Math.Max((byte)1, header[3]));
         uint recordCount = BitConverter.ToUInt32(header, 4);
         ushort headerSize = BitConverter.ToUInt16(header, 8);
         ushort recordSize = BitConverter.ToUInt16(header, 10);

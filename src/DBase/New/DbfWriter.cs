@@ -67,7 +67,7 @@ public sealed class DbfWriter : IDisposable
             _headerWritten = true;
         }
         // Pad the buffer with spaces, as required by the DBF standard.
-        Array.Fill(_recordBuffer, (byte)' ');
+        _recordBuffer.AsSpan().Fill((byte)' ');
         _recordBuffer[0] = 0x20; // 0x20 is the "Record is valid" flag.
 
         for (int i = 0; i < _schema.Fields.Count; i++) {

@@ -1,6 +1,6 @@
 using System.Text;
-using DataFileTools.New.Utils;
-using DataFileTools.New.Utils.Parsing;
+using Utils;
+using Utils.Parsing;
 using DBase.New;
 
 namespace DataFileTools.New;
@@ -62,7 +62,7 @@ public static class DataFileAnalyzer
 
 		var result = null as DataFileSchema;
 
-		using var isb        = new BufferedStream(stream);
+		var isb              = new BufferedStream(stream);
 		// The reader detects a byte order mark, so the encoding captured below may differ from the
 		// one passed in; leaveOpen keeps the caller's stream alive after disposal.
 		using var isr        = new StreamReader(isb,options.Encoding ?? Encoding.UTF8, true, 1024, leaveOpen: true);
@@ -200,13 +200,13 @@ public static class DataFileAnalyzer
 				stream.Position = originalPosition;
 			}
 
-			// Only the 32 sampled bytes are handed to the DBF reader, so success depends on its
-			// header check passing on that prefix.
+			// A seekable stream is handed to the DBF reader whole, since the field descriptors follow
+			// the 32 sampled bytes; otherwise only that prefix is.
 			using var ms = new MemoryStream(buffer);
 
 			try
 			{
-				DbfSchema.Read(ms);
+				DbfSchema.Read(originalPosition != -1 ? stream : ms);
 				return DataFileType.DBF;
 			}
 			catch
@@ -270,8 +270,8 @@ public static class DataFileAnalyzer
 		// Save current position
 		var originalPosition = reader.BaseStream.CanSeek ? reader.BaseStream.Position : -1;
 
-		// Only seek/discard if we're not at position 0
-		if (originalPosition != 0 && reader.BaseStream.CanSeek)
+		// Always rewind: detection may have left lines in the reader even at position 0
+		if (reader.BaseStream.CanSeek)
 		{
 			// Rewinding the base stream requires discarding the reader's buffer, otherwise stale
 			// decoded text is returned.
@@ -335,9 +335,9 @@ public static class DataFileAnalyzer
 		{
 			var desc = new DataTypeDesc(headerParts[i], nullValues);
 			// A header is assumed once a first-row cell reads as text while that column's data is
-			// non-null and ranks below Char in the DataType order.
+			// non-null and not String.
 			if (desc.DataType == DataType.String && i<dataTypes.Length && dataTypes[i].DataType != DataType.Null &&
-				dataTypes[i].DataType                                                   < DataType.Char) return true;
+				dataTypes[i].DataType                                                  != DataType.String) return true;
 		}
 
 		return false;

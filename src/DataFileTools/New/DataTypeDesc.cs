@@ -46,7 +46,7 @@ internal sealed class DataTypeDesc
 			return;
 		}
 
-		if (DateTime.TryParse(value, provider ?? CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
+		if (!_rxNum.IsMatch(value) && DateTime.TryParse(value, provider ?? CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
 		{
 			Promote(DataType.DateTime);
 			return;
@@ -75,10 +75,11 @@ internal sealed class DataTypeDesc
 	}
 
 	/// <summary>
-	/// Types only widen: the higher enum value always wins, so enum order defines the promotion
-	/// ladder.
+	/// Types only widen: the higher rank always wins. The ladder is Null, Boolean, the numbers,
+	/// DateTime, then String at the top.
 	/// </summary>
-	private void Promote(DataType newType) => DataType = (DataType) Math.Max((int) DataType, (int) newType);
+	private void Promote(DataType newType) => DataType = Rank(newType) > Rank(DataType) ? newType : DataType;
+	private static double Rank(DataType t) => t switch { DataType.Boolean => 0.5, DataType.DateTime => 6.5, _ => (int) t };
 
 	#region Number recogniser
 

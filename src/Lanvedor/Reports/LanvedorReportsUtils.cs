@@ -27,7 +27,7 @@ namespace Lanvedor.Reports {
         /// summary level. The list must be sorted ordinally by entry name, and results come grouped
         /// by prefix in prefix order.
         /// </summary>
-        internal static IEnumerable<T> FilterEntries<T>(IReadOnlyList<T> list, string dataSetName, string summaryLevelId, Func<T, string> entryNameResolver) =>
+        internal static IEnumerable<T> FilterEntries<T>(this IReadOnlyList<T> list, string dataSetName, string summaryLevelId, Func<T, string> entryNameResolver) =>
             from p in CreatePatternList(dataSetName, summaryLevelId)
             from rec in list.BinarySearchMany((e) => entryNameResolver(e).Transform(n => n.StartsWith(p) ? 0 : StringComparer.Ordinal.Compare(p, n)))
             select rec;

@@ -6,12 +6,9 @@ using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Json.Serialization.Metadata;
-using Lanvedor.Network.Protocol.REST;
 using Lanvedor.Reports;
 using Lanvedor.Reports.Core;
-using Lanvedor.Reports.UI;
 using MiscUtils;
-using MiscUtils.Logger;
 using Spatial;
 
 namespace Lanvedor.Reports {

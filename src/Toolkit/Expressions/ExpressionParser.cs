@@ -654,7 +654,7 @@ public class ExpressionParser
     /// Brackets are stripped only when both are present. "[A]" becomes "A", while "[A" is
     /// unchanged.
     /// </summary>
-    private static string SanitizeConstantName(string tokenValue) => !tokenValue.StartsWith('[') || !tokenValue.EndsWith(']') ? tokenValue : tokenValue.Substring(1, tokenValue.Length - 2);
+    private static string SanitizeConstantName(string tokenValue) => !tokenValue.StartsWith("[") || !tokenValue.EndsWith("]") ? tokenValue : tokenValue.Substring(1, tokenValue.Length - 2);
         
     private static ConstantExpression? ParseNumberToken(string token)
     {

@@ -55,7 +55,7 @@ public class Debouncer<T>(Action<T> action, TimeSpan interval, DebounceMode mode
             // earlier arguments are dropped.
             _lastArgument = arg; // Always update to the most recent argument.
 
-            if (_mode == DebounceMode.Trailing)
+            if (_mode == DebounceMode.Debouncing)
             {
                 // Trailing mode: Reset timer on every call. Action only executes after inactivity.
                 _trailingTimer?.Dispose();
@@ -114,7 +114,7 @@ public class Debouncer<T>(Action<T> action, TimeSpan interval, DebounceMode mode
         lock (_lock)
         {
             // Only execute if a call is pending (or always in Trailing mode).
-            if (!_hasPendingTrailingCall && _mode != DebounceMode.Trailing)
+            if (!_hasPendingTrailingCall && _mode != DebounceMode.Debouncing)
                 return;
 
             // This runs on a thread-pool thread, so UI actions must marshal to their own thread.

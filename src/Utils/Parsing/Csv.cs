@@ -28,7 +28,7 @@ public static class Csv
     public static StringParts? CsvSplit(this string? line, char separator = ',', char quote = '"', int numberOfColumns = int.MaxValue, CsvThreadSafetyMode safetyMode = CsvThreadSafetyMode.None)
     {
         // A null line yields null rather than an empty result, matching the NotNullIfNotNull
-        // contract; an empty line yields zero parts.
+        // contract; an empty line yields one empty part.
         if (line == null)
             return null;
 
@@ -79,9 +79,11 @@ public static class Csv
                 // If no closing quote is found, the loop ends at the line end and the part runs to
                 // the end of the line.
                 length = lastQuoteIndex - startIndex;
-                // Skips the closing quote. Any characters between it and the next separator start
-                // a new part rather than joining this one.
+                // Skips the closing quote and any characters between it and the next separator,
+                // so "\"a\"x,b" gives "a" and "b".
                 i = lastQuoteIndex + 1;
+                while (i < line.Length && line[i] != separator)
+                    i++;
 
                 // For "\"a\",b", the quoted part is "a" at start 1 with length 1, and i moves to
                 // 4, the start of "b".
@@ -110,11 +112,11 @@ public static class Csv
         }
 
         // Handle trailing separator case only when all requested columns are not yet parsed
-        if (i == line.Length && parts.Count < numberOfColumns && !line.IsEmpty)
+        if (i == line.Length && parts.Count < numberOfColumns)
         {
             // Checks the last character only. For a quoted last field such as "\"a\"", the last
-            // character is a quote, so no extra part is added.
-            bool hasTrailingSeparator = line[^1] == separator;
+            // character is a quote, so no extra part is added. An empty line is one empty part.
+            bool hasTrailingSeparator = line.IsEmpty || line[^1] == separator;
             if (hasTrailingSeparator)
                 parts.Add((i, 0, false));
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Lanvedor.Reports.Core;
-using welveren.Language;
 using DevExpress.XtraEditors;
 
 namespace welveren.Controls

@@ -35,7 +35,7 @@ public class QueueStream : Stream
     public override bool CanRead => true;
     public override bool CanSeek => false;
     public override bool CanWrite => true;
-    public override long Length => _ptr + _size;
+    public override long Length { get { lock (_buffer) return _ptr + _size; } }
 
     public override long Position
     {
@@ -62,7 +62,7 @@ public class QueueStream : Stream
         {
             return ret;
         }
-        if (count < 0 || count > buffer.Length)
+        if (count < 0 || offset + count > buffer.Length)
         {
             throw new ArgumentOutOfRangeException(nameof(count));
         }

@@ -17,7 +17,7 @@ namespace Lanvedor.Reports.Core
             {
                 // Date counts days from 1970-01-01, so 19723 gives 2024-01-01; the result is
                 // formatted in the current culture's short date pattern.
-                DateOnly dt = new DateOnly(1970, 1, 1);
+                DateTime dt = new DateTime(1970, 1, 1);
                 dt = dt.AddDays(Date);
                 return dt.ToShortDateString();
             }

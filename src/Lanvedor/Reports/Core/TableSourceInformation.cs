@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
-using Lanvedor.DataContainers;
-using static Lanvedor.DataContainers.RangeList<int>;
+using DataContainers;
+using static DataContainers.RangeList<int>;
 
 #nullable enable
 namespace Lanvedor.Reports.Core

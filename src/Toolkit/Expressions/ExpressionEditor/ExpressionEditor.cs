@@ -1,4 +1,4 @@
-using static Toolkit.Expressions.ExpressionEditor.ExpressionParser;
+using static Toolkit.Expressions.ExpressionParser;
 
 namespace Toolkit.Expressions.ExpressionEditor;
 
@@ -173,7 +173,7 @@ public sealed class ExpressionEditor<TConst, TFunc, TOper>
     private sealed class DefaultPartAdapter<T> : IExpressionPartAdapter<T> 
         where T : class, IExpressionPart
     {
-        public (string InsertionText, int CursorOffset, int SelectionOffset) GetInsertionParams(T item)
+        public (string TextToInsert, int CursorRelativeStart, int CursorRelativeLength) GetInsertionParams(T item)
             => item.GetInsertionParams();
     }
 

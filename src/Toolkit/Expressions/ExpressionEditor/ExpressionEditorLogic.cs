@@ -1,4 +1,6 @@
-using static Toolkit.Expressions.ExpressionEditor.ExpressionParser;
+using System.Drawing;
+using System.Windows.Forms;
+using static Toolkit.Expressions.ExpressionParser;
 
 namespace Toolkit.Expressions.ExpressionEditor;
 

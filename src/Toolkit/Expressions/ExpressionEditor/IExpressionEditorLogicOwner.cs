@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using ExpressionParser;
+using static Toolkit.Expressions.ExpressionParser;
 
 namespace Toolkit.Expressions.ExpressionEditor;
 

@@ -1,0 +1,2 @@
+namespace DevExpress.XtraGrid.Columns { internal static class TempMarker { } }
+namespace DevExpress.XtraGrid.Views.Grid { internal static class TempMarker { } }

@@ -1,0 +1,48 @@
+// Stand-in for DevExpress WinForms, written for this project from the project's own callers (DevExpress can't be had here).
+using DevExpress.LookAndFeel;
+using DevExpress.Utils.Svg;
+
+namespace DevExpress.XtraEditors
+{
+    /// <summary>The icon of a form.</summary>
+    public partial class BaseFormIconOptions
+    {
+        readonly Form form;
+        Image? image;
+
+        internal BaseFormIconOptions(Form form) { this.form = form; }
+
+        public Icon? Icon { get => form.Icon; set => form.Icon = value; }
+
+        public Image? Image
+        {
+            get => image;
+            set
+            {
+                image = value;
+                if (value is Bitmap bmp) form.Icon = System.Drawing.Icon.FromHandle(bmp.GetHicon());
+            }
+        }
+
+        public SvgImage? SvgImage { get; set; }
+    }
+
+    /// <summary>A skinnable form: a plain WinForms Form here.</summary>
+    public partial class XtraForm : Form
+    {
+        public XtraForm()
+        {
+            IconOptions = new BaseFormIconOptions(this);
+        }
+
+        public BaseFormIconOptions IconOptions { get; }
+
+        public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
+    }
+
+    /// <summary>A skinnable user control: a plain WinForms UserControl here.</summary>
+    public partial class XtraUserControl : UserControl
+    {
+        public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
+    }
+}
