@@ -124,7 +124,7 @@ namespace welveren {
             var installedTasks = new List<InstallationTask>();
             var estimatesBatchSize = installationPlan.Sum(task => task.estimatedSize);
             var pendingTasks = installationPlan.Select(task =>
-                (task, weight: task.estimatedSize * 1.0 / estimatesBatchSize)).ToList();
+                (task, weight: task.estimatedSize * 1.0 / Math.Max(1L, estimatesBatchSize))).ToList();
             csrc = new CancellationTokenSource();
             try {
                 foreach (var task in pendingTasks) {
@@ -252,7 +252,7 @@ namespace welveren {
                     if (useBak) {
                         using var target = RacFile2.OpenWrite(task.targetFile);
                         using var saved = RacFile2.OpenRead(bak);
-                        target.Merge(saved, true);
+                        target.Merge(saved, true, name => !LanvedorReportsUtils.TestEntryName(name, disallowedFilePatterns));
                     }
                 }
                 else if(useBak) {

@@ -158,10 +158,10 @@ namespace welveren
                 // longer counts as installed.
                 NoExceptions(() => Program.registrySettings.SetPath(key, null));
             }
-            // File.Delete does not throw when the file is missing, so a product without shortcuts
-            // uninstalls normally.
-            System.IO.File.Delete(Program.GetDesktopShortcutName(ver));
-            System.IO.File.Delete(Program.GetStartMenuShortcutName(ver));
+            // File.Delete throws when the shortcut's folder is missing, so only existing shortcuts
+            // are deleted and a product without shortcuts uninstalls normally.
+            if (System.IO.File.Exists(Program.GetDesktopShortcutName(ver))) System.IO.File.Delete(Program.GetDesktopShortcutName(ver));
+            if (System.IO.File.Exists(Program.GetStartMenuShortcutName(ver))) System.IO.File.Delete(Program.GetStartMenuShortcutName(ver));
             if (errors > 0)
             {
                 Program.ShowWarningMessage(this, "The product was uninstalled. Several errors occured during the process.");
@@ -240,6 +240,8 @@ namespace welveren
             InstallHelper.InstallationFinished += onSuccess;
             InstallHelper.InstallationCancelled += onCancel;
             InstallHelper.InstallationFailed += onFailure;
+            // The handlers post to the dialog, so its handle must exist before the worker starts.
+            _ = progressForm.Handle;
             Task.Run(() =>
             {
                 InstallHelper.Install(ver, batch, createStartMenuShortcut, createDesktopShortcut, revertOnError);
@@ -774,22 +776,24 @@ namespace welveren
                 });
             InstallHelper.InstallationCancelled += onCancel;
             InstallHelper.InstallationFailed += onFailure;
+            _ = progressForm.Handle;
             Task.Run(() =>
             {
                 if (InstallHelper.DownloadAndRunUpdater())
                 {
-                    // Once the updater has been started, the application exits from the worker
-                    // thread so that the updater can replace it.
-                    Application.Exit();
+                    // Once the updater has been started, the application exits so that the
+                    // updater can replace it.
+                    this.Invoke(() => Application.Exit());
                 }
             })
             .ContinueWith(_ =>
             {
                 // This handler is detached in the continuation, like in DoInstall. There is no
-                // success handler here because a successful update exits.
+                // success handler here because a successful update exits; an updater that did not
+                // start closes the dialog here.
                 InstallHelper.InstallationCancelled -= onCancel;
                 InstallHelper.InstallationFailed -= onFailure;
-                this.Invoke(() => this.leftPane.UpdateProductList());
+                this.Invoke(() => { progressForm.Close(); this.leftPane.UpdateProductList(); });
             });
             progressForm.ShowDialog();
         }

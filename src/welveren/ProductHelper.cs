@@ -38,6 +38,7 @@ static class ProductHelper
     static ProductVersionStatus InspectFile(string file, ProductVersion ver)
     {   try{
             if(!File.Exists(file)) return ProductVersionStatus.Missing;
+            using(Lanvedor.Compression.Rac.RacFile2.OpenRead(file)) { }
             return InstallHelper.HasUpdates(ver) ? ProductVersionStatus.Obsolete : ProductVersionStatus.UpToDate;
         } catch { return ProductVersionStatus.BadFile; }
     }

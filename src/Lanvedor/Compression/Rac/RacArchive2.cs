@@ -33,13 +33,13 @@ internal sealed class RacArchive2 : IArchive, IArchive<RacArchive2.Entry>
     IArchiveEntryCollection<IArchiveEntry> IArchive.Entries => Entries;
 
     /// <summary>
-    /// Copies into this archive the entries of <paramref name="source"/>; with <paramref name="keepExisting"/> an entry
-    /// already here is not replaced.
+    /// Copies into this archive the entries of <paramref name="source"/> that pass <paramref name="predicate"/>;
+    /// with <paramref name="keepExisting"/> an entry already here is not replaced.
     /// </summary>
-    internal void Merge(RacArchive2 source, bool keepExisting)
+    internal void Merge(RacArchive2 source, bool keepExisting, Func<string, bool>? predicate = null)
     {
         var names = zip.Entries.Select(e => e.FullName).ToHashSet(StringComparer.Ordinal);
-        foreach (var e in source.Entries)
+        foreach (var e in source.Entries.Where(e => predicate?.Invoke(e.Name) ?? true))
         {
             if (names.Contains(e.Name))
             {
