@@ -135,9 +135,9 @@ namespace welveren
                 if (context is IReadOnlyList<int> geos && RequestHost.Instance != null)
                 {
                     IReadOnlyList<GeographyHierarchyNodeInfo> geoInfos = GetAreaList(out _);
-                    System.Windows.Clipboard.Clear();
+                    System.Windows.Forms.Clipboard.Clear();
                     // Codes are joined with a bare comma and follow the order of the context list.
-                    System.Windows.Clipboard.SetText(string.Join(',', geos.Select(geoIdx => geoInfos[geoIdx].key)));
+                    System.Windows.Forms.Clipboard.SetText(string.Join(",", geos.Select(geoIdx => geoInfos[geoIdx].key)));
                 }
             }
         }
@@ -156,8 +156,8 @@ namespace welveren
                 if (context is IReadOnlyList<int> geos && RequestHost.Instance != null)
                 {
                     IReadOnlyList<GeographyHierarchyNodeInfo> geoInfos = GetAreaList(out _);
-                    System.Windows.Clipboard.Clear();
-                    System.Windows.Clipboard.SetText(string.Join(',', geos.Select(geoIdx => geoInfos[geoIdx].name)));
+                    System.Windows.Forms.Clipboard.Clear();
+                    System.Windows.Forms.Clipboard.SetText(string.Join(",", geos.Select(geoIdx => geoInfos[geoIdx].name)));
                 }
             }
         }
@@ -311,8 +311,8 @@ namespace welveren
             {
                 if (context is string addressKey)
                 {
-                    System.Windows.Clipboard.Clear();
-                    System.Windows.Clipboard.SetText(addressKey);
+                    System.Windows.Forms.Clipboard.Clear();
+                    System.Windows.Forms.Clipboard.SetText(addressKey);
                 }
             }
         }
@@ -590,8 +590,8 @@ namespace welveren
             {
                 if (context is IReadOnlyList<IVariable> vars)
                 {
-                    System.Windows.Clipboard.Clear();
-                    System.Windows.Clipboard.SetText(string.Join(",", vars.Select(v => v.PropertyName)));
+                    System.Windows.Forms.Clipboard.Clear();
+                    System.Windows.Forms.Clipboard.SetText(string.Join(",", vars.Select(v => v.PropertyName)));
                 }
             }
         }
@@ -610,8 +610,8 @@ namespace welveren
             {
                 if (context is IReadOnlyList<IVariable> vars)
                 {
-                    System.Windows.Clipboard.Clear();
-                    System.Windows.Clipboard.SetText(string.Join(",", vars.Select(v => v.Name)));
+                    System.Windows.Forms.Clipboard.Clear();
+                    System.Windows.Forms.Clipboard.SetText(string.Join(",", vars.Select(v => v.Name)));
                 }
             }
         }
@@ -628,7 +628,7 @@ namespace welveren
                 if (varList == null)
                     return null;
                 return varList
-                    .Where(v => v.Kind == VariableKind.Normal && RequestHost.Instance?.IsVariableSelected(v) == false)
+                    .Where(v => v.Kind == VariableKind.Library && RequestHost.Instance?.IsVariableSelected(v) == false)
                     .ToList();
             }
 
@@ -659,7 +659,7 @@ namespace welveren
                 if (varList == null)
                     return null;
                 return varList
-                    .Where(v => v.Kind == VariableKind.Normal && RequestHost.Instance?.IsVariableSelected(v) == true)
+                    .Where(v => v.Kind == VariableKind.Library && RequestHost.Instance?.IsVariableSelected(v) == true)
                     .ToList();
             }
 

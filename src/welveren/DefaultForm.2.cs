@@ -47,10 +47,10 @@ public partial class DefaultForm : ToolbarForm, IProductForm
                     btn.ItemClick += (_, e) => mapPane.Mode = buttonModePairs.Where(pair => pair.Item1 == e.Item).Single().Item2;
 
             // Toggle showing the map selection counters
-            barSelectionToolRadius.ItemClick += (_, _) => mapPane.ShowTool(barSelectionToolRadius.Down, roundTool: true);
-            // roundTool selects the shape of the counter tool. True gives the radius version and
+            barSelectionToolRadius.ItemClick += (_, _) => mapPane.ShowTool(barSelectionToolRadius.Down, isRadiusTool: true);
+            // isRadiusTool selects the shape of the counter tool. True gives the radius version and
             // false gives the rectangular bounds version, matching the button that was toggled.
-            barSelectionToolBounds.ItemClick += (_, _) => mapPane.ShowTool(barSelectionToolBounds.Down, roundTool: false);
+            barSelectionToolBounds.ItemClick += (_, _) => mapPane.ShowTool(barSelectionToolBounds.Down, isRadiusTool: false);
 
             // Make sure we still have a custom customization window with the correct icon
             barManager1.CreateCustomizationForm += (_, e) => e.CustomizationForm = new CustomizationForm().Callback(f =>
@@ -444,12 +444,12 @@ geography or generate Diagnostic Columns (like residuals) to identify outliers a
             RegisterShortcut(Shortcut.CtrlShiftR, () =>
             {
                 barSelectionToolRadius.Down = !barSelectionToolRadius.Down;
-                mapPane.ShowTool(barSelectionToolRadius.Down, roundTool: true);
+                mapPane.ShowTool(barSelectionToolRadius.Down, isRadiusTool: true);
             });
             RegisterShortcut(Shortcut.CtrlShiftB, () =>
             {
                 barSelectionToolBounds.Down = !barSelectionToolBounds.Down;
-                mapPane.ShowTool(barSelectionToolBounds.Down, roundTool: false);
+                mapPane.ShowTool(barSelectionToolBounds.Down, isRadiusTool: false);
             });
             RegisterShortcut(Shortcut.CtrlT, () => mapPane.Mode = WelveRenMapControl.MapMode.ThematicMap);
             // Ctrl-M flips the map images button and then calls its click handler directly with a

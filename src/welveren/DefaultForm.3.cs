@@ -6,7 +6,7 @@ using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraTreeList;
 using Lanvedor.Reports;
 using Lanvedor.Reports.Core;
-using Lanvedor.Reports.RequestHost;
+using static Lanvedor.Reports.RequestHost;
 using Utils.Hierarchy;
 using MapDocument = DevExpress.XtraBars.Docking2010.Views.Tabbed.Document;
 
@@ -65,7 +65,7 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
             // the formula travels with the file. Two plain variables A and B and a calculated C
             // give "COUNTS=A,B,C=<expression>".
             string counts = "COUNTS=" + string.Join(
-                ',',
+                ",",
                 Host.SelectedVariables.Select(key => Host.GetVariable(key))
                     .Where(var => var.Kind != VariableKind.Special)
                     .Select(
@@ -76,7 +76,7 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
                                                    + ((var as CalculatedVariable)?.Expression)));
 
             // Each selected geography is stored by its area key, not by its position in the list.
-            string geos = "GEOS=" + string.Join(',', Host.SelectedGeographies.Select(n => areas[n].key));
+            string geos = "GEOS=" + string.Join(",", Host.SelectedGeographies.Select(n => areas[n].key));
             System.IO.File.WriteAllLines(saveDialog.FileName, new[] { counts, geos });
         }
     }
@@ -96,7 +96,7 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
         string? geos = lines.FirstOrDefault(l => l.StartsWith(KEY_GEOS + "="))?.Substring(KEY_GEOS.Length + 1);
         if (counts != null && geos != null)
         {
-            switch (XtraMessageBox.Show(this, "Restore the variables too?\r\nYes: variables and geographies. No: geographies only. Cancel: variables only.",
+            switch (DevExpress.XtraEditors.XtraMessageBox.Show(this, "Restore the variables too?\r\nYes: variables and geographies. No: geographies only. Cancel: variables only.",
                 "Restore Selection", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
             {
                 case DialogResult.No: counts = null; break;

@@ -1,15 +1,6 @@
-using Lanvedor.Core.Collections;
 using System;
 using System.IO;
 using System.Windows.Forms;
-using Lanvedor.Core;
-using Lanvedor.Core.API.Config;
-using Lanvedor.Core.API.Host;
-using Lanvedor.Core.API.Plugin;
-using Lanvedor.Core.Context;
-using Lanvedor.Core.Localisation;
-using Lanvedor.Core.UI.Child_Forms;
-using Lanvedor.Core.UI.Child_Forms.Dockable;
 using Lanvedor.Reports;
 using DevExpress.Utils.Internal;
 using DevExpress.XtraBars;

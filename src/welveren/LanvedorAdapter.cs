@@ -1,9 +1,7 @@
 using Lanvedor.Reports;
 using Lanvedor.Reports.Core;
-using MiscUtils.Extensions;
 using System.Buffers;
 using System.IO.Compression;
-using static DataFileTools.UTF16String;
 
 namespace welveren;
 
@@ -142,7 +140,7 @@ public sealed class LanvedorAdapter : IDataAdapter {
 			// An unmatched row yields all nulls rather than empty strings.
 			if (row < 0)
 			{
-				Array.Clear(result);
+				Array.Clear(result, 0, result.Length);
 				return result;
 			}
 

@@ -15,7 +15,6 @@ using welveren;
 using DevExpress.Map;
 using MiscUtils;
 using DevExpress.XtraPrinting;
-using Lanvedor.Reports.Commands;
 using DevExpress.XtraSplashScreen;
 using DevExpress.XtraRichEdit.Commands.Internal;
 using DevExpress.XtraCharts;
@@ -57,6 +56,6 @@ namespace Lanvedor.Reports
         /// <summary>
         /// The cast holds because the only constructor takes an AcsRequestHost.
         /// </summary>
-        protected override AcsRequestHost Host => (AcsRequestHost)base.Host;
+        protected new AcsRequestHost Host => (AcsRequestHost)base.Host;
     }
 }

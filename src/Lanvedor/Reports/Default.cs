@@ -16,12 +16,6 @@ using DataContainers;
 using Search;
 using MiscUtils;
 using Lanvedor.Reports.Core;
-using Lanvedor.Reports.Core.Compiled.Geometry;
-using Lanvedor.Reports.Core.Compiled;
-using Lanvedor.Reports.Core.Defaults;
-using Lanvedor.Reports.Core.Dynamic;
-using Lanvedor.Reports.Core.Response;
-using Lanvedor.Reports.Commands;
 using welveren;
 
 namespace Lanvedor.Reports
@@ -84,7 +78,7 @@ namespace Lanvedor.Reports
                 foreach (var id in selectedCounts) {
                     var c = Counts[id];
                     if (!c.key.StartsWith("XK") || !CountMap.TryGetValue(c.key + "M", out var m)) {
-                        if (!c.key.EndsWith('E'))
+                        if (!c.key.EndsWith("E"))
                             continue;
                         if (!CountMap.TryGetValue(c.key[0..^1] + "M", out m))
                             continue;
@@ -105,7 +99,7 @@ namespace Lanvedor.Reports
                 base.SelectAllCounts();
             } else {
                 var lst = new RangeList<int>();
-                foreach (var cnt in CountNodes[..^1])
+                foreach (var cnt in CountNodes.AsSpan()[..^1])
                     lst.Add(cnt.ranges);
                 SelectCounts(lst, true);
             }

@@ -15,7 +15,7 @@ using BackgroundTasks.Events;
 using BackgroundTasks.Exceptions;
 using BackgroundTasks.Models;
 
-using ClusterAnalysis.Clustering;
+using static ClusterAnalysis.Clustering;
 
 using DataContainers;
 
@@ -152,7 +152,7 @@ namespace Lanvedor.Reports
             return GetSelectedVariables()
                 .SelectMany(v => v.WeightBy is null ? new IVariable[] { v } : new IVariable[] { v, v.WeightBy })
                 .SelectMany(v => v is CalculatedVariable cv ? cv.Constants.Select(c => GetVariable(c)) : Repeat(v, 1))
-                .Where(v => IsNumeric(v.Type) && v.Kind == VariableKind.Library && v.Category != "M00")
+                .Where(v => v.Type.IsNumeric() && v.Kind == VariableKind.Library && v.Category != "M00")
                 .Cast<LibraryVariable>()
                 .DistinctBy(v => v.PropertyName)
                 .ToList();
@@ -165,13 +165,13 @@ namespace Lanvedor.Reports
         {
             return GetSelectedVariables().SelectMany(v =>
                 v is CalculatedVariable cv ? cv.Constants.Select(c => GetVariable(c)) : Repeat(v, 1)
-            ).Where(v => IsNumeric(v.Type) && v.Kind != VariableKind.Special && v.Category != "M00").DistinctBy(v => v.PropertyName).ToList();
+            ).Where(v => v.Type.IsNumeric() && v.Kind != VariableKind.Special && v.Category != "M00").DistinctBy(v => v.PropertyName).ToList();
         }
         internal IReadOnlyList<IVariable> GetVariableListToShowSummaries()
         {
             return (
                 from v in GetSelectedVariables()
-                where IsNumeric(v.Type) && v.Kind != Special && v.Category != "M00"
+                where v.Type.IsNumeric() && v.Kind != Special && v.Category != "M00"
                 select v
                 ).DistinctBy(v => v.PropertyName).ToList();
         }
@@ -954,7 +954,7 @@ namespace Lanvedor.Reports
         public CountNodeInformation[] CountNodes { get; private set; } = Array.Empty<CountNodeInformation>();
         public Dictionary<string, CountInformation> CountMap { get; private set; } = new Dictionary<string, CountInformation>();
         public Dictionary<int, CountInformation> CountMapByID { get; private set; } = new Dictionary<int, CountInformation>();
-        public TableSourceInformation TableSource { get; protected set; } = new TableSourceInformation(string.Empty, string.Empty, string.Empty, 0, 0, new RangeList<int>());
+        public TableSourceInformation TableSource { get; protected set; } = new TableSourceInformation(string.Empty, string.Empty, string.Empty, 0, 0, new RangeList<int>(), null, null);
         public string DatasetName { get; protected set; } = string.Empty;
 
         internal string? GetDataDictionaryText(string fieldName, string value)
@@ -1381,7 +1381,7 @@ namespace Lanvedor.Reports
             RangeList<int> counts = new RangeList<int>(keys.Where(key => CountMap.ContainsKey(key)).Select(key => CountMap[key].id));
             (string name, string expression)[] vars = keys.Where(key => key.Contains('=')).Select(s =>
             {
-                string[] sa = s.Split('=', 2);
+                string[] sa = s.Split(new[] { '=' }, 2);
                 return (sa[0], sa[1]);
             }).ToArray();
             CreateCalculatedVariables(vars);
@@ -1424,7 +1424,7 @@ namespace Lanvedor.Reports
         }
         internal void FindLookAlikes(int geo, IEnumerable<IVariable> variables)
         {
-            LookAlikeParametersSelector view = new LookAlikeParametersSelector(geo, variables.Where(v => v.Kind != VariableKind.Special && IsNumeric(v.Type)));
+            LookAlikeParametersSelector view = new LookAlikeParametersSelector(geo, variables.Where(v => v.Kind != VariableKind.Special && v.Type.IsNumeric()));
             if (view.ShowDialog(Form) == DialogResult.OK)
             {
                 var ret = view.GetParameters();

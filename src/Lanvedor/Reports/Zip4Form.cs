@@ -42,7 +42,7 @@ namespace Lanvedor.Reports
         /// </summary>
         public Zip4Form(Zip4RequestHost host) : base(host) { }
 
-        protected override Zip4RequestHost Host => (Zip4RequestHost)base.Host;
+        protected new Zip4RequestHost Host => (Zip4RequestHost)base.Host;
 
         /// <summary>
         /// Disposes the component container only when it was created, then defers to the base form.

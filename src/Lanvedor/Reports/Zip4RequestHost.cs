@@ -1,8 +1,6 @@
 using DevExpress.XtraEditors;
 
 using Lanvedor.Reports.Core;
-using Lanvedor.Reports.UI;
-using MiscUtils.Logger;
 
 namespace Lanvedor.Reports
 {

@@ -6,10 +6,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using welveren.DataManagement;
 using Lanvedor.Reports;
-using Lanvedor.Shared.Utility;
 using MathNet.Numerics.Statistics;
 using MiscUtils;
-using Lanvedor.BaseApp.Utility;
 using Utils.Hierarchy;
 using Lanvedor.Reports.Core;
 
@@ -92,14 +90,14 @@ namespace welveren.Background
 
 					// Non-finite values are skipped, so Count covers finite values only. With
 					// weights, a pair is dropped if either side is non-finite.
-					if(!double.IsFinite(val))
+					if(double.IsNaN(val - val))
 						continue;
 
 					if(weights != null)
 					{
 						var weight = weights[i];
 
-						if(!double.IsFinite(weight))
+						if(double.IsNaN(weight - weight))
 							continue;
 
 						weightedSum += val * weight;

@@ -26,9 +26,6 @@ using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using Lanvedor.Reports;
-using Lanvedor.Reports.Filtering;
-using Lanvedor.Reports.RequestStyles;
-using Lanvedor.Reports.Tasks;
 using welveren.DataManagement;
 using welveren.Tasks;
 using MiscUtils;
@@ -91,7 +88,7 @@ public class CorrelationsPane : XtraUserControl
 
         gridView1.BestFitColumns();
 
-        repositoryItemComboBox1.Items.AddRange(Enum.GetValues<CalculateCorrelationMatrixTask.CoefficientType>());
+        repositoryItemComboBox1.Items.AddRange(Enum.GetValues(typeof(CalculateCorrelationMatrixTask.CoefficientType)));
         repositoryItemComboBox1.CustomItemDisplayText +=
             (_, e) => e.DisplayText = e.Value is null ? null : GetCorrelationTypeName((CalculateCorrelationMatrixTask.CoefficientType)e.Value);
         repositoryItemComboBox1.CustomDisplayText +=

@@ -1,3 +1,26 @@
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Data;
+using DevExpress.Sparkline;
+using DevExpress.Utils;
+using DevExpress.Utils.Extensions;
+using DevExpress.Utils.Menu;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Drawing;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraEditors.ViewInfo;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraGrid.Views.Grid.ViewInfo;
+using DevExpress.XtraSplashScreen;
+using Lanvedor.Reports;
+using MiscUtils;
+using welveren.Background;
+using welveren.DataManagement;
+
 namespace welveren.Controls;
 
 /// <summary>

@@ -10,9 +10,9 @@ using Lanvedor.Reports;
 using Lanvedor.Reports.Core;
 using welveren.Background;
 using welveren.DataManagement;
-using welveren.Utils;
-using welveren.Utils.Concurrency;
-using welveren.Utils.Hierarchy;
+using Utils;
+using Utils.Concurrency;
+using Utils.Hierarchy;
 using MiscUtils;
 using System.Collections.Generic;
 using System;
@@ -20,7 +20,8 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
-using welveren.DataManagement.Services;
+using System.Drawing;
+using System.Windows.Forms;
 
 namespace welveren.Controls {
     public partial class GeoDetailsPane : VariableListControl {
@@ -359,7 +360,7 @@ It also disables the meaningless SUM calculation for this variable.",
             // values. A special result in either period is shown as-is, with no delta.
             if (!string.IsNullOrEmpty(fval) && val != null && prevVal != null && vr.Type.IsNumeric() && vr.IsMultivalued) {
                 double v = Convert.ToDouble(val), pv = Convert.ToDouble(prevVal);
-                if (double.IsFinite(v) && double.IsFinite(pv)) {
+                if (!double.IsNaN(v - v) && !double.IsNaN(pv - pv)) {
                     bool direction = v >= pv;
                     double absDelta = Math.Abs(pv - v);
                     // A previous value within 1e-6 of zero would give a huge or infinite ratio, so
@@ -464,8 +465,8 @@ It also disables the meaningless SUM calculation for this variable.",
                 var columns = Enumerable.Range(0, treeList.Columns.Count);
                 File.WriteAllLines(fileSaveFileDialog.FileName,
                     selectedNodes
-                        .Select(n => string.Join(',', columns.Select(col => (col < 3 ? n[col]?.ToString() : this.StripValue(n[col])).Quote(',')))!)
-                        .Prepend(string.Join(',', columns.Select(col => treeList.Columns[col].Caption))));
+                        .Select(n => string.Join(",", columns.Select(col => (col < 3 ? n[col]?.ToString() : this.StripValue(n[col])).Quote(',')))!)
+                        .Prepend(string.Join(",", columns.Select(col => treeList.Columns[col].Caption))));
             }
         }
 

@@ -19,7 +19,7 @@ namespace welveren.Controls
         public GeoSelectRectPane()
         {
             InitializeComponent();
-            closeButton.Click += (_, _) => Fire(this, CloseButtonClicked);
+            closeButton.Click += (_, _) => this.Fire( CloseButtonClicked);
             // Runs once here because the fields are empty after setup and no value change has
             // fired yet.
             ValidateCoordinates();
@@ -67,7 +67,7 @@ namespace welveren.Controls
                 // MapBounds takes longitude before latitude, so the order here is lon1, lat1,
                 // lon2, lat2. The corners are passed as typed, with no swap to put them in min/max
                 // order.
-                Fire(this, SelectionRequested, new WelveRenMapControl.RegionSelectionEventArgs(
+                this.Fire(SelectionRequested, new WelveRenMapControl.RegionSelectionEventArgs(
                     new WelveRenMapControl.RectangularSelection(
                         replace, new DevExpress.Map.MapBounds(lon1, lat1, lon2, lat2))));
             }
@@ -96,12 +96,12 @@ namespace welveren.Controls
         {
             // False asks for the first corner; the handler is expected to answer through SetLatLon
             // with the same flag.
-            Fire(this, GeocodingButtonClicked, false);
+            this.Fire(GeocodingButtonClicked, false);
         }
 
         private void On2ndCornerButtonClick(object sender, ButtonPressedEventArgs e)
         {
-            Fire(this, GeocodingButtonClicked, true);
+            this.Fire(GeocodingButtonClicked, true);
         }
 
         /// <summary>

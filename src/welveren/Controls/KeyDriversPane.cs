@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Globalization;
+using System.Windows.Forms;
 using BackgroundTasks;
 using BackgroundTasks.Abstractions;
 using BackgroundTasks.Events;
@@ -8,7 +9,6 @@ using BackgroundTasks.Models;
 using DevExpress.XtraEditors;
 using welveren.Forms;
 using welveren.Model;
-using welveren.Stats;
 using welveren.Tasks;
 using Lanvedor.Reports;
 using Statistics;
@@ -257,7 +257,7 @@ public class KeyDriversPane : XtraUserControl
     /// two decimals, so the column can differ slightly from the model's own predictions.
     /// </summary>
     private string GetPredictionExpr()
-        => string.Join(" + ", _model!.Value.Item3.Weights.Select((coef, n) => string.Create(CultureInfo.InvariantCulture, $"[{_model!.Value.Item1.PotentialDrivers[n]}] * {coef:F2}"))
+        => string.Join(" + ", _model!.Value.Item3.Weights.Select((coef, n) => FormattableString.Invariant($"[{_model!.Value.Item1.PotentialDrivers[n]}] * {coef:F2}"))
             .Append(_model.Value.Item3.Coefficients![0].ToString("F2", CultureInfo.InvariantCulture)))
             .Replace(" + -", " - ");
 

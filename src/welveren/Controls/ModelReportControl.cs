@@ -4,12 +4,10 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Windows.Forms;
-using welveren.Language;
 using DevExpress.LookAndFeel;
 using DevExpress.Skins;
 using DevExpress.XtraEditors;
 using Microsoft.Web.WebView2.Core;
-using Lanvedor.Reports.App;
 
 namespace welveren.Controls
 {

@@ -9,7 +9,7 @@ using DevExpress.XtraCharts;
 using DevExpress.XtraEditors.Controls;
 using Lanvedor.Reports;
 using Lanvedor.Reports.Core;
-using Lanvedor.Reports.Search;
+using Search;
 using MathNet.Numerics.LinearAlgebra.Double;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;

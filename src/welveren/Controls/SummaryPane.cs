@@ -11,6 +11,8 @@ using Lanvedor.Reports.Core;
 using MiscUtils;
 using Utils.Concurrency;
 using Utils.Hierarchy;
+using System.Drawing;
+using System.Windows.Forms;
 
 namespace welveren.Controls;
 
@@ -436,7 +438,7 @@ public class SummaryPane : VariableListControl
             File.WriteAllLines(
                 fileSaveFileDialog.FileName,
                 rows.Select(n => ItemToLine(n, columns)).Prepend(
-                    string.Join(',', columns.Select(col => treeList.Columns[col].Caption))
+                    string.Join(",", columns.Select(col => treeList.Columns[col].Caption))
                 )
             );
         }
@@ -449,7 +451,7 @@ public class SummaryPane : VariableListControl
         // Columns 0 and 1 are text and are written as is. Numeric columns of variable rows use the
         // larger of the variable precision and the column minimum. Each field is quoted when it
         // contains a comma.
-        return string.Join(',', columns.Select(col => (v switch
+        return string.Join(",", columns.Select(col => (v switch
         {
             not null when col > 1 => FormatValue(n[col], formatStrings2[Math.Max(vPrec, columnMinPrecision[col])]),
             _ => n[col]?.ToString()

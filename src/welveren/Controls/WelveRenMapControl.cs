@@ -9,15 +9,13 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using welveren.Spatial;
+using Spatial;
+using Point = System.Drawing.Point;
 
 namespace welveren.Controls;
 
 public sealed class WelveRenMapControl : MapControl
 {
-    [DllImport("user32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-    private static extern nint LoadCursorFromFileW(string path);
-
     /// <summary>
     /// Each cursor is loaded once per process and shared by every instance of the control.
     /// </summary>
@@ -30,24 +28,9 @@ public sealed class WelveRenMapControl : MapControl
 
     private static Cursor LoadCursor(string resourceName)
     {
-        // LoadCursorFromFileW only accepts a file path, so the embedded resource is first copied
-        // to a temporary file.
-        var tempFilePath = Path.GetTempFileName();
-        using (var stream = File.OpenWrite(tempFilePath))
-        {
-            using (var resStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
-            {
-                if (resStream != null)
-                {
-                    resStream.CopyTo(stream);
-                }
-            }
-        }
-        // The file can be deleted right after this call because the cursor has already been loaded
-        // into the returned handle.
-        var cur = new Cursor(LoadCursorFromFileW(tempFilePath));
-        File.Delete(tempFilePath);
-        return cur;
+        // Read straight from the embedded resource; Mono has no user32 to load a cursor file.
+        using var resStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
+        return new Cursor(resStream);
     }
 
     private bool drag;

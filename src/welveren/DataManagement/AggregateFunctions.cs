@@ -2,7 +2,7 @@
 
 using System.Reflection;
 using welveren.Background;
-using Toolkit.Expressions.ExpressionParser;
+using static Toolkit.Expressions.ExpressionParser;
 
 namespace welveren.DataManagement;
 
@@ -214,7 +214,7 @@ public static class AggregateFunctions
             }
 
             // A faulted or cancelled statistics task reports failure here instead of throwing.
-            if (task.IsCompletedSuccessfully == false)
+            if (task.Status != TaskStatus.RanToCompletion)
             {
                 isFailed = true;   // task has faulted
                 return null;

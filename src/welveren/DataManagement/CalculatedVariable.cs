@@ -202,7 +202,7 @@ Calculated column based on the expression:
                 }
                 var raw_value = evaluator.DynamicInvoke(arguments);
                 // NaN and infinity are reported as null so that they display as empty.
-                if (raw_value is double d && !double.IsFinite(d) || raw_value is float f && !float.IsFinite(f))
+                if (raw_value is double d && double.IsNaN(d - d) || raw_value is float f && float.IsNaN(f - f))
                 {
                     // set a result which is not a number to null
                     raw_value = null;
@@ -230,7 +230,7 @@ Calculated column based on the expression:
             }
             else
             {
-                Array.Fill(values, GetValue(adapter, recordIndex, 0));
+                values.AsSpan().Fill(GetValue(adapter, recordIndex, 0));
             }
         }
 
@@ -264,7 +264,7 @@ Calculated column based on the expression:
                 arguments[i + constantEvaluatorsByGeoData.Length] = value;
             }
             var result = evaluator.DynamicInvoke(arguments);
-            if (result is null || result is double d && !double.IsFinite(d) || result is float f && !float.IsFinite(f))
+            if (result is null || result is double d && double.IsNaN(d - d) || result is float f && float.IsNaN(f - f))
             {
                 return double.NaN;
             }
@@ -469,7 +469,7 @@ Calculated column based on the expression:
                         arguments[i] = value;
                     }
                     var raw_value = methodInfo.Invoke(null, arguments);
-                    if (raw_value is double d && !double.IsFinite(d) || raw_value is float f && !float.IsFinite(f))
+                    if (raw_value is double d && double.IsNaN(d - d) || raw_value is float f && float.IsNaN(f - f))
                     {
                         // set a result which is not a number to null
                         raw_value = null;
@@ -518,7 +518,7 @@ Calculated column based on the expression:
                         arguments[i] = value;
                     }
                     var raw_value = methodInfo.Invoke(null, arguments);
-                    if (raw_value is double d && !double.IsFinite(d) || raw_value is float f && !float.IsFinite(f))
+                    if (raw_value is double d && double.IsNaN(d - d) || raw_value is float f && float.IsNaN(f - f))
                     {
                         // set a result which is not a number to null
                         raw_value = null;

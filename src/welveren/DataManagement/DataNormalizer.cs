@@ -1,4 +1,4 @@
-using ClusterAnalysis.Clustering;
+using static ClusterAnalysis.Clustering;
 using MiscUtils;
 using System;
 using System.Collections;
@@ -25,8 +25,8 @@ namespace welveren.DataManagement
             maxValues = new double[vars.Count];
             // Extremes start at the opposite bounds so the first real value replaces them; a
             // variable with no values keeps these sentinels.
-            Array.Fill(minValues, double.MaxValue);
-            Array.Fill(maxValues, double.MinValue);
+            minValues.AsSpan().Fill(double.MaxValue);
+            maxValues.AsSpan().Fill(double.MinValue);
             values = vars.Select(_ => new double?[geos.Count]).ToArray();
             int lastPercent = 0;
             for(int g = 0 ; g < geos.Count ; g++) {

@@ -76,7 +76,7 @@ public sealed class LibraryVariable : BaseVariable
   public override void GetValues(IDataAdapter adapter, int recordIndex, object[] values) {
     if(!IsMultivalued) {
       // A single-valued variable fills every slot with its period-0 value.
-      Array.Fill(values, GetValue(adapter, recordIndex, 0));
+      values.AsSpan().Fill(GetValue(adapter, recordIndex, 0));
       return;
     }
     string[] rawValues = adapter.GetValues(recordIndex, CountInformation.id);

@@ -29,7 +29,7 @@ namespace welveren.ExpressionEditor
         /// <summary>
         /// Returns the text to insert together with the caret position and selection length.
         /// </summary>
-        public (string InsertionText, int selectionStart, int selectionLength) GetInsertionParams()
+        public (string TextToInsert, int CursorRelativeStart, int CursorRelativeLength) GetInsertionParams()
         {
             // The template and caret values are returned exactly as stored, and the template may
             // be null.
@@ -153,7 +153,7 @@ namespace welveren.ExpressionEditor
     public sealed class VariableAdapter : IExpressionPartAdapter<IVariable>
     {
         /// <inheritdoc />
-        public (string InsertionText, int selectionStart, int selectionLength) GetInsertionParams(IVariable item)
+        public (string TextToInsert, int CursorRelativeStart, int CursorRelativeLength) GetInsertionParams(IVariable item)
         {
             if (item == null)
                 throw new ArgumentNullException(nameof(item));
@@ -170,7 +170,7 @@ namespace welveren.ExpressionEditor
     /// </summary>
     public sealed class OperatorPartAdapter : IExpressionPartAdapter<string>
     {	
-		public (string InsertionText, int selectionStart, int selectionLength) GetInsertionParams(string item)
+		public (string TextToInsert, int CursorRelativeStart, int CursorRelativeLength) GetInsertionParams(string item)
 		{	if (item == null) throw new ArgumentNullException(nameof(item));
 			
 			// The caret goes after the trailing space, so the next typed text follows the

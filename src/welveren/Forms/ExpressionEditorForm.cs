@@ -60,9 +60,9 @@ namespace welveren.Forms
             parser.FunctionTypes.Add(typeof(AggregateFunctions));
 
             orchestrator = new(
-                initialText: expression,
-                textEditor: new RichEditControlAdapter(richEditControl1, toolTipController1),
-                constantResolver: (constantName) =>
+                initialExpression: expression,
+                editorView: new RichEditControlAdapter(richEditControl1, toolTipController1),
+                constantInfoProvider: (constantName) =>
                 {
                     // When there is no RequestHost instance or no such variable, the name resolves
                     // to null and is treated as unknown.
@@ -70,13 +70,13 @@ namespace welveren.Forms
                     return variable == null ? null : new ConstantInfo(variable.PropertyName, variable.Type, variable.Precision, null);
                 },
                 hintProvider: HintProvider,
-                expressionParser: parser,
+                parser: parser,
                 constantsView: new ConstantsAdapter(treeList1),
                 functionsView: new FunctionAdapter(tlFunctions),
                 operatorsView: new OperatorAdapter(listBoxControl1),
-                constantAdapter: new VariableAdapter(),
-                functionNameAdapter: null,
-                operatorAdapter: new OperatorPartAdapter()
+                constAdapter: new VariableAdapter(),
+                funcAdapter: null,
+                operAdapter: new OperatorPartAdapter()
             );
             orchestrator.ExpressionChanged += OnExpressionChanged;
 
@@ -187,7 +187,7 @@ namespace welveren.Forms
         /// <summary>
         /// The text as currently edited. Read it after the dialog closes with OK.
         /// </summary>
-        public string Expression => orchestrator.CurrentText;
+        public string Expression => ((IExpressionEditorLogicOwner)orchestrator).CurrentText;
 
         /// <summary>
         /// Event handler for the ExpressionChanged event.
@@ -204,7 +204,7 @@ namespace welveren.Forms
         {
             // Whitespace-only text counts as empty, so OK stays disabled until there is real
             // content and no parse errors.
-            btnOk.Enabled = !string.IsNullOrWhiteSpace(Expression) && orchestrator.GetErrors().Count == 0;
+            btnOk.Enabled = !string.IsNullOrWhiteSpace(Expression) && ((IExpressionEditorLogicOwner)orchestrator).GetErrors().Count == 0;
         }
 
         /// <summary>

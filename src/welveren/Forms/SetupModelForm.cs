@@ -11,7 +11,7 @@ using welveren.Controls;
 using welveren.DataManagement;
 using welveren.Model;
 using Lanvedor.Reports;
-using Statistics.MultipleLinearRegression;
+using static Statistics.MultipleLinearRegression;
 
 namespace welveren.Forms;
 

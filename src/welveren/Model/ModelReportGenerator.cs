@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using welveren.Statistics;
+using Statistics;
 namespace welveren.Model
 {
     internal static class ModelReportGenerator

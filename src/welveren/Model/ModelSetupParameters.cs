@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using welveren.Statistics;
+using Statistics;
 
 namespace welveren.Model
 {

@@ -36,25 +36,25 @@ internal sealed class ClusteringAnalysisTask : BackgroundTaskBase<ClusteringInfo
             using var adapter = host.CreateUnfilteredAdapter();
             // DataNormalizer reads values for the host's selected time series. The centroids are
             // later mapped back through the same instance.
-            var data = new DataNormalizer(adapter: adapter, geos: geos, variables: variables, 
-                timeSeriesIndex: host.SelectedTimeSeries, cancellationToken: cancellationToken, normalizer: null);
+            var data = new DataNormalizer(adapter: adapter, geos: geos, vars: variables, 
+                timeSeries: host.SelectedTimeSeries, ct: cancellationToken, percentChangeCallback: null);
 
             ClusteringResult result;
 
             if (numberOfClusters == NumberOfClusters.AutoElbow) {
 
                 // The automatic modes try up to 10 clusters and choose the count with this method.
-                result = Clustering.ClusterByElbowMethod(data, maxK: 10, algorithmType: algorithm.type,
+                result = Clustering.ClusterByElbowMethod(data, maxK: Math.Min(10, data.Count), strategy: algorithm.type,
                     cancellationToken: cancellationToken);
             }
             else if (numberOfClusters == NumberOfClusters.AutoGS) {
 
-                result = Clustering.ClusterByGapStatistic(data, maxK: 10, algorithmType: algorithm.type,
+                result = Clustering.ClusterByGapStatistic(data, maxK: Math.Min(10, data.Count), strategy: algorithm.type,
                     cancellationToken: cancellationToken);
             }
             else if (numberOfClusters == NumberOfClusters.AutoSilhouette) {
 
-                result = Clustering.ClusterBySilhouetteMethod(data, maxK: 10, algorithmType: algorithm.type,
+                result = Clustering.ClusterBySilhouetteMethod(data, maxK: Math.Min(10, data.Count), strategy: algorithm.type,
                     cancellationToken: cancellationToken);
             }
             else {
@@ -62,11 +62,11 @@ internal sealed class ClusteringAnalysisTask : BackgroundTaskBase<ClusteringInfo
                 // A fixed cluster count supports only the mean and median update strategies. Any
                 // other strategy throws here.
                 if (algorithm.type == UpdateStrategy.Mean)
-                    result = Clustering.ClusterKMeans(rawData: data, numberOfClusters: numberOfClusters.value, 
+                    result = Clustering.ClusterKMeans(data: data, k: numberOfClusters.value, 
                         cancellationToken: cancellationToken);
                 
                 else if (algorithm.type == UpdateStrategy.Median)
-                    result = Clustering.ClusterKMedians(rawData: data, numberOfClusters: numberOfClusters.value,
+                    result = Clustering.ClusterKMedians(data: data, k: numberOfClusters.value,
                         cancellationToken: cancellationToken);
                  
                 else
@@ -75,7 +75,7 @@ internal sealed class ClusteringAnalysisTask : BackgroundTaskBase<ClusteringInfo
 
             // Relies on Assignments being in the same order as geos. Zip stops at the shorter of
             // the two, and a repeated area id makes ToDictionary throw.
-            var assignments = geos.Zip(result.Assignments).ToDictionary(t => t.First, t => t.Second);
+            var assignments = geos.Zip(result.Assignments, (First, Second) => (First, Second)).ToDictionary(t => t.First, t => t.Second);
 
             var centroidMatrix = new double?[result.Centroids.Length, variables.Count];
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using BackgroundTasks;
 using welveren.DataManagement;
+using Lanvedor.Reports;
 using Statistics;
 using static Statistics.MultipleLinearRegression;
 using BackgroundTasks.Abstractions;
@@ -62,7 +63,7 @@ internal class CreateModelTask : BackgroundTaskBase<(ModelSetupParameters parame
             mult.ProgressChanged += proxy;
 
             // These fixed fit settings apply to every model this task creates.
-            mult.Fit(indVars, dependentVar, solverType: _solverType, vif_repeat: true, sigma: 1.345, cancellationToken: cancellationToken);
+            mult.Fit(indVars, dependentVar, solver: _solverType, calculateBetaCoefficients: true, huberDelta: 1.345, cancellationToken: cancellationToken);
 
             mult.ProgressChanged -= proxy;
 

@@ -1,4 +1,4 @@
-using welveren.DataExport;
+using DataExport;
 using welveren.DataManagement;
 using Lanvedor.Reports;
 using System;
@@ -33,7 +33,7 @@ namespace welveren.Tasks
             using (var exporter = new DataExportCsv(
                 fileName,
                 variables.Select(col => col.PropertyName).ToArray(),
-                hasHeaders: true))
+                header: true))
             {
                 // The row count is passed separately because the enumeration is lazy and its
                 // length is needed to compute progress percentages.

@@ -1,4 +1,4 @@
-using welveren.DataExport;
+using DataExport;
 using welveren.DataManagement;
 using Lanvedor.Reports;
 using System;

@@ -55,7 +55,7 @@ namespace welveren.Tasks
                     var boundarySource = rows.Select(rownum => boundaryReader.ReadGeo(host.GetGeographyIndex(rownum, RequestHost.GeoMappingType.UnfilteredToGlobal)));
                     // Zip pairs rows by position and stops at the shorter sequence, so attributes
                     // and shapes must come out in the same row order.
-                    var source = enumeration.Zip(boundarySource);
+                    var source = enumeration.Zip(boundarySource, (First, Second) => (First, (Spatial.IShape)Second));
                     exporter.Export(source, rows.Length, pct => progress.Report(new BackgroundTasks.Models.TaskProgressReport(pct, "Exporting ...")));
                 }
 

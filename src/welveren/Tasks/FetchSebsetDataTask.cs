@@ -42,7 +42,7 @@ namespace welveren.Tasks
             this.host = host ?? throw new ArgumentNullException(nameof(host));
             this.geographies = geographies ?? throw new ArgumentNullException(nameof(geographies));
             this.variables = variables ?? throw new ArgumentNullException(nameof(variables));
-            if (variables.Any(v => v.Kind != VariableKind.Plain))
+            if (variables.Any(v => v.Kind != VariableKind.Library))
                 throw new ArgumentException("Only library variables are supported.");
         }
 

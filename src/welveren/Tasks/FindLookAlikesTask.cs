@@ -64,7 +64,7 @@ namespace welveren.Tasks
 
                     // Takes one more than requested because the reference geography itself sorts
                     // first with a score of 1.0. Duplicate ids in geos make ToDictionary throw.
-                    return geos.Zip(distances).OrderByDescending(t => t.Item2).Take(numberOfResults + 1).ToDictionary(t => t.Item1, t => t.Item2);
+                    return geos.Zip(distances, (First, Second) => (First, Second)).OrderByDescending(t => t.Item2).Take(numberOfResults + 1).ToDictionary(t => t.Item1, t => t.Item2);
                 }
             });
         }
