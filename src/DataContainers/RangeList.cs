@@ -13,7 +13,7 @@ namespace DataContainers;
 /// Every member locks the list itself, the same monitor that WriteLock and <c>lock (list)</c> take,
 /// so callers can group several changes into one step.
 /// </summary>
-public class RangeList<T> : IEnumerable<T> where T : struct, IComparable<T>, IConvertible
+public class RangeList<T> : IReadOnlyList<T> where T : struct, IComparable<T>, IConvertible
 {
 	// Values are kept as long, so range arithmetic (last + 1, counts) needs no generic math.
 	private readonly List<(long first, long last)> ranges = new();

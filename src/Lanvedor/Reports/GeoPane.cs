@@ -11,8 +11,6 @@ using Search;
 using DataContainers;
 using MiscUtils;
 using welveren;
-using Lanvedor.Reports.Core.Compiled.Geometry;
-using Lanvedor.Reports.Commands;
 
 namespace Lanvedor.Reports
 {

@@ -119,15 +119,15 @@ namespace Lanvedor.Reports
                 SetTableSource(dataset.name, dataset.defaultSummaryLevel, dataset.defaultGeographicComponent, dataset.defaultCharacteristicIteration);
                 foreach (DataDictionary dd in Manifest.datasets.SelectMany(k => k.dataDictionaries))
                 {
-                    // Items are sorted by codeStart with ordinal comparison so that
+                    // Items are sorted by codeStart with ordinal comparison ignoring case so that
                     // GetDataDictionaryText can binary-search code ranges.
-                    Array.Sort(dd.items, Comparer<DataDictionaryItem>.Create((a, b) => StringComparer.Ordinal.Compare(a.codeStart, b.codeStart)));
+                    Array.Sort(dd.items, Comparer<DataDictionaryItem>.Create((a, b) => StringComparer.OrdinalIgnoreCase.Compare(a.codeStart, b.codeStart)));
                 }
                 string? tsName = dataset.defaultTimeSeries;
                 // A missing or unknown default time series falls back to the last entry, or to 0
                 // when the dataset has no series. For example, with series [a, b, c] and no
                 // default, the index is 2.
-                int tsIndex = tsName is null ? (dataset.timeSeries is null ? 0 : dataset.timeSeries.Length - 1) : (dataset.timeSeries?.IndexOf(tsName) ?? null) ?? (dataset.timeSeries is null ? 0 : dataset.timeSeries.Length - 1);
+                int tsIndex = tsName is null ? (dataset.timeSeries is null ? 0 : dataset.timeSeries.Length - 1) : dataset.timeSeries?.IndexOf(tsName) is int i and >= 0 ? i : (dataset.timeSeries is null ? 0 : dataset.timeSeries.Length - 1);
                 SelectedTimeSeries = tsIndex;
                 // The most recently constructed host becomes the static instance.
                 Instance = this;
@@ -963,11 +963,11 @@ namespace Lanvedor.Reports
             {
                 // Binary search over the sorted items, comparing without regard to case. The value
                 // matches an item when codeStart <= value <= codeEnd.
-                if (SearchUtil.TryFind(dataDictionary.items, out DataDictionaryItem item, ddi => StringComparer.OrdinalIgnoreCase.Compare(value, ddi.codeStart) < 0 ? -1 : StringComparer.OrdinalIgnoreCase.Compare(value, ddi.codeEnd) > 0 ? 1 : 0))
+                if (SearchUtil.TryFind(dataDictionary.items, out DataDictionaryItem item, ddi => StringComparer.OrdinalIgnoreCase.Compare(value, ddi.codeStart) < 0 ? -1 : StringComparer.OrdinalIgnoreCase.Compare(value, ddi.codeEnd ?? ddi.codeStart) > 0 ? 1 : 0))
                 {
                     // The result is HTML-like text: the bold code or code range followed by the
                     // description. A single blank code is shown as <BLANK>.
-                    return "<b>" + (item.codeEnd == item.codeStart ? (string.IsNullOrEmpty(item.codeStart) ? "<BLANK>" : item.codeStart) : (item.codeStart + "-" + item.codeEnd)) + "</b> " + item.description;
+                    return "<b>" + ((item.codeEnd ?? item.codeStart) == item.codeStart ? (string.IsNullOrEmpty(item.codeStart) ? "<BLANK>" : item.codeStart) : (item.codeStart + "-" + item.codeEnd)) + "</b> " + item.description;
                 }
             }
             return null;
@@ -1315,8 +1315,8 @@ namespace Lanvedor.Reports
             }
         }
         /// <summary>
-        /// Definitions may refer to each other in any order. A definition that throws
-        /// RecursiveReferenceException is kept back and tried again on a later pass, once the
+        /// Definitions may refer to each other in any order. A definition that fails (for example on
+        /// a variable not created yet) is kept back and tried again on a later pass, once the
         /// variables it depends on may exist. The loop ends when a full pass leaves the retry stack
         /// the same size as before, so definitions that never resolve are dropped silently rather
         /// than looping forever.
@@ -1327,11 +1327,11 @@ namespace Lanvedor.Reports
             int columnCount = 0;
             Stack<(string name, string expression)> vars = new Stack<(string name, string expression)>(calculatedVars);
             Stack<(string name, string expression)> errors = new Stack<(string name, string expression)>();
-            // The retried entries must be moved back into vars for a later pass to see them. As
-            // written, only the stack that was popped is drained each pass.
+            // The retried entries are moved back into vars for a later pass to see them.
             while (lastCount != errors.Count)
             {
                 lastCount = errors.Count;
+                while (errors.Count > 0) vars.Push(errors.Pop());
                 while (vars.Count > 0)
                 {
                     var v = vars.Pop();
@@ -1345,7 +1345,7 @@ namespace Lanvedor.Reports
                         }
                         columnCount++;
                     }
-                    catch (RecursiveReferenceException)
+                    catch (Exception)
                     {
                         errors.Push(v);
                     }
@@ -1453,6 +1453,7 @@ namespace Lanvedor.Reports
 
         private void OnTaskCompleted(object? sender, TaskCompletedEventArgs e)
         {
+            if (Form?.InvokeRequired == true) { Form.BeginInvoke(new Action(() => OnTaskCompleted(sender, e))); return; }
             // Look-alike results replace the geography selection with the matched areas before the
             // scores are published. Each area is mapped to its score.
             if (e.Metadata.TypeId == FindLookAlikesTask.TYPE_GUID && e.Metadata.Result is Dictionary<int, double> similarityData)

@@ -142,7 +142,7 @@ namespace welveren.Background
 		private async Task<IReadOnlyList<double>> FetchValues(IVariable variable, int period)
 		{
 			if(variable is LibraryVariable libVar)
-				return new FilterList(Data[libVar.PropertyName],period);
+				return new FilterList(Data[libVar.PropertyName],libVar.IsMultivalued ? period : 0);
 			if(variable is CalculatedVariable cv)
 			{
 				var cacheKey = $"__DATA!!{cv.PropertyName}!!{period}";

@@ -93,7 +93,7 @@ namespace welveren.Controls
 				// One pixel is taken off the width and height so the right and bottom edges of the
 				// border fall inside the client area.
 				RectangleF r = new RectangleF(ClientRectangle.X, ClientRectangle.Y, ClientRectangle.Width - 1, ClientRectangle.Height - 1);
-				e.Graphics.DrawRectangle(borderPen, r);
+				e.Graphics.DrawRectangle(borderPen, r.X, r.Y, r.Width, r.Height);
 			}
 		}
 

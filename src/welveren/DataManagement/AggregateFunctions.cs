@@ -93,7 +93,7 @@ public static class AggregateFunctions
     }
 
     [AggregateFunction]
-    public static double? Percentile(double d)
+    public static double? Percentile(double d, double rank)
     {
         return null;
     }

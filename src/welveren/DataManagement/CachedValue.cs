@@ -221,6 +221,7 @@ public sealed class CachedValue<T> : IDisposable where T : class
             {
                 // Ошибка при выполнении пересчета
                 CalculationFailed?.Invoke(e.Metadata.Exception);
+                FailPromise(e.Metadata.Exception);
                 // Clearing the task lets the next read or GetValueAsync start a new calculation.
                 _currentCalculationTask = null;
             }

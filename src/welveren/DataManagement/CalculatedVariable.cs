@@ -107,7 +107,7 @@ namespace welveren.DataManagement
             {
                 // A weight name that is not a known variable is treated as an expression and
                 // wrapped in its own calculated column.
-                WeightBy = host.TryGetVariable(queryPlan.WeightBy) ?? new CalculatedVariable(host, PropertyName + "_WEIGHTBY", queryPlan.WeightBy);
+                WeightBy = host.TryGetVariable(queryPlan.WeightBy) ?? Create(host, PropertyName + "_WEIGHTBY", queryPlan.WeightBy);
             }
             // The column varies by period if any constant it uses does. GetValues relies on this
             // flag.

@@ -87,7 +87,7 @@ public sealed class LibraryVariable : BaseVariable
   }
 
   public override object GetValue(GeographySubsetData geographySubsetData, int recordIndex, int period) {
-    double val = geographySubsetData.Data[PropertyName][recordIndex, period];
+    double val = geographySubsetData.Data[PropertyName][recordIndex, IsMultivalued ? period : 0];
     // NaN in the subset data stands for a missing value and is returned as null. Other values are
     // converted back to the column type.
     object boxed = double.IsNaN(val) ? null : (object)val;

@@ -100,7 +100,7 @@ internal sealed class CalculateCorrelationMatrixTask : BackgroundTaskBase<(strin
 
         // NOTE: The sums are turned into means.
         for (int v = 0; v < sums.Length; ++v)
-            sums[v] = sums[v] / _geographies.Count;
+            sums[v] = sums[v] / snapshot[v].Count(n => n.HasValue);
         ct.ThrowIfCancellationRequested();
 
         var numerators = new double[pairs.Count];

@@ -34,7 +34,7 @@ namespace welveren.Tasks
         private readonly IReadOnlyList<LibraryVariable> variables;
 
         /// <summary>
-        /// Only variables of the Plain kind are accepted; any other kind throws during
+        /// Only variables of the Library kind are accepted; any other kind throws during
         /// construction, not while the task runs.
         /// </summary>
         public FetchSebsetDataTask(RequestHost host, IReadOnlyList<int> geographies, IReadOnlyList<LibraryVariable> variables)

@@ -39,7 +39,7 @@ namespace DevExpress.Skins
     public partial class SkinElement
     {
         internal SkinElement(string name) { ElementName = name; }
-        public string ElementName { get; }
+        internal string ElementName { get; }
         public SkinBorder Border { get; } = new SkinBorder();
     }
 
@@ -54,7 +54,7 @@ namespace DevExpress.Skins
         public static Skin GetSkin(UserLookAndFeel lookAndFeel) => new Skin();
     }
 
-    public enum SkinProductId { Common, Editors, Bars, Docking, Grid, Component }
+    public enum SkinProductId { Component }
 
     public static partial class SkinManager
     {
@@ -65,7 +65,7 @@ namespace DevExpress.Skins
     public partial class SkinElementInfo : DevExpress.Utils.Drawing.ObjectInfoArgs
     {
         public SkinElementInfo(SkinElement element, Rectangle bounds) { Element = element; Bounds = bounds; }
-        public SkinElement Element { get; }
+        internal SkinElement Element { get; }
         public int ImageIndex { get; set; }
     }
 

@@ -10,7 +10,6 @@ namespace DevExpress.Utils
         public bool UseForeColor { get; set; }
         public bool UseFont { get; set; }
         public bool UseTextOptions { get; set; }
-        public bool UseBorderColor { get; set; }
     }
 
     /// <summary>Text alignment and wrapping of an appearance.</summary>
@@ -24,24 +23,17 @@ namespace DevExpress.Utils
         {
             var sf = new StringFormat(StringFormat.GenericDefault);
             sf.Alignment = HAlignment switch { HorzAlignment.Center => StringAlignment.Center, HorzAlignment.Far => StringAlignment.Far, _ => StringAlignment.Near };
-            sf.LineAlignment = VAlignment switch { VertAlignment.Top => StringAlignment.Near, VertAlignment.Bottom => StringAlignment.Far, _ => StringAlignment.Center };
+            sf.LineAlignment = VAlignment == VertAlignment.Top ? StringAlignment.Near : StringAlignment.Center;
             if (WordWrap == WordWrap.NoWrap) sf.FormatFlags |= StringFormatFlags.NoWrap;
             sf.Trimming = StringTrimming.EllipsisCharacter;
             return sf;
-        }
-
-        internal ContentAlignment ToContentAlignment()
-        {
-            int col = HAlignment switch { HorzAlignment.Center => 1, HorzAlignment.Far => 2, _ => 0 };
-            int row = VAlignment switch { VertAlignment.Center or VertAlignment.Default => 1, VertAlignment.Bottom => 2, _ => 0 };
-            return (ContentAlignment)(1 << (row * 4 + col));
         }
     }
 
     /// <summary>Colours, font and text options of a painted element.</summary>
     public partial class AppearanceObject
     {
-        Color backColor, foreColor, borderColor;
+        Color backColor, foreColor;
         Font? font;
         FontStyle fontStyleDelta;
 
@@ -53,14 +45,19 @@ namespace DevExpress.Utils
 
         public Color BackColor { get => backColor; set { backColor = value; Options.UseBackColor = !value.IsEmpty; OnChanged(); } }
         public Color ForeColor { get => foreColor; set { foreColor = value; Options.UseForeColor = !value.IsEmpty; OnChanged(); } }
-        public Color BorderColor { get => borderColor; set { borderColor = value; Options.UseBorderColor = !value.IsEmpty; OnChanged(); } }
 
+        Font? styledFont;
+
+        /// <summary>The font set (or the default one) with FontStyleDelta added.</summary>
         public Font Font
         {
             get
             {
                 var f = font ?? Control.DefaultFont;
-                return fontStyleDelta != FontStyle.Regular && (f.Style & fontStyleDelta) != fontStyleDelta ? new Font(f, f.Style | fontStyleDelta) : f;
+                if (fontStyleDelta == FontStyle.Regular || (f.Style & fontStyleDelta) == fontStyleDelta) return f;
+                if (styledFont == null || styledFont.Style != (f.Style | fontStyleDelta) || styledFont.Size != f.Size || styledFont.FontFamily.Name != f.FontFamily.Name)
+                    styledFont = new Font(f, f.Style | fontStyleDelta);
+                return styledFont;
             }
             set { font = value; Options.UseFont = value != null; OnChanged(); }
         }
@@ -69,11 +66,10 @@ namespace DevExpress.Utils
 
         public void Assign(AppearanceObject source)
         {
-            backColor = source.backColor; foreColor = source.foreColor; borderColor = source.borderColor;
+            backColor = source.backColor; foreColor = source.foreColor;
             font = source.font; fontStyleDelta = source.fontStyleDelta;
             Options.UseBackColor = source.Options.UseBackColor; Options.UseForeColor = source.Options.UseForeColor;
             Options.UseFont = source.Options.UseFont; Options.UseTextOptions = source.Options.UseTextOptions;
-            Options.UseBorderColor = source.Options.UseBorderColor;
             TextOptions.HAlignment = source.TextOptions.HAlignment; TextOptions.VAlignment = source.TextOptions.VAlignment;
             TextOptions.WordWrap = source.TextOptions.WordWrap;
             OnChanged();

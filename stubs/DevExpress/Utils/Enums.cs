@@ -5,14 +5,14 @@ namespace DevExpress.Utils
 
     public enum HorzAlignment { Default, Near, Center, Far }
 
-    public enum VertAlignment { Default, Top, Center, Bottom }
+    public enum VertAlignment { Default, Top, Center }
 
-    public enum FormatType { None, Numeric, DateTime, Custom }
+    public enum FormatType { None, Numeric }
 
-    public enum WordWrap { Default, Wrap, NoWrap }
+    public enum WordWrap { Default, NoWrap }
 }
 
 namespace DevExpress.Utils
 {
-    public enum GroupStyle { Default, Standard, Light, Title, Card, Inherited }
+    public enum GroupStyle { Default, Light, Title }
 }

@@ -10,14 +10,14 @@ namespace DevExpress.Utils
         public ToolTipControlInfo(object? obj, string? text) { Object = obj; Text = text; }
         public ToolTipControlInfo(object? obj, string? text, string? title) : this(obj, text) { Title = title; }
 
-        public object? Object { get; set; }
+        internal object? Object { get; set; }
         public string? Text { get; set; }
-        public string? Title { get; set; }
+        internal string? Title { get; set; }
     }
 
     public partial class ToolTipControllerGetActiveObjectInfoEventArgs : EventArgs
     {
-        public ToolTipControllerGetActiveObjectInfoEventArgs(Control? selectedControl, object? selectedObject, ToolTipControlInfo? info, Point controlMousePosition)
+        internal ToolTipControllerGetActiveObjectInfoEventArgs(Control? selectedControl, object? selectedObject, ToolTipControlInfo? info, Point controlMousePosition)
         {
             SelectedControl = selectedControl; SelectedObject = selectedObject; Info = info; ControlMousePosition = controlMousePosition;
         }
@@ -93,6 +93,17 @@ namespace DevExpress.Utils
             toolTip.Show(HtmlText.Strip(text), c, e.X + 12, e.Y + 20, KeepWhileHovered ? 30000 : 5000);
         }
 
+        /// <summary>Hides the tooltip shown, if any.</summary>
+        public void HideHint()
+        {
+            foreach (var kv in attached)
+            {
+                if (kv.Value.ShownText == null) continue;
+                kv.Value.ShownText = null; kv.Value.ShownObject = null;
+                toolTip.Hide(kv.Key);
+            }
+        }
+
         /// <summary>Asks the handlers what to show at <paramref name="location"/> of <paramref name="control"/>.</summary>
         internal ToolTipControlInfo? QueryInfo(Control control, Point location)
         {
@@ -116,8 +127,7 @@ namespace DevExpress.Utils
     /// <summary>The form-wide tooltip controller component.</summary>
     public partial class DefaultToolTipController : Component
     {
-        public DefaultToolTipController() { }
-        public DefaultToolTipController(IContainer container) : this() { container.Add(this); }
+        public DefaultToolTipController(IContainer container) { container.Add(this); }
 
         public ToolTipController DefaultController { get; } = new ToolTipController();
 

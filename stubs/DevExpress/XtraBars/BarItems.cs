@@ -6,14 +6,8 @@ namespace DevExpress.XtraBars
 {
     public partial class BarItemImageOptions
     {
-        readonly BarItem owner;
-        Image? image;
-        internal BarItemImageOptions(BarItem owner) { this.owner = owner; }
-
         /// <summary>Kept only: the stand-in does not draw SVG, so such items show their caption.</summary>
         public SvgImage? SvgImage { get; set; }
-
-        public Image? Image { get => image; set { image = value; owner.UpdateViews(); } }
     }
 
     /// <summary>
@@ -28,7 +22,7 @@ namespace DevExpress.XtraBars
         BarItemVisibility visibility;
         BarItemLinkAlignment alignment;
 
-        public BarItem() { ImageOptions = new BarItemImageOptions(this); }
+        public BarItem() { }
 
         public string? Caption { get => caption; set { caption = value; UpdateViews(); } }
         public string? Hint { get => hint; set { hint = value; UpdateViews(); } }
@@ -38,10 +32,20 @@ namespace DevExpress.XtraBars
         public string? Name { get; set; }
         public int Id { get; set; }
         public object? Tag { get; set; }
-        public BarManager? Manager { get; set; }
-        public BarItemImageOptions ImageOptions { get; }
+        internal BarManager? Manager { get; set; }
+        public BarItemImageOptions ImageOptions { get; } = new BarItemImageOptions();
         public BarItemPaintStyle PaintStyle { get; set; }
-        public BarManagerCategory? Category { get; set; }
+        BarManagerCategory? category;
+        Guid categoryGuid;
+
+        /// <summary>The item's category: the one set, else the manager's category with CategoryGuid, else none (Index -1).</summary>
+        public BarManagerCategory Category
+        {
+            get => category ?? Manager?.Categories.FirstOrDefault(c => c.Guid == categoryGuid && categoryGuid != Guid.Empty) ?? BarManagerCategory.Unassigned;
+            set { category = value; categoryGuid = value?.Guid ?? Guid.Empty; }
+        }
+
+        public Guid CategoryGuid { get => category?.Guid ?? categoryGuid; set { categoryGuid = value; category = null; } }
         public bool ShowInCustomizationForm { get; set; } = true;
 
         /// <summary>Where the item is shown now.</summary>
@@ -77,10 +81,6 @@ namespace DevExpress.XtraBars
             view.Available = IsShown && (info?.Visible ?? true);
             view.ToolTipText = Utils.HtmlText.Strip(hint);
             view.Alignment = alignment == BarItemLinkAlignment.Right ? ToolStripItemAlignment.Right : ToolStripItemAlignment.Left;
-            if (ImageOptions.Image != null) view.Image = ImageOptions.Image;
-            view.DisplayStyle = view.Image != null && (PaintStyle == BarItemPaintStyle.Standard && (info?.PaintStyle ?? BarItemPaintStyle.Standard) == BarItemPaintStyle.Standard) && view.Owner is not ToolStripDropDownMenu && !(view.Owner is MenuStrip)
-                ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.ImageAndText;
-            if (view.DisplayStyle == ToolStripItemDisplayStyle.Image && string.IsNullOrEmpty(view.ToolTipText)) view.ToolTipText = caption;
         }
 
         internal void UpdateViews()
@@ -158,7 +158,6 @@ namespace DevExpress.XtraBars
         bool down;
 
         public BarButtonItem() { }
-        public BarButtonItem(BarManager manager, string caption) { Manager = manager; Caption = caption; }
 
         public BarButtonStyle ButtonStyle { get => buttonStyle; set { buttonStyle = value; UpdateViews(); } }
         public bool ActAsDropDown { get; set; }
@@ -334,9 +333,7 @@ namespace DevExpress.XtraBars
     /// <summary>A menu of links opened from a button's arrow (or shown at a point).</summary>
     public partial class PopupMenu : Component, ISupportInitialize
     {
-        public PopupMenu() { }
-        public PopupMenu(IContainer container) : this() { container.Add(this); }
-        public PopupMenu(BarManager manager) : this() { Manager = manager; }
+        public PopupMenu(IContainer container) { container.Add(this); }
 
         public BarManager? Manager { get; set; }
         public string? Name { get; set; }
@@ -356,16 +353,6 @@ namespace DevExpress.XtraBars
                 BarItem.ClearItems(owner.DropDownItems);
                 BarItem.FillItems(owner.DropDownItems, LinksPersistInfo, LinkContext.DropDown);
             };
-        }
-
-        /// <summary>Shows the menu at a screen point.</summary>
-        public void ShowPopup(Point screenPosition)
-        {
-            Popup?.Invoke(this, EventArgs.Empty);
-            var menu = new ContextMenuStrip();
-            BarItem.FillItems(menu.Items, LinksPersistInfo, LinkContext.DropDown);
-            menu.Closed += (s, e) => menu.BeginInvoke(new Action(() => { BarItem.ClearItems(menu.Items); menu.Dispose(); }));
-            menu.Show(screenPosition);
         }
     }
 

@@ -10,16 +10,15 @@ namespace DevExpress.XtraBars
     {
         public ItemClickEventArgs(BarItem item, BarItemLink? link) { Item = item; Link = link; }
         public BarItem Item { get; }
-        public BarItemLink? Link { get; }
+        internal BarItemLink? Link { get; }
     }
 
     public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
 
     public partial class HighlightedLinkChangedEventArgs : EventArgs
     {
-        public HighlightedLinkChangedEventArgs(BarItemLink? link, BarItemLink? prevLink) { Link = link; PrevLink = prevLink; }
+        internal HighlightedLinkChangedEventArgs(BarItemLink? link) { Link = link; }
         public BarItemLink? Link { get; }
-        public BarItemLink? PrevLink { get; }
     }
 
     public delegate void HighlightedLinkChangedEventHandler(object sender, HighlightedLinkChangedEventArgs e);
@@ -35,10 +34,10 @@ namespace DevExpress.XtraBars
         public LinkPersistInfo(BarLinkUserDefines userDefines, BarItem item, string keyTip, bool beginGroup, bool visible, bool mostRecentlyUsed, int width, Image? image, BarItemPaintStyle paintStyle)
             : this(userDefines, item, keyTip, beginGroup, visible, mostRecentlyUsed, width) { PaintStyle = paintStyle; }
 
-        public BarItem Item { get; }
-        public bool BeginGroup { get; }
+        internal BarItem Item { get; }
+        public bool BeginGroup { get; set; }
         internal BarLinkUserDefines UserDefines { get; }
-        internal bool Visible { get; } = true;
+        public bool Visible { get; set; } = true;
         internal int Width { get; }
         internal BarItemPaintStyle PaintStyle { get; }
     }
@@ -61,8 +60,6 @@ namespace DevExpress.XtraBars
         public BarItem Item { get; }
         internal LinkPersistInfo? Info { get; }
         internal ToolStripItem View { get; }
-        public bool BeginGroup => Info?.BeginGroup ?? false;
-
         /// <summary>Bounds of the link within its bar.</summary>
         public Rectangle Bounds => View.Bounds;
 
@@ -77,13 +74,14 @@ namespace DevExpress.XtraBars
 
     public partial class BarManagerCategory
     {
-        public BarManagerCategory() : this(string.Empty, Guid.NewGuid()) { }
-        public BarManagerCategory(string name, Guid guid) : this(name, guid, true) { }
-        public BarManagerCategory(string name, Guid guid, bool visible) { Name = name; Guid = guid; Visible = visible; }
+        /// <summary>The category of items put in none (Index -1).</summary>
+        internal static readonly BarManagerCategory Unassigned = new BarManagerCategory("(none)", Guid.Empty);
 
-        public string Name { get; set; }
-        public Guid Guid { get; }
-        public bool Visible { get; set; }
+        public BarManagerCategory(string name, Guid guid) : this(name, guid, true) { }
+        public BarManagerCategory(string name, Guid guid, bool visible) { Name = name; Guid = guid; }
+
+        internal string Name { get; }
+        internal Guid Guid { get; }
         internal BarManagerCategoryCollection? Owner { get; set; }
 
         /// <summary>The position in the manager's categories, -1 when in none.</summary>
@@ -137,19 +135,16 @@ namespace DevExpress.XtraBars
         BarManager? manager;
 
         public Bar() { LinksPersistInfo.Changed += (s, e) => Manager?.Rebuild(); }
-        public Bar(BarManager manager) : this() { Manager = manager; }
-        public Bar(BarManager manager, string name) : this(manager) { BarName = name; }
-
-        public BarManager? Manager { get => manager; set => manager = value; }
+        internal BarManager? Manager { get => manager; set => manager = value; }
         public string? BarName { get; set; }
         public string? Text { get; set; }
         public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
-        public BarCanDockStyle CanDockStyle { get; set; } = BarCanDockStyle.All;
+        public BarCanDockStyle CanDockStyle { get; set; }
         public int DockCol { get; set; }
         public int DockRow { get; set; }
         public int Offset { get; set; }
         public Point FloatLocation { get; set; }
-        public bool Visible { get; set; } = true;
+        internal bool Visible { get; set; } = true;
         public BarOptionsBar OptionsBar { get; } = new BarOptionsBar();
         public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
     }
@@ -165,29 +160,68 @@ namespace DevExpress.XtraBars
 
         public BarManager? Manager { get; set; }
 
-        /// <summary>Replaces the strips shown and sizes the control to them.</summary>
-        internal void SetStrips(IList<ToolStrip> strips)
+        /// <summary>One row of bars that share a dock row: the strips side by side, in column order.</summary>
+        sealed class BarRow : Panel
+        {
+            internal BarRow(IEnumerable<ToolStrip> strips)
+            {
+                foreach (var s in strips)
+                {
+                    s.Dock = DockStyle.None;
+                    s.AutoSize = true;
+                    s.SizeChanged += (o, e) => Arrange();
+                    Controls.Add(s);
+                }
+                Arrange();
+            }
+
+            internal void Arrange()
+            {
+                int x = 0, h = 0;
+                foreach (var s in Controls.OfType<ToolStrip>())
+                {
+                    s.Location = new Point(x, 0);
+                    x += s.Width + 2;
+                    h = Math.Max(h, s.Height);
+                }
+                if (Height != h) Height = h;
+                (Parent as BarDockControl)?.FitToStrips();
+            }
+        }
+
+        /// <summary>Replaces the strips shown (grouped in rows by dock row) and sizes the control to them.</summary>
+        internal void SetStrips(IList<(ToolStrip strip, int row, bool wholeRow)> strips)
         {
             SuspendLayout();
             // Old strips are dropped, not disposed: drop-down containers they hosted live on and are re-hosted by the new ones.
-            foreach (var c in Controls.OfType<ToolStrip>().ToList()) Controls.Remove(c);
+            foreach (var c in Controls.Cast<Control>().ToList()) Controls.Remove(c);
             bool vertical = Dock is DockStyle.Left or DockStyle.Right;
-            for (int i = strips.Count - 1; i >= 0; i--)
-            {
-                var s = strips[i];
-                s.Dock = vertical ? DockStyle.Left : DockStyle.Top;
-                if (vertical) s.LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow;
-                Controls.Add(s);
-            }
+            var parts = new List<Control>();
+            if (vertical)
+                foreach (var (s, _, _) in strips) { s.LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow; s.Dock = DockStyle.Left; parts.Add(s); }
+            else
+                foreach (var row in strips.GroupBy(t => t.row).OrderBy(g => g.Key))
+                {
+                    var list = row.ToList();
+                    if (list.Count == 1 && (list[0].wholeRow || list[0].strip is MenuStrip or StatusStrip))
+                    {
+                        list[0].strip.Dock = DockStyle.Top;
+                        parts.Add(list[0].strip);
+                    }
+                    else parts.Add(new BarRow(list.Select(t => t.strip)) { Dock = DockStyle.Top });
+                }
+            for (int i = parts.Count - 1; i >= 0; i--) Controls.Add(parts[i]);
             ResumeLayout(true);
+            foreach (var r in parts.OfType<BarRow>()) r.Arrange();
             FitToStrips();
         }
 
         internal void FitToStrips()
         {
-            var strips = Controls.OfType<ToolStrip>().Where(s => s.Visible).ToList();
-            if (Dock is DockStyle.Left or DockStyle.Right) Width = strips.Sum(s => s.PreferredSize.Width);
-            else Height = strips.Sum(s => s.PreferredSize.Height);
+            var parts = Controls.Cast<Control>().ToList();
+            int Size(Control c, bool vertical) => c is ToolStrip s ? (vertical ? s.PreferredSize.Width : s.PreferredSize.Height) : (vertical ? c.Width : c.Height);
+            if (Dock is DockStyle.Left or DockStyle.Right) Width = parts.Sum(c => Size(c, true));
+            else Height = parts.Sum(c => Size(c, false));
         }
     }
 
@@ -239,7 +273,6 @@ namespace DevExpress.XtraBars
 
         public event HighlightedLinkChangedEventHandler? HighlightedLinkChanged;
         public event EventHandler? StartCustomization;
-        public event EventHandler? EndCustomization;
 
         public virtual void BeginInit() => initCount++;
 
@@ -255,19 +288,12 @@ namespace DevExpress.XtraBars
         public void SaveLayoutToRegistry(string path) { }
         public void RestoreLayoutFromRegistry(string path) { }
 
-        /// <summary>The stand-in has no customization window; this raises StartCustomization and EndCustomization.</summary>
-        public void ShowCustomizationForm()
-        {
-            StartCustomization?.Invoke(this, EventArgs.Empty);
-            EndCustomization?.Invoke(this, EventArgs.Empty);
-        }
 
         internal void OnLinkHighlighted(BarItemLink? link)
         {
             if (link == highlighted) return;
-            var prev = highlighted;
             highlighted = link;
-            HighlightedLinkChanged?.Invoke(this, new HighlightedLinkChangedEventArgs(link, prev));
+            HighlightedLinkChanged?.Invoke(this, new HighlightedLinkChangedEventArgs(link));
         }
 
         /// <summary>Recreates all strips from the bars (after init only).</summary>
@@ -283,7 +309,7 @@ namespace DevExpress.XtraBars
                 var bars = Bars.Where(b => b.Visible && b.DockStyle == side).OrderBy(b => b.DockRow).ThenBy(b => b.DockCol).ToList();
                 var dock = DockControlFor(side, bars.Count > 0);
                 if (dock == null) continue;
-                dock.SetStrips(bars.Select(BuildStrip).ToList());
+                dock.SetStrips(bars.Select(b => (BuildStrip(b), b.DockRow, b.OptionsBar.UseWholeRow)).ToList());
             }
         }
 
@@ -309,7 +335,7 @@ namespace DevExpress.XtraBars
             if (strip is MenuStrip or StatusStrip) strip.Stretch = true;
             if (bar == MainMenu && form is Form f && f.MainMenuStrip == null) f.MainMenuStrip = (MenuStrip)strip;
             BarItem.FillItems(strip.Items, bar.LinksPersistInfo, strip is MenuStrip ? LinkContext.MenuBar : strip is StatusStrip ? LinkContext.StatusBar : LinkContext.ToolBar);
-            strip.LayoutCompleted += (s, e) => (strip.Parent as BarDockControl)?.FitToStrips();
+            strip.LayoutCompleted += (s, e) => (strip.Parent as BarDockControl ?? strip.Parent?.Parent as BarDockControl)?.FitToStrips();
             return strip;
         }
     }

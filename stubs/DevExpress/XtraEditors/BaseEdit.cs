@@ -51,8 +51,6 @@ namespace DevExpress.XtraEditors
         }
 #pragma warning restore CS8765
 
-        public bool ReadOnly { get => MaskBox.ReadOnly; set => MaskBox.ReadOnly = value; }
-
         /// <summary>The value edited; shown as its text. Typing replaces it with the typed string.</summary>
         public virtual object? EditValue
         {
@@ -90,7 +88,7 @@ namespace DevExpress.XtraEditors
         /// <summary>Whether typing in the text box sets EditValue to the typed string.</summary>
         internal virtual bool AcceptsTypedText => true;
 
-        protected virtual void OnEditValueChanged()
+        private protected virtual void OnEditValueChanged()
         {
             EditValueChanged?.Invoke(this, EventArgs.Empty);
             PropertiesBase.RaiseEditValueChanged(this);
@@ -143,7 +141,7 @@ namespace DevExpress.XtraEditors
         /// <summary>Runs the Validating handlers with editor arguments; returns the error text when one cancelled.</summary>
         internal string? ValidateEditor(out bool cancelled)
         {
-            var e = new BaseEditValidatingEventArgs(EditValue);
+            var e = new BaseEditValidatingEventArgs();
             OnValidating(e);
             cancelled = e.Cancel;
             return e.Cancel ? (e.ErrorText ?? "Invalid value.") : null;
@@ -153,6 +151,5 @@ namespace DevExpress.XtraEditors
     /// <summary>A single-line text editor.</summary>
     public partial class TextEdit : BaseEdit
     {
-        public RepositoryItemTextEdit Properties => (RepositoryItemTextEdit)PropertiesBase;
     }
 }

@@ -4,6 +4,28 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors
 {
+    /// <summary>A small button that draws its glyph centred without the text padding a plain Button needs.</summary>
+    internal sealed class GlyphButton : Button
+    {
+        bool pressed, hot;
+
+        public GlyphButton() { SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true); }
+
+        protected override void OnMouseDown(MouseEventArgs e) { pressed = e.Button == MouseButtons.Left; Invalidate(); base.OnMouseDown(e); }
+        protected override void OnMouseUp(MouseEventArgs e) { pressed = false; Invalidate(); base.OnMouseUp(e); }
+        protected override void OnMouseEnter(EventArgs e) { hot = true; Invalidate(); base.OnMouseEnter(e); }
+        protected override void OnMouseLeave(EventArgs e) { hot = false; pressed = false; Invalidate(); base.OnMouseLeave(e); }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            ControlPaint.DrawButton(e.Graphics, ClientRectangle, !Enabled ? ButtonState.Inactive : pressed ? ButtonState.Pushed : hot ? ButtonState.Normal : ButtonState.Normal);
+            var r = ClientRectangle;
+            if (pressed) r.Offset(1, 1);
+            TextRenderer.DrawText(e.Graphics, Text, Font, r, Enabled ? SystemColors.ControlText : SystemColors.GrayText,
+                TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine);
+        }
+    }
+
     /// <summary>
     /// A text editor with buttons at its right (one "…" button when none are defined); a click raises ButtonClick.
     /// </summary>
@@ -17,7 +39,7 @@ namespace DevExpress.XtraEditors
             RebuildButtons();
         }
 
-        public new RepositoryItemButtonEdit Properties => (RepositoryItemButtonEdit)PropertiesBase;
+        public RepositoryItemButtonEdit Properties => (RepositoryItemButtonEdit)PropertiesBase;
 
         internal override RepositoryItem CreateRepositoryItem() => new RepositoryItemButtonEdit();
 
@@ -42,7 +64,7 @@ namespace DevExpress.XtraEditors
             var defs = p.Buttons.Count > 0 ? p.Buttons.Where(b => b.Visible).ToList() : DefaultButtons.ToList();
             foreach (var def in defs)
             {
-                var b = new Button { Text = def.Glyph, Dock = DockStyle.Right, Width = 22, TabStop = false, Enabled = Enabled && def.Enabled, Tag = def, Padding = Padding.Empty };
+                var b = new GlyphButton { Text = def.Glyph, Dock = DockStyle.Right, Width = 22, TabStop = false, Enabled = Enabled && def.Enabled, Tag = def, Padding = Padding.Empty };
                 b.Click += (s, e) => OnButtonClick(def);
                 buttonControls.Add(b);
                 Controls.Add(b);

@@ -50,7 +50,7 @@ namespace DevExpress.XtraEditors
 
         protected override void OnPaint(PaintEventArgs pevent)
         {
-            if (!(IsRadio && properties.CheckBoxOptions.Style is CheckBoxStyle.Radio or CheckBoxStyle.SvgRadioButton1 or CheckBoxStyle.Default))
+            if (!IsRadio)
             {
                 base.OnPaint(pevent);
                 return;

@@ -13,12 +13,9 @@ namespace DevExpress.XtraEditors
         public XtraOpenFileDialog(IContainer container) : this() { container.Add(this); }
 
         public string Filter { get => dialog.Filter; set => dialog.Filter = value; }
-        public int FilterIndex { get => dialog.FilterIndex; set => dialog.FilterIndex = value; }
         public string FileName { get => dialog.FileName; set => dialog.FileName = value; }
         public string[] FileNames => dialog.FileNames;
         public bool Multiselect { get => dialog.Multiselect; set => dialog.Multiselect = value; }
-        public string Title { get => dialog.Title; set => dialog.Title = value; }
-        public string InitialDirectory { get => dialog.InitialDirectory; set => dialog.InitialDirectory = value; }
 
         public DialogResult ShowDialog() => dialog.ShowDialog();
         public DialogResult ShowDialog(IWin32Window? owner) => owner == null ? dialog.ShowDialog() : dialog.ShowDialog(owner);
@@ -38,8 +35,6 @@ namespace DevExpress.XtraEditors
         public int FilterIndex { get => dialog.FilterIndex; set => dialog.FilterIndex = value; }
         public string FileName { get => dialog.FileName; set => dialog.FileName = value; }
         public string Title { get => dialog.Title; set => dialog.Title = value; }
-        public string DefaultExt { get => dialog.DefaultExt; set => dialog.DefaultExt = value; }
-        public string InitialDirectory { get => dialog.InitialDirectory; set => dialog.InitialDirectory = value; }
 
         public DialogResult ShowDialog() => dialog.ShowDialog();
         public DialogResult ShowDialog(IWin32Window? owner) => owner == null ? dialog.ShowDialog() : dialog.ShowDialog(owner);
@@ -56,10 +51,8 @@ namespace DevExpress.XtraEditors
         public XtraFolderBrowserDialog(IContainer container) : this() { container.Add(this); }
 
         public string SelectedPath { get => dialog.SelectedPath; set => dialog.SelectedPath = value; }
-        public string Description { get => dialog.Description; set => dialog.Description = value; }
 
         public DialogResult ShowDialog() => dialog.ShowDialog();
-        public DialogResult ShowDialog(IWin32Window? owner) => owner == null ? dialog.ShowDialog() : dialog.ShowDialog(owner);
 
         protected override void Dispose(bool disposing) { if (disposing) dialog.Dispose(); base.Dispose(disposing); }
     }
@@ -69,9 +62,6 @@ namespace DevExpress.XtraEditors
     {
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
             => MessageBox.Show(text, caption, buttons, icon);
-
-        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
-            => MessageBox.Show(text, caption, buttons, icon, defaultButton);
 
         public static DialogResult Show(IWin32Window? owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
             => Show(owner, text, caption, buttons, icon, MessageBoxDefaultButton.Button1);
@@ -96,10 +86,10 @@ namespace DevExpress.XtraEditors
             Owner = owner; Prompt = prompt; Caption = caption; DefaultResponse = defaultResponse;
         }
 
-        public IWin32Window? Owner { get; set; }
+        internal IWin32Window? Owner { get; set; }
         public string? Prompt { get; set; }
         public string? Caption { get; set; }
-        public object? DefaultResponse { get; set; }
+        internal object? DefaultResponse { get; set; }
         public BaseEdit Editor { get; set; } = new TextEdit();
     }
 

@@ -54,9 +54,9 @@ namespace DevExpress.XtraEditors
                 var o = Appearance.TextOptions;
                 var f = TextFormatFlags.TextBoxControl | (UseMnemonic ? 0 : TextFormatFlags.NoPrefix);
                 f |= o.HAlignment switch { HorzAlignment.Center => TextFormatFlags.HorizontalCenter, HorzAlignment.Far => TextFormatFlags.Right, _ => TextFormatFlags.Left };
-                f |= o.VAlignment switch { VertAlignment.Center => TextFormatFlags.VerticalCenter, VertAlignment.Bottom => TextFormatFlags.Bottom, _ => TextFormatFlags.Top };
+                f |= o.VAlignment == VertAlignment.Center ? TextFormatFlags.VerticalCenter : TextFormatFlags.Top;
                 if (o.WordWrap == WordWrap.NoWrap && autoSizeMode != LabelAutoSizeMode.Vertical) f |= TextFormatFlags.SingleLine;
-                else if (autoSizeMode is LabelAutoSizeMode.None or LabelAutoSizeMode.Vertical || o.WordWrap == WordWrap.Wrap) f |= TextFormatFlags.WordBreak;
+                else if (autoSizeMode is LabelAutoSizeMode.None or LabelAutoSizeMode.Vertical) f |= TextFormatFlags.WordBreak;
                 return f;
             }
         }

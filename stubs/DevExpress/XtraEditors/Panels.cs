@@ -14,7 +14,6 @@ namespace DevExpress.XtraEditors
         public PanelControl()
         {
             base.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            Appearance.Changed += (s, e) => { if (!Appearance.BackColor.IsEmpty) BackColor = Appearance.BackColor; };
         }
 
         public new BorderStyles BorderStyle
@@ -22,9 +21,6 @@ namespace DevExpress.XtraEditors
             get => borderStyle;
             set { borderStyle = value; base.BorderStyle = value == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; }
         }
-
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
 
         public void BeginInit() { }
         public void EndInit() { }
@@ -34,7 +30,6 @@ namespace DevExpress.XtraEditors
     public partial class GroupControl : GroupBox, ISupportInitialize
     {
         public GroupStyle GroupStyle { get; set; }
-        public AppearanceObject AppearanceCaption { get; } = new AppearanceObject();
 
         public void BeginInit() { }
         public void EndInit() { }
@@ -52,8 +47,6 @@ namespace DevExpress.XtraEditors
 
         protected override Size DefaultSize => new Size(100, 19);
 
-        public Orientation LineOrientation { get; set; } = Orientation.Horizontal;
-
         /// <summary>Kept for the designer; the line is drawn the same either way.</summary>
         public bool AutoSizeMode { get; set; }
 
@@ -63,18 +56,9 @@ namespace DevExpress.XtraEditors
         protected override void OnPaint(PaintEventArgs e)
         {
             var r = new Rectangle(Padding.Left, Padding.Top, Math.Max(0, Width - Padding.Horizontal), Math.Max(0, Height - Padding.Vertical));
-            if (LineOrientation == Orientation.Horizontal)
-            {
-                int y = r.Top + r.Height / 2;
-                e.Graphics.DrawLine(SystemPens.ControlDark, r.Left, y, r.Right, y);
-                e.Graphics.DrawLine(SystemPens.ControlLightLight, r.Left, y + 1, r.Right, y + 1);
-            }
-            else
-            {
-                int x = r.Left + r.Width / 2;
-                e.Graphics.DrawLine(SystemPens.ControlDark, x, r.Top, x, r.Bottom);
-                e.Graphics.DrawLine(SystemPens.ControlLightLight, x + 1, r.Top, x + 1, r.Bottom);
-            }
+            int y = r.Top + r.Height / 2;
+            e.Graphics.DrawLine(SystemPens.ControlDark, r.Left, y, r.Right, y);
+            e.Graphics.DrawLine(SystemPens.ControlLightLight, r.Left, y + 1, r.Right, y + 1);
             base.OnPaint(e);
         }
     }

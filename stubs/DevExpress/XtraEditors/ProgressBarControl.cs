@@ -3,12 +3,11 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors.Repository
 {
-    /// <summary>Settings of a progress bar (range 0..100 unless changed).</summary>
+    /// <summary>Settings of a progress bar (range 0..100).</summary>
     public partial class RepositoryItemProgressBar : RepositoryItem
     {
-        int minimum, maximum = 100;
-        public int Minimum { get => minimum; set { minimum = value; OnPropertiesChanged(); } }
-        public int Maximum { get => maximum; set { maximum = value; OnPropertiesChanged(); } }
+        internal int Minimum => 0;
+        internal int Maximum => 100;
     }
 }
 
@@ -19,11 +18,6 @@ namespace DevExpress.XtraEditors
     {
         readonly RepositoryItemProgressBar properties = new RepositoryItemProgressBar();
 
-        public ProgressBarControl()
-        {
-            properties.PropertiesChanged += (s, e) => { Minimum = properties.Minimum; Maximum = Math.Max(properties.Minimum, properties.Maximum); };
-        }
-
         public RepositoryItemProgressBar Properties => properties;
 
         public int Position
@@ -31,7 +25,5 @@ namespace DevExpress.XtraEditors
             get => Value;
             set => Value = Math.Max(Minimum, Math.Min(Maximum, value));
         }
-
-        public object EditValue { get => Position; set => Position = Convert.ToInt32(value); }
     }
 }

@@ -23,8 +23,6 @@ namespace DevExpress.XtraTreeList
         internal TreeListMultiSelection(TreeList treeList) { this.treeList = treeList; }
 
         public int Count => list.Count;
-        public TreeListNode this[int index] => list[index];
-
         public void BeginSelect() => lockCount++;
 
         public void EndSelect()
@@ -87,7 +85,6 @@ namespace DevExpress.XtraTreeList
         readonly Dictionary<TreeListColumn, ColumnInfo> columnInfos = new Dictionary<TreeListColumn, ColumnInfo>();
         List<(TreeListColumn column, int x, int width)> layout = new List<(TreeListColumn, int, int)>();
         bool rowsDirty = true, layoutDirty = true, pendingFocusEvent;
-        TreeListNode? pendingOldFocus;
         int topRow, hOffset, updateCount, nodeIdCounter;
         TreeListNode? focusedNode, selectionAnchor, mouseDownNode;
         TreeListColumn? focusedColumn;
@@ -96,7 +93,6 @@ namespace DevExpress.XtraTreeList
         TreeListColumn? resizeColumn;
         int resizeStartX, resizeStartWidth;
         TreeListColumn? tipColumn;
-        ToolTipController? toolTipController;
 
         public TreeList()
         {
@@ -137,17 +133,6 @@ namespace DevExpress.XtraTreeList
         /// <summary>The column that shows the tree (indent, buttons, check boxes); the first visible column when not set.</summary>
         public TreeListColumn? TreeViewColumn { get => treeViewColumn; set { treeViewColumn = value; OnLayoutChanged(); } }
 
-        public ToolTipController? ToolTipController
-        {
-            get => toolTipController;
-            set
-            {
-                toolTipController?.Detach(this);
-                toolTipController = value;
-                value?.Attach(this, p => CalcHitInfo(p).Node);
-            }
-        }
-
         public event CustomRowFilterEventHandler? CustomRowFilter;
         public event GetCustomNodeCellStyleEventHandler? NodeCellStyle;
         public event GetCustomNodeCellEditEventHandler? CustomNodeCellEdit;
@@ -155,19 +140,14 @@ namespace DevExpress.XtraTreeList
         public event CustomDrawNodeCellEventHandler? CustomDrawNodeCell;
         public event CustomDrawColumnHeaderEventHandler? CustomDrawColumnHeader;
         public event CellValueChangedEventHandler? CellValueChanging;
-        public event CellValueChangedEventHandler? CellValueChanged;
         public event CancelEventHandler? ShowingEditor;
         public event CustomColumnDisplayTextEventHandler? CustomColumnDisplayText;
         public event CheckNodeEventHandler? BeforeCheckNode;
         public event NodeEventHandler? AfterCheckNode;
         public event BeforeExpandEventHandler? BeforeExpand;
-        public event NodeEventHandler? AfterExpand;
-        public event BeforeCollapseEventHandler? BeforeCollapse;
-        public event NodeEventHandler? AfterCollapse;
         public event CalcNodeHeightEventHandler? CalcNodeHeight;
         public event ClipboardNodeCopyingEventHandler? ClipboardNodeCopying;
         public event PopupMenuShowingEventHandler? PopupMenuShowing;
-        public event EventHandler? SelectionChanged;
 
         public void BeginInit() => updateCount++;
         public void EndInit() => EndUpdate();
@@ -184,26 +164,22 @@ namespace DevExpress.XtraTreeList
             if (pendingFocusEvent)
             {
                 pendingFocusEvent = false;
-                FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(pendingOldFocus, focusedNode));
-                pendingOldFocus = null;
+                FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(focusedNode));
             }
             SafeInvalidate();
         }
 
         /// <summary>Adds a node under <paramref name="parentNode"/> (null = root) with the given cell values.</summary>
         public TreeListNode AppendNode(object? nodeData, TreeListNode? parentNode)
-            => (parentNode?.Nodes ?? Nodes).Add(nodeData);
-
-        public TreeListNode AppendNode(object? nodeData, TreeListNode? parentNode, object? tag)
         {
-            var node = AppendNode(nodeData, parentNode);
-            node.Tag = tag;
-            return node;
+            var nodes = parentNode?.Nodes ?? Nodes;
+            return nodes.Insert(nodes.Count, nodeData);
         }
 
         public TreeListNode AppendNode(object? nodeData, TreeListNode? parentNode, CheckState checkState, object? tag)
         {
-            var node = AppendNode(nodeData, parentNode, tag);
+            var node = AppendNode(nodeData, parentNode);
+            node.Tag = tag;
             node.CheckState = checkState;
             return node;
         }
@@ -224,13 +200,6 @@ namespace DevExpress.XtraTreeList
         {
             BeginUpdate();
             try { foreach (var n in AllNodes().ToList()) if (n.HasChildren) ExpandNode(n); }
-            finally { EndUpdate(); }
-        }
-
-        public void CollapseAll()
-        {
-            BeginUpdate();
-            try { foreach (var n in AllNodes().ToList()) if (n.Expanded) CollapseNode(n); }
             finally { EndUpdate(); }
         }
 
@@ -274,8 +243,6 @@ namespace DevExpress.XtraTreeList
             Selection.Add(node);
         }
 
-        public void UnselectNode(TreeListNode node) => Selection.Remove(node);
-
         public void SelectAll()
         {
             if (!OptionsSelection.MultiSelect) return;
@@ -289,25 +256,6 @@ namespace DevExpress.XtraTreeList
         public void CloseEditor() { }
 
         public void RefreshCell(TreeListNode node, TreeListColumn column) => SafeInvalidate();
-
-        public void RefreshNode(TreeListNode node) => SafeInvalidate();
-
-        /// <summary>Sizes the columns to their header and cell texts.</summary>
-        public void BestFitColumns()
-        {
-            using var g = CreateGraphics();
-            foreach (var col in VisibleColumns())
-            {
-                int w = TextRenderer.MeasureText(g, HtmlText.Strip(col.Caption), Font).Width + 12;
-                foreach (var n in AllNodes().Take(OptionsView.BestFitMaxNodeCount > 0 ? OptionsView.BestFitMaxNodeCount : int.MaxValue))
-                {
-                    int cw = TextRenderer.MeasureText(g, GetDisplayText(n, col), Font).Width + 10;
-                    if (col == TreeColumn) cw += ContentOffset(n);
-                    w = Math.Max(w, cw);
-                }
-                col.Width = w;
-            }
-        }
 
         /// <summary>Copies the selected nodes (or the focused one) as tab-separated text.</summary>
         public void CopyToClipboard()
@@ -331,34 +279,35 @@ namespace DevExpress.XtraTreeList
 
         public TreeListHitInfo CalcHitInfo(Point pt)
         {
+            if (updateCount > 0) return new TreeListHitInfo(HitInfoType.None, null, null);
             EnsureLayout();
             if (pt.X < 0 || pt.Y < 0 || pt.X >= DataWidth || pt.Y >= DataHeight + HeaderHeight)
-                return new TreeListHitInfo(HitInfoType.None, null, null, pt);
+                return new TreeListHitInfo(HitInfoType.None, null, null);
             if (pt.Y < HeaderHeight)
             {
                 foreach (var (col, x, w) in layout)
                 {
-                    if (pt.X >= x + w - 3 && pt.X < x + w + 3) return new TreeListHitInfo(HitInfoType.ColumnEdge, null, col, pt);
-                    if (pt.X >= x && pt.X < x + w) return new TreeListHitInfo(HitInfoType.Column, null, col, pt);
+                    if (pt.X >= x + w - 3 && pt.X < x + w + 3) return new TreeListHitInfo(HitInfoType.ColumnEdge, null, col);
+                    if (pt.X >= x && pt.X < x + w) return new TreeListHitInfo(HitInfoType.Column, null, col);
                 }
-                return new TreeListHitInfo(HitInfoType.Empty, null, null, pt);
+                return new TreeListHitInfo(HitInfoType.Empty, null, null);
             }
             var (node, rowTop, rowHeight) = RowAt(pt.Y);
-            if (node == null) return new TreeListHitInfo(HitInfoType.Empty, null, null, pt);
+            if (node == null) return new TreeListHitInfo(HitInfoType.Empty, null, null);
             foreach (var (col, x, w) in layout)
             {
                 if (pt.X < x || pt.X >= x + w) continue;
                 if (col == TreeColumn)
                 {
                     var btn = ExpandButtonRect(node, x, rowTop, rowHeight);
-                    if (!btn.IsEmpty && Rectangle.Inflate(btn, 2, 2).Contains(pt)) return new TreeListHitInfo(HitInfoType.Button, node, col, pt);
+                    if (!btn.IsEmpty && Rectangle.Inflate(btn, 2, 2).Contains(pt)) return new TreeListHitInfo(HitInfoType.Button, node, col);
                     var chk = CheckBoxRect(node, x, rowTop, rowHeight);
-                    if (!chk.IsEmpty && Rectangle.Inflate(chk, 1, 1).Contains(pt)) return new TreeListHitInfo(HitInfoType.NodeCheckBox, node, col, pt);
-                    if (pt.X < x + ContentOffset(node)) return new TreeListHitInfo(HitInfoType.RowIndent, node, col, pt);
+                    if (!chk.IsEmpty && Rectangle.Inflate(chk, 1, 1).Contains(pt)) return new TreeListHitInfo(HitInfoType.NodeCheckBox, node, col);
+                    if (pt.X < x + ContentOffset(node)) return new TreeListHitInfo(HitInfoType.RowIndent, node, col);
                 }
-                return new TreeListHitInfo(HitInfoType.Cell, node, col, pt);
+                return new TreeListHitInfo(HitInfoType.Cell, node, col);
             }
-            return new TreeListHitInfo(HitInfoType.Empty, node, null, pt);
+            return new TreeListHitInfo(HitInfoType.Empty, node, null);
         }
         #endregion
 
@@ -401,11 +350,7 @@ namespace DevExpress.XtraTreeList
             if (structureChanged) OnStructureChanged();
         }
 
-        internal void OnSelectionChanged()
-        {
-            SelectionChanged?.Invoke(this, EventArgs.Empty);
-            SafeInvalidate();
-        }
+        internal void OnSelectionChanged() => SafeInvalidate();
 
         internal string GetDisplayText(TreeListNode node, TreeListColumn column)
         {
@@ -439,19 +384,14 @@ namespace DevExpress.XtraTreeList
             if (!e.CanExpand) return;
             node.SetExpanded(true);
             OnStructureChanged();
-            AfterExpand?.Invoke(this, new NodeEventArgs(node));
         }
 
         internal void CollapseNode(TreeListNode node)
         {
             if (!node.Expanded) return;
-            var e = new BeforeCollapseEventArgs(node);
-            BeforeCollapse?.Invoke(this, e);
-            if (!e.CanCollapse) return;
             node.SetExpanded(false);
             if (focusedNode != null && node.IsAncestorOf(focusedNode)) FocusedNode = node;
             OnStructureChanged();
-            AfterCollapse?.Invoke(this, new NodeEventArgs(node));
         }
         #endregion
 
@@ -470,7 +410,6 @@ namespace DevExpress.XtraTreeList
         void SetFocusedNodeCore(TreeListNode? value, bool makeVisible)
         {
             if (value == focusedNode) return;
-            var old = focusedNode;
             focusedNode = value;
             if (value != null && makeVisible)
             {
@@ -481,10 +420,9 @@ namespace DevExpress.XtraTreeList
             else if (value == null && !OptionsSelection.MultiSelect) Selection.Clear();
             if (updateCount > 0 || InvokeRequired)
             {
-                if (!pendingFocusEvent) pendingOldFocus = old;
                 pendingFocusEvent = true;
             }
-            else FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(old, value));
+            else FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(value));
             SafeInvalidate();
         }
 
@@ -659,7 +597,7 @@ namespace DevExpress.XtraTreeList
             return s;
         }
 
-        int ContentOffset(TreeListNode node) => Slots(node) * IndentWidth + (CheckStyle(node) is NodeCheckBoxStyle.Check or NodeCheckBoxStyle.Radio ? CheckSize + 6 : 0) + 2;
+        int ContentOffset(TreeListNode node) => Slots(node) * IndentWidth + (CheckStyle(node) == NodeCheckBoxStyle.Check ? CheckSize + 6 : 0) + 2;
 
         Rectangle ExpandButtonRect(TreeListNode node, int x, int top, int height)
         {
@@ -671,7 +609,7 @@ namespace DevExpress.XtraTreeList
 
         Rectangle CheckBoxRect(TreeListNode node, int x, int top, int height)
         {
-            if (CheckStyle(node) is not (NodeCheckBoxStyle.Check or NodeCheckBoxStyle.Radio)) return Rectangle.Empty;
+            if (CheckStyle(node) != NodeCheckBoxStyle.Check) return Rectangle.Empty;
             return new Rectangle(x + Slots(node) * IndentWidth + 2, top + (height - CheckSize) / 2, CheckSize, CheckSize);
         }
 
@@ -691,6 +629,8 @@ namespace DevExpress.XtraTreeList
         #region painting
         protected override void OnPaint(PaintEventArgs e)
         {
+            // While an update (possibly an unbound load on a worker thread) is open, the nodes are not read.
+            if (updateCount > 0) { e.Graphics.Clear(BackColor); return; }
             EnsureLayout();
             var g = e.Graphics;
             using var cache = new GraphicsCache(e);
@@ -777,9 +717,7 @@ namespace DevExpress.XtraTreeList
             var chk = CheckBoxRect(node, x, top, h);
             if (!chk.IsEmpty)
             {
-                if (CheckStyle(node) == NodeCheckBoxStyle.Radio)
-                    ControlPaint.DrawRadioButton(g, chk, node.Checked ? ButtonState.Checked : ButtonState.Normal);
-                else if (node.CheckState == CheckState.Indeterminate)
+                if (node.CheckState == CheckState.Indeterminate)
                     ControlPaint.DrawMixedCheckBox(g, chk, ButtonState.Checked);
                 else
                     ControlPaint.DrawCheckBox(g, chk, node.Checked ? ButtonState.Checked : ButtonState.Normal);
@@ -790,7 +728,7 @@ namespace DevExpress.XtraTreeList
         {
             var appearance = new AppearanceObject();
             appearance.Assign(col.AppearanceCell);
-            NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(node, col, appearance));
+            NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(node, appearance));
             var editor = GetCellEditor(node, col);
             var text = GetDisplayText(node, col);
             var value = node.GetValue(col);
@@ -997,7 +935,7 @@ namespace DevExpress.XtraTreeList
             base.OnMouseDoubleClick(e);
         }
 
-        void FitColumn(TreeListColumn col)
+        internal void FitColumn(TreeListColumn col)
         {
             using var g = CreateGraphics();
             int w = TextRenderer.MeasureText(g, HtmlText.Strip(col.Caption), Font).Width + 12;
@@ -1010,11 +948,9 @@ namespace DevExpress.XtraTreeList
         {
             if (PopupMenuShowing == null) return;
             var hit = CalcHitInfo(p);
-            bool enabled = hit.Node != null ? OptionsMenu.EnableNodeMenu : hit.InColumn ? OptionsMenu.EnableColumnMenu : OptionsMenu.EnableNodeMenu;
             var menu = new TreeListMenu(this);
-            var e = new PopupMenuShowingEventArgs(menu, hit, p) { Allow = true };
-            PopupMenuShowing(this, e);
-            if (e.Allow && menu.Items.Count > 0 && (enabled || menu.Items.Count > 0)) menu.ShowPopup(this, p);
+            PopupMenuShowing(this, new PopupMenuShowingEventArgs(menu, hit));
+            if (menu.Items.Count > 0) menu.ShowPopup(this, p);
         }
 
         void ToggleNodeCheck(TreeListNode node)
@@ -1039,7 +975,6 @@ namespace DevExpress.XtraTreeList
             object? newValue = node.GetValue(column) is true ? false : true;
             CellValueChanging?.Invoke(this, new CellValueChangedEventArgs(node, column, newValue));
             node.SetValue(column, newValue);
-            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(node, column, newValue));
             Invalidate();
         }
 
@@ -1077,7 +1012,7 @@ namespace DevExpress.XtraTreeList
                 case Keys.Space:
                     if (focusedNode != null)
                     {
-                        if (CheckStyle(focusedNode) != NodeCheckBoxStyle.None) ToggleNodeCheck(focusedNode);
+                        if (CheckStyle(focusedNode) == NodeCheckBoxStyle.Check) ToggleNodeCheck(focusedNode);
                         else if (FocusedColumn != null) TryToggleCellCheck(focusedNode, FocusedColumn);
                     }
                     e.Handled = true;
@@ -1112,7 +1047,6 @@ namespace DevExpress.XtraTreeList
         {
             if (disposing)
             {
-                toolTipController?.Detach(this);
                 headerToolTip.Dispose();
                 foreach (var f in deltaFonts.Values) f.Dispose();
             }

@@ -28,11 +28,10 @@ namespace DevExpress.XtraTreeList.Columns
         int visibleIndex = -1, width = 75, minWidth = 20;
         string? caption;
 
-        public TreeList? TreeList { get; internal set; }
+        internal TreeList? TreeList { get; set; }
         public string? Name { get; set; }
         public string? FieldName { get; set; }
         public string? ToolTip { get; set; }
-        public object? Tag { get; set; }
         public RepositoryItem? ColumnEdit { get; set; }
         public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
         public TreeListOptionsColumnFilter OptionsFilter { get; } = new TreeListOptionsColumnFilter();
@@ -44,6 +43,9 @@ namespace DevExpress.XtraTreeList.Columns
             get => caption ?? FieldName ?? Name ?? string.Empty;
             set { caption = value; TreeList?.OnLayoutChanged(); }
         }
+
+        /// <summary>Sizes the column to its header and cell texts.</summary>
+        public void BestFit() => TreeList?.FitColumn(this);
 
         /// <summary>The index of this column in its tree list's Columns (and of its value in each node).</summary>
         public int AbsoluteIndex => TreeList?.Columns.IndexOf(this) ?? -1;
@@ -89,7 +91,6 @@ namespace DevExpress.XtraTreeList.Columns
 
         public int Count => list.Count;
         public TreeListColumn this[int index] => list[index];
-        public TreeListColumn? this[string fieldName] => list.FirstOrDefault(c => c.FieldName == fieldName);
 
         /// <summary>Adds a new visible column and returns it.</summary>
         public TreeListColumn Add()
@@ -119,7 +120,7 @@ namespace DevExpress.XtraTreeList.Columns
             treeList.OnLayoutChanged();
         }
 
-        public int IndexOf(TreeListColumn column) => list.IndexOf(column);
+        internal int IndexOf(TreeListColumn column) => list.IndexOf(column);
 
         internal int NextVisibleIndex() => list.Count == 0 ? 0 : list.Max(c => c.VisibleIndex) + 1;
 

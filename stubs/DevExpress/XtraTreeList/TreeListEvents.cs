@@ -11,20 +11,20 @@ namespace DevExpress.XtraTreeList
 {
     public enum TreeListViewStyle { Default, TreeList, TreeView }
 
-    public enum NodeCheckBoxStyle { Default, None, Check, Radio }
+    public enum NodeCheckBoxStyle { Default, None, Check }
 
     public enum TreeListMultiSelectMode { RowSelect, CellSelect }
 
-    public enum TreeListBestFitMode { Default, Fast, Full }
+    public enum TreeListBestFitMode { Default, Fast }
 
-    public enum TreeListBestFitNodes { Visible, All, TopLevel, Display }
+    public enum TreeListBestFitNodes { Default, All, TopLevel }
 
     /// <summary>Which part of a tree list a point is over.</summary>
-    public enum HitInfoType { None, Empty, Column, ColumnEdge, Cell, Button, NodeCheckBox, RowIndent, HScrollBar, VScrollBar }
+    public enum HitInfoType { None, Empty, Column, ColumnEdge, Cell, Button, NodeCheckBox, RowIndent }
 
     public partial class NodeEventArgs : EventArgs
     {
-        public NodeEventArgs(TreeListNode node) { Node = node; }
+        internal NodeEventArgs(TreeListNode node) { Node = node; }
         public TreeListNode Node { get; }
     }
 
@@ -32,41 +32,32 @@ namespace DevExpress.XtraTreeList
 
     public partial class CheckNodeEventArgs : NodeEventArgs
     {
-        public CheckNodeEventArgs(TreeListNode node, CheckState prevState, CheckState state) : base(node) { PrevState = prevState; State = state; }
+        internal CheckNodeEventArgs(TreeListNode node, CheckState prevState, CheckState state) : base(node) { PrevState = prevState; State = state; }
         public CheckState PrevState { get; }
         public CheckState State { get; set; }
-        public bool CanCheck { get; set; } = true;
+        internal bool CanCheck => true;
     }
 
     public delegate void CheckNodeEventHandler(object sender, CheckNodeEventArgs e);
 
     public partial class BeforeExpandEventArgs : NodeEventArgs
     {
-        public BeforeExpandEventArgs(TreeListNode node) : base(node) { }
-        public bool CanExpand { get; set; } = true;
+        internal BeforeExpandEventArgs(TreeListNode node) : base(node) { }
+        internal bool CanExpand => true;
     }
 
     public delegate void BeforeExpandEventHandler(object sender, BeforeExpandEventArgs e);
 
-    public partial class BeforeCollapseEventArgs : NodeEventArgs
-    {
-        public BeforeCollapseEventArgs(TreeListNode node) : base(node) { }
-        public bool CanCollapse { get; set; } = true;
-    }
-
-    public delegate void BeforeCollapseEventHandler(object sender, BeforeCollapseEventArgs e);
-
     public partial class FocusedNodeChangedEventArgs : NodeEventArgs
     {
-        public FocusedNodeChangedEventArgs(TreeListNode? oldNode, TreeListNode? node) : base(node!) { OldNode = oldNode; }
-        public TreeListNode? OldNode { get; }
+        internal FocusedNodeChangedEventArgs(TreeListNode? node) : base(node!) { }
     }
 
     public delegate void FocusedNodeChangedEventHandler(object sender, FocusedNodeChangedEventArgs e);
 
     public partial class CustomRowFilterEventArgs : EventArgs
     {
-        public CustomRowFilterEventArgs(TreeListNode node, bool visible) { Node = node; Visible = visible; }
+        internal CustomRowFilterEventArgs(TreeListNode node, bool visible) { Node = node; Visible = visible; }
         public TreeListNode Node { get; }
         public bool Visible { get; set; }
         public bool Handled { get; set; }
@@ -76,9 +67,8 @@ namespace DevExpress.XtraTreeList
 
     public partial class GetCustomNodeCellStyleEventArgs : EventArgs
     {
-        public GetCustomNodeCellStyleEventArgs(TreeListNode node, TreeListColumn column, AppearanceObject appearance) { Node = node; Column = column; Appearance = appearance; }
+        internal GetCustomNodeCellStyleEventArgs(TreeListNode node, AppearanceObject appearance) { Node = node; Appearance = appearance; }
         public TreeListNode Node { get; }
-        public TreeListColumn Column { get; }
         public AppearanceObject Appearance { get; }
     }
 
@@ -86,7 +76,7 @@ namespace DevExpress.XtraTreeList
 
     public partial class GetCustomNodeCellEditEventArgs : EventArgs
     {
-        public GetCustomNodeCellEditEventArgs(TreeListNode node, TreeListColumn column, RepositoryItem? item) { Node = node; Column = column; RepositoryItem = item; }
+        internal GetCustomNodeCellEditEventArgs(TreeListNode node, TreeListColumn column, RepositoryItem? item) { Node = node; Column = column; RepositoryItem = item; }
         public TreeListNode Node { get; }
         public TreeListColumn Column { get; }
         public RepositoryItem? RepositoryItem { get; set; }
@@ -96,7 +86,7 @@ namespace DevExpress.XtraTreeList
 
     public partial class CellValueChangedEventArgs : EventArgs
     {
-        public CellValueChangedEventArgs(TreeListNode node, TreeListColumn column, object? value) { Node = node; Column = column; Value = value; }
+        internal CellValueChangedEventArgs(TreeListNode node, TreeListColumn column, object? value) { Node = node; Column = column; Value = value; }
         public TreeListNode Node { get; }
         public TreeListColumn Column { get; }
         public object? Value { get; }
@@ -106,7 +96,7 @@ namespace DevExpress.XtraTreeList
 
     public partial class CustomColumnDisplayTextEventArgs : EventArgs
     {
-        public CustomColumnDisplayTextEventArgs(TreeListNode node, TreeListColumn column, object? value, string displayText)
+        internal CustomColumnDisplayTextEventArgs(TreeListNode node, TreeListColumn column, object? value, string displayText)
         { Node = node; Column = column; Value = value; DisplayText = displayText; }
         public TreeListNode Node { get; }
         public TreeListColumn Column { get; }
@@ -118,19 +108,18 @@ namespace DevExpress.XtraTreeList
 
     public partial class CalcNodeHeightEventArgs : NodeEventArgs
     {
-        public CalcNodeHeightEventArgs(TreeListNode node, int nodeHeight) : base(node) { NodeHeight = nodeHeight; }
+        internal CalcNodeHeightEventArgs(TreeListNode node, int nodeHeight) : base(node) { NodeHeight = nodeHeight; }
         public int NodeHeight { get; set; }
     }
 
     public delegate void CalcNodeHeightEventHandler(object sender, CalcNodeHeightEventArgs e);
 
     /// <summary>Base of the custom-draw arguments: where to draw, with what, and whether the handler did it.</summary>
-    public partial class CustomDrawEventArgs : EventArgs
+    public partial class TreeListCustomDrawEventArgs : EventArgs
     {
-        internal CustomDrawEventArgs(GraphicsCache cache, Rectangle bounds, AppearanceObject appearance)
+        internal TreeListCustomDrawEventArgs(GraphicsCache cache, Rectangle bounds, AppearanceObject appearance)
         { Cache = cache; Bounds = bounds; Appearance = appearance; }
         public GraphicsCache Cache { get; }
-        public Graphics Graphics => Cache.Graphics;
         public Rectangle Bounds { get; }
         public AppearanceObject Appearance { get; }
         public bool Handled { get; set; }
@@ -140,19 +129,19 @@ namespace DevExpress.XtraTreeList
         public void DefaultDraw() { DefaultDrawAction?.Invoke(); Handled = true; }
     }
 
-    public partial class CustomDrawNodeCellEventArgs : CustomDrawEventArgs
+    public partial class CustomDrawNodeCellEventArgs : TreeListCustomDrawEventArgs
     {
         internal CustomDrawNodeCellEventArgs(GraphicsCache cache, Rectangle bounds, AppearanceObject appearance, TreeListNode node, TreeListColumn column, string cellText, object? cellValue)
             : base(cache, bounds, appearance) { Node = node; Column = column; CellText = cellText; CellValue = cellValue; }
         public TreeListNode Node { get; }
         public TreeListColumn Column { get; }
-        public string CellText { get; set; }
-        public object? CellValue { get; }
+        internal string CellText { get; set; }
+        internal object? CellValue { get; }
     }
 
     public delegate void CustomDrawNodeCellEventHandler(object sender, CustomDrawNodeCellEventArgs e);
 
-    public partial class CustomDrawColumnHeaderEventArgs : CustomDrawEventArgs
+    public partial class CustomDrawColumnHeaderEventArgs : TreeListCustomDrawEventArgs
     {
         internal CustomDrawColumnHeaderEventArgs(GraphicsCache cache, ColumnInfo info, ObjectPainter painter, AppearanceObject appearance)
             : base(cache, info.Bounds, appearance) { Info = info; Painter = painter; }
@@ -174,7 +163,7 @@ namespace DevExpress.XtraTreeList
     public partial class ClipboardNodeCopyingEventArgs : EventArgs
     {
         internal ClipboardNodeCopyingEventArgs(TreeListNode node, List<TreeListClipboardValue?> values) { Node = node; Values = values; }
-        public TreeListNode Node { get; }
+        internal TreeListNode Node { get; }
         public DevExpress.XtraExport.Helpers.ClipboardInfoType Type => DevExpress.XtraExport.Helpers.ClipboardInfoType.Copy;
         public List<TreeListClipboardValue?> Values { get; }
     }
@@ -183,11 +172,9 @@ namespace DevExpress.XtraTreeList
 
     public partial class PopupMenuShowingEventArgs : EventArgs
     {
-        internal PopupMenuShowingEventArgs(TreeListMenu menu, TreeListHitInfo hitInfo, Point point) { Menu = menu; HitInfo = hitInfo; Point = point; }
+        internal PopupMenuShowingEventArgs(TreeListMenu menu, TreeListHitInfo hitInfo) { Menu = menu; HitInfo = hitInfo; }
         public TreeListMenu Menu { get; }
         public TreeListHitInfo HitInfo { get; }
-        public Point Point { get; }
-        public bool Allow { get; set; } = true;
     }
 
     public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
@@ -195,14 +182,12 @@ namespace DevExpress.XtraTreeList
     /// <summary>What is under a point of a tree list.</summary>
     public partial class TreeListHitInfo
     {
-        internal TreeListHitInfo(HitInfoType hitInfoType, TreeListNode? node, TreeListColumn? column, Point point)
-        { HitInfoType = hitInfoType; Node = node; Column = column; MousePoint = point; }
+        internal TreeListHitInfo(HitInfoType hitInfoType, TreeListNode? node, TreeListColumn? column)
+        { HitInfoType = hitInfoType; Node = node; Column = column; }
         public HitInfoType HitInfoType { get; }
         public TreeListNode? Node { get; }
         public TreeListColumn? Column { get; }
-        public Point MousePoint { get; }
         public bool InRow => Node != null;
-        public bool InRowCell => HitInfoType == HitInfoType.Cell;
-        public bool InColumn => HitInfoType == HitInfoType.Column || HitInfoType == HitInfoType.ColumnEdge;
+        internal bool InColumn => HitInfoType == HitInfoType.Column || HitInfoType == HitInfoType.ColumnEdge;
     }
 }

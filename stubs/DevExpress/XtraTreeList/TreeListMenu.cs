@@ -8,7 +8,7 @@ namespace DevExpress.XtraTreeList.Menu
     {
         public TreeListMenu(TreeList treeList) : base(treeList) { TreeList = treeList; }
 
-        public TreeList TreeList { get; }
+        internal TreeList TreeList { get; }
 
         public event EventHandler? BeforePopup;
         public event DXMenuItemEventHandler? ItemClick;

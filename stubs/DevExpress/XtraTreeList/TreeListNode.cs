@@ -21,14 +21,14 @@ namespace DevExpress.XtraTreeList.Nodes
             Id = treeList.NextNodeId();
         }
 
-        public TreeList TreeList { get; }
+        internal TreeList TreeList { get; }
         internal TreeListNodes Owner { get; set; }
         public TreeListNodes Nodes { get; }
         public TreeListNode? ParentNode => Owner.ParentNode;
-        public int Id { get; }
+        internal int Id { get; }
         public object? Tag { get; set; }
 
-        public int Level
+        internal int Level
         {
             get { int l = 0; for (var p = ParentNode; p != null; p = p.ParentNode) l++; return l; }
         }
@@ -49,7 +49,6 @@ namespace DevExpress.XtraTreeList.Nodes
         internal void SetExpanded(bool value) { expanded = value; }
 
         public void Expand() => Expanded = true;
-        public void Collapse() => Expanded = false;
 
         /// <summary>Whether the node shows an expand button; can be set before children are loaded.</summary>
         public bool HasChildren
@@ -74,7 +73,6 @@ namespace DevExpress.XtraTreeList.Nodes
         public NodeCheckBoxStyle ChildrenCheckBoxStyle { get; set; }
 
         public bool IsSelected => selected;
-        public bool Selected { get => selected; set { if (value) TreeList.SelectNode(this); else TreeList.UnselectNode(this); } }
         internal void SetSelected(bool value) { selected = value; }
 
         public object? this[int columnIndex]
@@ -83,16 +81,10 @@ namespace DevExpress.XtraTreeList.Nodes
             set => SetValue(columnIndex, value);
         }
 
-        public object? this[TreeListColumn column]
-        {
-            get => GetValue(column);
-            set => SetValue(column, value);
-        }
+        internal object? GetValue(int columnIndex) => columnIndex >= 0 && columnIndex < values.Length ? values[columnIndex] : null;
+        internal object? GetValue(TreeListColumn column) => GetValue(column.AbsoluteIndex);
 
-        public object? GetValue(int columnIndex) => columnIndex >= 0 && columnIndex < values.Length ? values[columnIndex] : null;
-        public object? GetValue(TreeListColumn column) => GetValue(column.AbsoluteIndex);
-
-        public void SetValue(int columnIndex, object? value)
+        internal void SetValue(int columnIndex, object? value)
         {
             if (columnIndex < 0) return;
             if (columnIndex >= values.Length) Array.Resize(ref values, columnIndex + 1);
@@ -101,8 +93,6 @@ namespace DevExpress.XtraTreeList.Nodes
         }
 
         public void SetValue(TreeListColumn column, object? value) => SetValue(column.AbsoluteIndex, value);
-
-        public string GetDisplayText(TreeListColumn column) => TreeList.GetDisplayText(this, column);
 
         public void Remove() => Owner.Remove(this);
 
@@ -120,15 +110,10 @@ namespace DevExpress.XtraTreeList.Nodes
 
         internal TreeListNodes(TreeList treeList, TreeListNode? parentNode) { TreeList = treeList; ParentNode = parentNode; }
 
-        public TreeList TreeList { get; }
-        public TreeListNode? ParentNode { get; }
+        internal TreeList TreeList { get; }
+        internal TreeListNode? ParentNode { get; }
         public int Count => list.Count;
-        public TreeListNode this[int index] => list[index];
-        public TreeListNode? FirstNode => list.Count > 0 ? list[0] : null;
-        public TreeListNode? LastNode => list.Count > 0 ? list[list.Count - 1] : null;
-
-        /// <summary>Adds a node whose cell values are <paramref name="nodeData"/> (an array, one value per column, or a single value).</summary>
-        public TreeListNode Add(object? nodeData) => Insert(list.Count, nodeData);
+        internal TreeListNode this[int index] => list[index];
 
         /// <summary>Adds a node with one cell value per column.</summary>
         public TreeListNode Add(object?[] nodeData) => Insert(list.Count, nodeData);

@@ -16,10 +16,10 @@ namespace DevExpress.XtraTreeList
     public partial class TreeListOptionsView
     {
         public bool ShowRoot { get; set; } = true;
-        public bool ShowColumns { get; set; } = true;
+        internal bool ShowColumns => true;
         public bool AutoWidth { get; set; } = true;
         public NodeCheckBoxStyle RootCheckBoxStyle { get; set; }
-        public bool ShowCheckBoxes { get; set; }
+        internal bool ShowCheckBoxes => false;
         public TreeListBestFitNodes BestFitNodes { get; set; }
         public TreeListBestFitMode BestFitMode { get; set; }
         public int BestFitMaxNodeCount { get; set; }

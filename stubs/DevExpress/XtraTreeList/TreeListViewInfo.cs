@@ -8,8 +8,8 @@ namespace DevExpress.XtraTreeList.ViewInfo
     public partial class ColumnInfo : ObjectInfoArgs
     {
         internal ColumnInfo(TreeListColumn? column) { Column = column; }
-        public TreeListColumn? Column { get; }
-        public string Caption => Column?.Caption ?? string.Empty;
+        internal TreeListColumn? Column { get; }
+        internal string Caption => Column?.Caption ?? string.Empty;
         public Rectangle CaptionRect { get; set; }
     }
 

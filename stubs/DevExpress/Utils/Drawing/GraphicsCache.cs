@@ -12,14 +12,13 @@ namespace DevExpress.Utils.Drawing
         public void Dispose() { }
     }
 
-    public enum ObjectState { Normal = 0, Hot = 1, Pressed = 2, Disabled = 3, Selected = 4 }
+    public enum ObjectState { Normal = 0, Hot = 1, Pressed = 2 }
 
-    /// <summary>What a painter draws: a bounds rectangle, a state and the cache to draw with.</summary>
+    /// <summary>What a painter draws: a bounds rectangle and the cache to draw with.</summary>
     public partial class ObjectInfoArgs
     {
         public Rectangle Bounds { get; set; }
-        public ObjectState State { get; set; }
-        public GraphicsCache? Cache { get; set; }
+        internal GraphicsCache? Cache { get; set; }
     }
 
     /// <summary>Draws one kind of <see cref="ObjectInfoArgs"/>.</summary>

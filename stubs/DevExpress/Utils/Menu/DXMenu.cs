@@ -6,7 +6,7 @@ namespace DevExpress.Utils.Menu
 {
     public partial class DXMenuItemEventArgs : EventArgs
     {
-        public DXMenuItemEventArgs(DXMenuItem item) { Item = item; }
+        internal DXMenuItemEventArgs(DXMenuItem item) { Item = item; }
         public DXMenuItem Item { get; }
     }
 
@@ -15,19 +15,19 @@ namespace DevExpress.Utils.Menu
     /// <summary>A command of a popup menu.</summary>
     public partial class DXMenuItem
     {
-        public DXMenuItem() { }
+        internal DXMenuItem() { }
         public DXMenuItem(string caption) { Caption = caption; }
         public DXMenuItem(string caption, EventHandler click) : this(caption) { if (click != null) Click += click; }
         public DXMenuItem(string caption, EventHandler click, SvgImage? svgImage) : this(caption, click) { SvgImage = svgImage; }
 
-        public string? Caption { get; set; }
+        internal string? Caption { get; set; }
         public object? Tag { get; set; }
         public bool Visible { get; set; } = true;
         public bool Enabled { get; set; } = true;
         public bool BeginGroup { get; set; }
-        public SvgImage? SvgImage { get; set; }
+        internal SvgImage? SvgImage { get; set; }
 
-        public event EventHandler? Click;
+        internal event EventHandler? Click;
 
         internal virtual void RaiseClick() => Click?.Invoke(this, EventArgs.Empty);
 
@@ -45,7 +45,6 @@ namespace DevExpress.Utils.Menu
     {
         bool isChecked;
 
-        public DXMenuCheckItem() { }
         public DXMenuCheckItem(string caption) : base(caption) { }
 
         public bool Checked
@@ -69,7 +68,7 @@ namespace DevExpress.Utils.Menu
     /// <summary>A menu item that opens a submenu.</summary>
     public partial class DXSubMenuItem : DXMenuItem
     {
-        public DXSubMenuItem() { }
+        internal DXSubMenuItem() { }
         public DXSubMenuItem(string caption) : base(caption) { }
 
         public DXMenuItemCollection Items { get; } = new DXMenuItemCollection();
@@ -89,7 +88,6 @@ namespace DevExpress.Utils.Menu
     {
         ContextMenuStrip? strip;
 
-        public DXPopupMenu() { }
         public DXPopupMenu(Control? owner) { Owner = owner; }
 
         internal Control? Owner { get; }

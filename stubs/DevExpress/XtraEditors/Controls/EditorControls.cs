@@ -4,15 +4,15 @@ using System.ComponentModel;
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum ButtonPredefines { Ellipsis, Combo, DropDown, Undo, Redo, Clear, Delete, OK, Close, Search, Plus, Minus, Glyph }
+    public enum ButtonPredefines { Ellipsis, Combo, Undo, Redo }
 
     public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
 
-    public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
+    public enum BorderStyles { Default, NoBorder }
 
-    public enum CheckBoxStyle { Default, Check, Radio, SvgRadioButton1, SvgCheckBox1 }
+    public enum CheckBoxStyle { Default, SvgRadioButton1 }
 
-    public enum EditValueChangedFiringMode { Default, Buffered }
+    public enum EditValueChangedFiringMode { Default }
 
     /// <summary>A button shown at the right of a button editor.</summary>
     public partial class EditorButton
@@ -20,23 +20,16 @@ namespace DevExpress.XtraEditors.Controls
         public EditorButton() { }
         public EditorButton(ButtonPredefines kind) { Kind = kind; }
 
-        public ButtonPredefines Kind { get; set; }
-        public string? Caption { get; set; }
-        public bool Visible { get; set; } = true;
-        public bool Enabled { get; set; } = true;
-        public object? Tag { get; set; }
+        internal ButtonPredefines Kind { get; }
+        internal bool Visible => true;
+        internal bool Enabled => true;
 
         /// <summary>The text the stand-in shows on the button.</summary>
-        internal string Glyph => !string.IsNullOrEmpty(Caption) ? Caption! : Kind switch
+        internal string Glyph => Kind switch
         {
-            ButtonPredefines.Combo or ButtonPredefines.DropDown => "▾",
+            ButtonPredefines.Combo => "▾",
             ButtonPredefines.Undo => "↶",
             ButtonPredefines.Redo => "↷",
-            ButtonPredefines.Clear or ButtonPredefines.Delete or ButtonPredefines.Close => "×",
-            ButtonPredefines.OK => "✓",
-            ButtonPredefines.Search => "🔍",
-            ButtonPredefines.Plus => "+",
-            ButtonPredefines.Minus => "−",
             _ => "…",
         };
     }
@@ -52,15 +45,15 @@ namespace DevExpress.XtraEditors.Controls
 
     public partial class ButtonPressedEventArgs : EventArgs
     {
-        public ButtonPressedEventArgs(EditorButton button) { Button = button; }
-        public EditorButton Button { get; }
+        internal ButtonPressedEventArgs(EditorButton button) { Button = button; }
+        internal EditorButton Button { get; }
     }
 
     public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);
 
     public partial class CustomDisplayTextEventArgs : EventArgs
     {
-        public CustomDisplayTextEventArgs(object? value, string displayText) { Value = value; DisplayText = displayText; }
+        internal CustomDisplayTextEventArgs(object? value, string displayText) { Value = value; DisplayText = displayText; }
         public object? Value { get; }
         public string? DisplayText { get; set; }
     }
@@ -70,8 +63,7 @@ namespace DevExpress.XtraEditors.Controls
     /// <summary>A proposed value change that a handler may cancel.</summary>
     public partial class ChangingEventArgs : CancelEventArgs
     {
-        public ChangingEventArgs(object? oldValue, object? newValue) { OldValue = oldValue; NewValue = newValue; }
-        public object? OldValue { get; }
+        internal ChangingEventArgs(object? newValue) { NewValue = newValue; }
         public object? NewValue { get; set; }
     }
 
@@ -80,14 +72,13 @@ namespace DevExpress.XtraEditors.Controls
     /// <summary>Validating arguments of an editor: a handler that cancels may give the error text shown.</summary>
     public partial class BaseEditValidatingEventArgs : CancelEventArgs
     {
-        public BaseEditValidatingEventArgs(object? value) { Value = value; }
-        public object? Value { get; }
+        internal BaseEditValidatingEventArgs() { }
         public string? ErrorText { get; set; }
     }
 
     public partial class ItemCheckEventArgs : EventArgs
     {
-        public ItemCheckEventArgs(int index, CheckState state) { Index = index; State = state; }
+        internal ItemCheckEventArgs(int index, CheckState state) { Index = index; State = state; }
         public int Index { get; }
         public CheckState State { get; }
     }
@@ -96,17 +87,15 @@ namespace DevExpress.XtraEditors.Controls
 
     public partial class ItemCheckingEventArgs : CancelEventArgs
     {
-        public ItemCheckingEventArgs(int index, CheckState newValue, CheckState oldValue) { Index = index; NewValue = newValue; OldValue = oldValue; }
-        public int Index { get; }
+        internal ItemCheckingEventArgs(CheckState newValue) { NewValue = newValue; }
         public CheckState NewValue { get; set; }
-        public CheckState OldValue { get; }
     }
 
     public delegate void ItemCheckingEventHandler(object sender, ItemCheckingEventArgs e);
 
     public partial class QueryDisplayTextEventArgs : EventArgs
     {
-        public QueryDisplayTextEventArgs(object? editValue, string displayText) { EditValue = editValue; DisplayText = displayText; }
+        internal QueryDisplayTextEventArgs(object? editValue, string displayText) { EditValue = editValue; DisplayText = displayText; }
         public object? EditValue { get; }
         public string DisplayText { get; set; }
     }
@@ -115,7 +104,7 @@ namespace DevExpress.XtraEditors.Controls
 
     public partial class QueryResultValueEventArgs : EventArgs
     {
-        public QueryResultValueEventArgs(object? value) { Value = value; }
+        internal QueryResultValueEventArgs(object? value) { Value = value; }
         public object? Value { get; set; }
     }
 

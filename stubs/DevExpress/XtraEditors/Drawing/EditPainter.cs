@@ -8,10 +8,10 @@ namespace DevExpress.XtraEditors.Drawing
     public partial class ControlGraphicsInfoArgs
     {
         public ControlGraphicsInfoArgs(BaseEditViewInfo viewInfo, GraphicsCache cache, Rectangle bounds) { ViewInfo = viewInfo; Cache = cache; Bounds = bounds; }
-        public BaseEditViewInfo ViewInfo { get; }
-        public GraphicsCache Cache { get; }
-        public Graphics Graphics => Cache.Graphics;
-        public Rectangle Bounds { get; }
+        internal BaseEditViewInfo ViewInfo { get; }
+        internal GraphicsCache Cache { get; }
+        internal Graphics Graphics => Cache.Graphics;
+        internal Rectangle Bounds { get; }
     }
 
     /// <summary>Draws an editor's value as text.</summary>

@@ -36,7 +36,7 @@ namespace DevExpress.XtraEditors.Repository
         internal bool RaiseEditValueChanging(object sender, object? oldValue, object? newValue)
         {
             if (EditValueChanging == null) return true;
-            var e = new ChangingEventArgs(oldValue, newValue);
+            var e = new ChangingEventArgs(newValue);
             EditValueChanging(sender, e);
             return !e.Cancel;
         }

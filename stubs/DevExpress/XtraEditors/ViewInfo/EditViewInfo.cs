@@ -7,22 +7,22 @@ namespace DevExpress.XtraEditors.ViewInfo
     /// <summary>What an editor painter needs to draw a value: the value, bounds and appearance.</summary>
     public partial class BaseEditViewInfo
     {
-        public BaseEditViewInfo(RepositoryItem item) { Item = item; Appearance.Assign(item.Appearance); }
+        internal BaseEditViewInfo(RepositoryItem item) { Item = item; Appearance.Assign(item.Appearance); }
 
-        public RepositoryItem Item { get; }
+        internal RepositoryItem Item { get; }
         public object? EditValue { get; set; }
         public Rectangle Bounds { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
 
         /// <summary>The text drawn for the value.</summary>
-        public virtual string DisplayText => Item.GetDisplayText(this, EditValue);
+        internal virtual string DisplayText => Item.GetDisplayText(this, EditValue);
 
         public virtual void CalcViewInfo() { }
     }
 
     public partial class TextEditViewInfo : BaseEditViewInfo
     {
-        public TextEditViewInfo(RepositoryItem item) : base(item) { }
+        internal TextEditViewInfo(RepositoryItem item) : base(item) { }
 
         /// <summary>The height of one line of text plus the editor's padding.</summary>
         public int CalcMinHeight(Graphics g)
@@ -34,9 +34,9 @@ namespace DevExpress.XtraEditors.ViewInfo
 
     public partial class MemoEditViewInfo : TextEditViewInfo
     {
-        public MemoEditViewInfo(RepositoryItem item) : base(item) { }
+        internal MemoEditViewInfo(RepositoryItem item) : base(item) { }
 
-        public override string DisplayText
+        internal override string DisplayText
             => Item is RepositoryItemMemoEdit m && m.AllowHtmlDraw == DefaultBoolean.True ? HtmlText.Strip(base.DisplayText) : base.DisplayText;
 
         /// <summary>The size of the whole (multi-line) text.</summary>

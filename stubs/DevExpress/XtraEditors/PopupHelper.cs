@@ -1,0 +1,37 @@
+// Stand-in for DevExpress WinForms, written for this project from the project's own callers (DevExpress can't be had here).
+namespace DevExpress.XtraEditors
+{
+    /// <summary>Shows a control in a drop-down under an editor; the control is not disposed with the drop-down.</summary>
+    internal static class PopupHelper
+    {
+        sealed class KeepAliveHost : ToolStripControlHost
+        {
+            public KeepAliveHost(Control c) : base(c) { AutoSize = false; Margin = Padding.Empty; Padding = Padding.Empty; }
+            protected override void Dispose(bool disposing) { if (!disposing) base.Dispose(false); }
+        }
+
+        /// <summary>Opens <paramref name="content"/> below <paramref name="owner"/>; <paramref name="closed"/> runs once it closes.</summary>
+        internal static ToolStripDropDown Show(Control owner, Control content, Size size, Action closed)
+        {
+            var home = content.Parent;
+            bool wasVisible = content.Visible;
+            home?.Controls.Remove(content);
+            content.Visible = true;
+            content.Size = size;
+            var host = new KeepAliveHost(content) { Size = size };
+            var dropDown = new ToolStripDropDown { Padding = Padding.Empty, AutoSize = true, DropShadowEnabled = false };
+            dropDown.Items.Add(host);
+            dropDown.Closed += (s, e) =>
+            {
+                dropDown.Items.Remove(host);
+                dropDown.Controls.Remove(content);
+                content.Visible = wasVisible;
+                if (home != null && !home.IsDisposed) home.Controls.Add(content);
+                closed();
+                owner.BeginInvoke(new Action(dropDown.Dispose));
+            };
+            dropDown.Show(owner, new Point(0, owner.Height));
+            return dropDown;
+        }
+    }
+}
