@@ -15,7 +15,7 @@ namespace welveren.Controls
         private readonly Label lbName = new() { UseMnemonic = false, Dock = DockStyle.Top, Height = 40, Font = new Font(SystemFonts.DefaultFont.FontFamily, 14f, FontStyle.Bold), Padding = new Padding(10, 10, 10, 4) };
         private readonly Label lbVersion = new() { Dock = DockStyle.Top, Height = 28, Padding = new Padding(10, 0, 10, 8) };
         private readonly Label lbDescription = new() { UseMnemonic = false, Dock = DockStyle.Top, Height = 120, Padding = new Padding(10, 0, 10, 8) };
-        private readonly LinkLabel lnkPurchase = new() { Dock = DockStyle.Top, Text = "Purchase", Padding = new Padding(10, 0, 10, 8) };
+        private readonly LinkLabel lnkPurchase = new() { Dock = DockStyle.Top, Text = "Purchase", Padding = new Padding(0, 0, 10, 8) };
         private readonly FlowLayoutPanel buttons = new() { Dock = DockStyle.Top, AutoSize = true, Padding = new Padding(8) };
         private readonly SimpleButton btnInstall = new() { Text = "Install", Width = 90 };
         private readonly SimpleButton btnUpdate = new() { Text = "Update", Width = 90 };
