@@ -10,8 +10,8 @@ using Xunit;
 namespace welveren.Tests.Launcher;
 
 /// <summary>
-/// The launcher's jobs against the stand-in server, through MainForm's own handlers. Run, Help and
-/// About (the data viewer, a browser) are not tested here.
+/// The launcher's jobs against the stand-in server, through MainForm's own handlers. Help (a
+/// browser) is not tested here.
 /// </summary>
 public class LauncherJobsTests(ServerFixture fixture) : LauncherTest(fixture)
 {
@@ -111,6 +111,28 @@ public class LauncherJobsTests(ServerFixture fixture) : LauncherTest(fixture)
         Assert.Null(PathOf("SAMPLE2020"));
         Assert.Equal(otherInstalled, File.Exists(map) && PathOf("CO") == map);
         Assert.Equal("", Rows(main)[0].Item3);
+    });
+
+    [Theory]
+    [InlineData("SAMPLE2020", false)]
+    [InlineData("SAMPLE2020_DEMO", true)]
+    public void RunOpensTheInstalledProductInTheViewerADemoVersionInDemoMode(string key, bool demo) => Ui.Run(() =>
+    {
+        Install(key, "chkTypeFull");
+        Program.registrySettings.SuppressGettingStarted = true;
+        var form = Program.Start([key]);
+        try
+        {
+            Ui.Pump();
+            Assert.IsType<DefaultForm>(form);
+            Assert.Same(form, RequestHost.Instance.Form);
+            Assert.Equal(key, RequestHost.Instance.Manifest.versionKey);
+            Assert.Equal(demo, RequestHost.Instance.IsDemoMode);
+        }
+        finally
+        {
+            form?.Close();
+        }
     });
 
     [Fact]
