@@ -527,7 +527,7 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
         // and the summary button is disabled with them.
         if (!Host.IsMappingSupported)
         {
-            documentManager1.View.RemoveDocument(mapPane);
+            documentManager1.View.RemoveDocument(dockPanelMap);
             dockManager1.RemovePanel(dockPanelMap);
             barManager1.Bars.Remove(barMap);
             this.btnMap.Enabled = this.btnSummary.Enabled = false;

@@ -526,6 +526,8 @@ namespace welveren
 
         private void OnToggleSparklinesItemClick(object sender, ItemClickEventArgs e)
         {
+            if (e.Item == menuToggleSparklines)
+                btnToggleSparklines.Down = !btnToggleSparklines.Down;
             Host.FireToggleSparklines(btnToggleSparklines.Down);
         }
 

@@ -23,6 +23,15 @@ class DragDropHelper
         }
     }
 
+    /// <summary>
+    /// The counts dragged from the counts tree or a chart (CountInformation or CountInformation[]) as variables of the
+    /// open product, else the IVariable[] dragged; null when the drag carries neither.
+    /// </summary>
+    internal static welveren.DataManagement.IVariable[]? GetVariables(IDataObject? data)
+        => (welveren.DataManagement.IVariable[]?)data?.GetData(typeof(welveren.DataManagement.IVariable[]))
+            ?? (data?.GetData(typeof(Lanvedor.Reports.Core.CountInformation)) is Lanvedor.Reports.Core.CountInformation ci ? [ci] : data?.GetData(typeof(Lanvedor.Reports.Core.CountInformation[])) as Lanvedor.Reports.Core.CountInformation[])
+                ?.Select(c => Lanvedor.Reports.RequestHost.Instance.GetLibraryVariable(c.id)).ToArray();
+
     public static void Detach(Control control)
     {
         DragDropHelperObject obj;

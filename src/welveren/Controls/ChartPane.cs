@@ -435,7 +435,7 @@ public partial class ChartPane : XtraUserControl
     private void ChartPane_DragOver(object? sender, System.Windows.Forms.DragEventArgs e)
     {
         var data1 = (IVariable?)e.Data?.GetData(typeof(IVariable));
-        var data2 = (IVariable[]?)e.Data?.GetData(typeof(IVariable[]));
+        var data2 = DragDropHelper.GetVariables(e.Data);
         // A drop is accepted if a single multivalued variable is dragged, or if an array contains
         // at least one multivalued variable.
         if ((data1 != null && data1.IsMultivalued)
@@ -448,7 +448,7 @@ public partial class ChartPane : XtraUserControl
     private void ChartPane_DragDrop(object? sender, System.Windows.Forms.DragEventArgs e)
     {
         var data1 = (IVariable?)e.Data?.GetData(typeof(IVariable));
-        var data2 = (IVariable[]?)e.Data?.GetData(typeof(IVariable[]));
+        var data2 = DragDropHelper.GetVariables(e.Data);
         if (data1 != null && data1.IsMultivalued)
         {
             CreateTimeSeriesDiagram([data1]);

@@ -194,7 +194,7 @@ public class CorrelationsPane : XtraUserControl
 
         if (e.Metadata.TypeId == ClusteringAnalysisTask.TYPE_GUID)
         {
-            MatrixParametersChanged();
+            this.SafeBeginInvoke(_ => MatrixParametersChanged());
         }
     }
 

@@ -150,11 +150,10 @@ public class DataPane : XtraUserControl {
 		}
 	}
 
-	private void OnCalculatedVariableChanged(object? sender, (string? id, string? name, string? type) e) {
+	private void OnCalculatedVariableChanged(object? sender, (string? oldName, string newName, string expression) e) {
 		gridView1.LayoutChanged();
 
-		// Calculated columns are keyed by id when there is one, and by name otherwise.
-		GridColumn? col = gridView1.Columns.FirstOrDefault(c => c.FieldName == (e.id ?? e.name));
+		GridColumn? col = gridView1.Columns.FirstOrDefault(c => c.FieldName == e.newName);
 		if (col != null) {
 			IVariable variable = Host.GetVariable(col.FieldName);
 			col.Caption = variable.Caption;

@@ -6,6 +6,7 @@ using BackgroundTasks.Abstractions;
 using BackgroundTasks.Events;
 using BackgroundTasks.Exceptions;
 using BackgroundTasks.Models;
+using DevExpress.Utils.Extensions;
 using DevExpress.XtraEditors;
 using welveren.Forms;
 using welveren.Model;
@@ -81,10 +82,10 @@ public class KeyDriversPane : XtraUserControl
 
             if (host != null)
             {
-                host.TaskManager.TaskStarted += OnTaskStarted;
-                host.TaskManager.TaskCancellationRequested += OnTaskCancellationRequested;
-                host.TaskManager.TaskCompleted += OnTaskCompleted;
-                host.TaskManager.TaskFailed += OnTaskFailed;
+                host.TaskManager.TaskStarted += (s, e) => this.SafeBeginInvoke(_ => OnTaskStarted(s, e));
+                host.TaskManager.TaskCancellationRequested += (s, e) => this.SafeBeginInvoke(_ => OnTaskCancellationRequested(s, e));
+                host.TaskManager.TaskCompleted += (s, e) => this.SafeBeginInvoke(_ => OnTaskCompleted(s, e));
+                host.TaskManager.TaskFailed += (s, e) => this.SafeBeginInvoke(_ => OnTaskFailed(s, e));
                 
                 host.TableSourceChanged += OnTableSourceChanged;
             }

@@ -85,7 +85,7 @@ public partial class TimeSeriesDiagram : XtraUserControl
     {
         // A drag may carry a single IVariable, an IVariable[], or neither.
         IVariable vr = (IVariable) e.Data?.GetData(typeof(IVariable));
-        IVariable[] vars = (IVariable[]) e.Data?.GetData(typeof(IVariable[]));
+        IVariable[] vars = DragDropHelper.GetVariables(e.Data);
         // Copy is offered only below ten variables, and only if at least one dragged multivalued
         // variable has a PropertyName not already shown. Otherwise Effect is left unchanged.
         if (_vars.Length < 10)
@@ -97,7 +97,7 @@ public partial class TimeSeriesDiagram : XtraUserControl
     private void OnDragDrop(object sender, DragEventArgs e)
     {
         IVariable vr = (IVariable) e.Data?.GetData(typeof(IVariable));
-        IVariable[] vars = (IVariable[]) e.Data?.GetData(typeof(IVariable[]));
+        IVariable[] vars = DragDropHelper.GetVariables(e.Data);
         // A single dragged variable is checked first. The array branch runs only when that check
         // fails.
         if (vr is not null && vr.IsMultivalued && _vars.All(v=>v.PropertyName != vr.PropertyName))

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using DevExpress.Utils.Extensions;
 
 namespace welveren.Forms
 {
@@ -177,7 +178,7 @@ namespace welveren.Forms
             chkSuppress.Checked = Program.registrySettings.SuppressGettingStarted;
             // The single-argument constructor leaves the timer stopped; it first starts in
             // SetCurrentStep through EnableTimer(true).
-            timer = new System.Threading.Timer(OnTimer);
+            timer = new System.Threading.Timer(s => this.SafeBeginInvoke(f => f.OnTimer(s)));
             SetCurrentStep(0);
         }
 
@@ -213,6 +214,7 @@ namespace welveren.Forms
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
+            timer.Dispose();
 
             // Runs on every way of closing, whether the Close button or the title bar, so the
             // checkbox state is always saved.

@@ -46,6 +46,8 @@ namespace DevExpress.XtraBars
         sealed class EditHost : ToolStripControlHost
         {
             internal EditHost(Control c) : base(c) { AutoSize = false; Margin = new Padding(1, 1, 1, 2); }
+            // Mono's host disposes its control even from the finalizer (a dropped bar view), when the display may be gone.
+            protected override void Dispose(bool disposing) { if (disposing) base.Dispose(true); }
         }
 
         internal override ToolStripItem CreateView(LinkContext context, LinkPersistInfo? info)

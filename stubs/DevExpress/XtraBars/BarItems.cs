@@ -367,7 +367,8 @@ namespace DevExpress.XtraBars
         sealed class Host : ToolStripControlHost
         {
             public Host(Control c) : base(c) { }
-            protected override void Dispose(bool disposing) { if (!disposing) base.Dispose(false); }
+            // Mono's host disposes its control even from the finalizer, when the display may be gone: nothing is done then.
+            protected override void Dispose(bool disposing) { }
         }
 
         internal void Attach(ToolStripDropDownItem owner)

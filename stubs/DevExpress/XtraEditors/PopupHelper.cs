@@ -7,7 +7,8 @@ namespace DevExpress.XtraEditors
         sealed class KeepAliveHost : ToolStripControlHost
         {
             public KeepAliveHost(Control c) : base(c) { AutoSize = false; Margin = Padding.Empty; Padding = Padding.Empty; }
-            protected override void Dispose(bool disposing) { if (!disposing) base.Dispose(false); }
+            // Mono's host disposes its control even from the finalizer, when the display may be gone: nothing is done then.
+            protected override void Dispose(bool disposing) { }
         }
 
         /// <summary>Opens <paramref name="content"/> below <paramref name="owner"/>; <paramref name="closed"/> runs once it closes.</summary>

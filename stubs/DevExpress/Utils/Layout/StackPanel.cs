@@ -9,8 +9,11 @@ namespace DevExpress.Utils.Layout
     /// Lays its children out one after another (in the order added) along LayoutDirection, each with its margins;
     /// a child marked stretched takes the room left over.
     /// </summary>
-    public partial class StackPanel : Panel
+    public partial class StackPanel : Panel, System.ComponentModel.ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         readonly HashSet<Control> stretched = new HashSet<Control>();
         StackPanelLayoutDirection direction;
 
