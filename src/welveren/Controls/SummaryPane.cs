@@ -238,10 +238,10 @@ public class SummaryPane : VariableListControl
     private void UpdateDisplayedValues()
     {
         // Events can come from background calculation threads, so the tree is only changed on the
-        // UI thread.
-        if (InvokeRequired)
+        // UI thread (through the window while the pane has no handle of its own, as under Mono before it is first shown).
+        if (InvokeRequired || TopLevelControl is { IsHandleCreated: true, InvokeRequired: true })
         {
-            BeginInvoke(() => UpdateDisplayedValues());
+            (IsHandleCreated ? this : TopLevelControl).BeginInvoke(() => UpdateDisplayedValues());
             return;
         }
         if (_host == null) return;

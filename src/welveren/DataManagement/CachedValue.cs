@@ -109,7 +109,7 @@ public sealed class CachedValue<T> : IDisposable where T : class
             }
 
             // Создаем promise если его еще нет
-            _nextValuePromise ??= new TaskCompletionSource<T>();
+            var promise = _nextValuePromise ??= new TaskCompletionSource<T>();
 
             // Запускаем задачу если она не выполняется
             if (_currentCalculationTask == null)
@@ -118,7 +118,8 @@ public sealed class CachedValue<T> : IDisposable where T : class
             }
 
             // All callers that arrive while the same calculation runs share this one promise.
-            return _nextValuePromise.Task;
+            // The promise is taken before the start: a calculation that ends at once clears the field.
+            return promise.Task;
         }
     }
 
@@ -177,6 +178,7 @@ public sealed class CachedValue<T> : IDisposable where T : class
 
     private void OnTaskCompleted(object? sender, TaskCompletedEventArgs e)
     {
+        T completed = null;
         lock (_lock)
         {
             if (_currentCalculationTask?.Id == e.Metadata.TaskId)
@@ -194,7 +196,7 @@ public sealed class CachedValue<T> : IDisposable where T : class
                     _nextValuePromise = null;
 
                     // Логируем в событие
-                    CalculationCompleted?.Invoke(result);
+                    completed = result;
                 }
                 else
                 {
@@ -211,6 +213,9 @@ public sealed class CachedValue<T> : IDisposable where T : class
                 _currentCalculationTask = null;
             }
         }
+        // Raised after the lock is released: a handler that waits for a lock whose holder reads Value would deadlock.
+        if (completed != null)
+            CalculationCompleted?.Invoke(completed);
     }
 
     private void OnTaskFailed(object? sender, TaskFailedEventArgs e)
