@@ -29,7 +29,7 @@ namespace DevExpress.XtraEditors
                 content.Visible = wasVisible;
                 if (home != null && !home.IsDisposed) home.Controls.Add(content);
                 closed();
-                owner.BeginInvoke(new Action(dropDown.Dispose));
+                // Not disposed: Mono's modal loop of the dialog under it may still reach the drop-down's handle.
             };
             dropDown.Show(owner, new Point(0, owner.Height));
             return dropDown;
