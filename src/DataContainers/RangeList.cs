@@ -10,8 +10,9 @@ namespace DataContainers;
 /// A sorted set of integer values kept as disjoint, non-adjacent inclusive ranges, for example
 /// {0..4, 9..9}. Count is the number of values, not of ranges, and the indexer returns the n-th
 /// value in ascending order. Ranges with first &gt; last are empty and add or remove nothing.
-/// Every member locks the list itself, the same monitor that WriteLock and <c>lock (list)</c> take,
-/// so callers can group several changes into one step.
+/// Changes lock the list itself, the same monitor that WriteLock and <c>lock (list)</c> take, so callers can
+/// group several changes into one step; every member is atomic on an inner lock, so reads never wait for such a
+/// group (a reader on another thread may be awaited while the group's events run).
 /// </summary>
 public class RangeList<T> : IReadOnlyList<T> where T : struct, IComparable<T>, IConvertible
 {
@@ -19,6 +20,7 @@ public class RangeList<T> : IReadOnlyList<T> where T : struct, IComparable<T>, I
 	private readonly List<(long first, long last)> ranges = new();
 	// Position of each range's first value among all values; rebuilt after a change.
 	private long[]? offsets;
+	private readonly object sync = new();
 
 	private static readonly Func<long, T> fromLong = CreateFromLong();
 
@@ -37,7 +39,7 @@ public class RangeList<T> : IReadOnlyList<T> where T : struct, IComparable<T>, I
 	{
 		get
 		{
-			lock (this)
+			lock (sync)
 			{
 				var o = GetOffsets();
 				return o.Length == 0 ? 0 : (int)(o[o.Length - 1] + ranges[ranges.Count - 1].last - ranges[ranges.Count - 1].first + 1);
@@ -50,7 +52,7 @@ public class RangeList<T> : IReadOnlyList<T> where T : struct, IComparable<T>, I
 	{
 		get
 		{
-			lock (this)
+			lock (sync)
 			{
 				if (index < 0 || index >= Count)
 					throw new ArgumentOutOfRangeException(nameof(index));
@@ -85,6 +87,7 @@ public class RangeList<T> : IReadOnlyList<T> where T : struct, IComparable<T>, I
 	public void Clear()
 	{
 		lock (this)
+		lock (sync)
 		{
 			ranges.Clear();
 			offsets = null;
@@ -97,7 +100,7 @@ public class RangeList<T> : IReadOnlyList<T> where T : struct, IComparable<T>, I
 	public int IndexOf(T value)
 	{
 		long v = ToLong(value);
-		lock (this)
+		lock (sync)
 		{
 			int i = FindRange(v);
 			if (i == ranges.Count || ranges[i].first > v)
@@ -154,6 +157,7 @@ public class RangeList<T> : IReadOnlyList<T> where T : struct, IComparable<T>, I
 		if (first > last)
 			return;
 		lock (this)
+		lock (sync)
 		{
 			// Ranges from i to j-1 overlap or touch first..last and are merged into one.
 			int i = FindRange(first - 1);
@@ -175,6 +179,7 @@ public class RangeList<T> : IReadOnlyList<T> where T : struct, IComparable<T>, I
 		if (first > last)
 			return;
 		lock (this)
+		lock (sync)
 		{
 			int i = FindRange(first);
 			int j = i;
@@ -226,7 +231,7 @@ public class RangeList<T> : IReadOnlyList<T> where T : struct, IComparable<T>, I
 
 	private (long first, long last)[] GetRanges()
 	{
-		lock (this)
+		lock (sync)
 			return ranges.ToArray();
 	}
 
