@@ -8,6 +8,7 @@ using System.Globalization;
 using System.IO.Compression;
 using System.Text;
 using System.Text.Json;
+using Lanvedor.Reports.Core;
 
 namespace ProductServer;
 

@@ -4,44 +4,12 @@
 // System.Text.Json defaults, names as declared, enums as numbers).
 
 using System.Text.Json.Serialization;
+using DataFileTools;
+using Lanvedor.Reports.Core;
 
 namespace ProductServer;
 
-// WIRE: what the program deserializes (Lanvedor.Reports.Core records of the program).
-
-[Flags]
-public enum ProductVersionFlags
-{
-    None = 0,
-    Free = 1,
-    State = 2,
-    Nation = 4,
-    Demo = 8
-}
-
-public enum EntityDisplayWay
-{
-    KeyAndName,
-    PreferredKey,
-    PreferredName,
-    KeyOnly,
-    NameOnly
-}
-
-/// <summary>
-/// DataFileTools.DataType of the program.
-/// </summary>
-public enum DataType
-{
-    Null = 0,
-    Byte,
-    Short,
-    Int,
-    Long,
-    Float,
-    Double,
-    String
-}
+// WIRE: what the program deserializes (Lanvedor.Reports.Core records of the program; the enums are the program's own).
 
 public sealed record SoftwareStatus(string currentVersion, PieceOfNews[] news, ProductEdition[] productEditions,
     SummaryLevelInformation[] summaryLevels, string[] purchasedProducts);

@@ -6,6 +6,7 @@ using System.Drawing.Printing;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using DevExpress.Utils;
+using DevExpress.Utils.Extensions;
 
 namespace DevExpress.TreeMap
 {
@@ -196,16 +197,7 @@ namespace DevExpress.XtraTreeMap
                 int side = Math.Min(b.Width, b.Height);
                 Render(e.Graphics, new Rectangle(b.Left, b.Top, side, side));
             };
-            try
-            {
-                using var dialog = new PrintPreviewDialog { Document = document };
-                dialog.ShowDialog(FindForm());
-            }
-            catch (InvalidPrinterException ex)
-            {
-                // No printer is set up on this machine.
-                MessageBox.Show(FindForm(), ex.Message, "Print Preview", MessageBoxButtons.OK, MessageBoxIcon.Information);
-            }
+            PrintPreview.Show(this, document);
         }
 
         protected override void OnPaint(PaintEventArgs e)

@@ -5,6 +5,7 @@ using System.Drawing.Printing;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using DevExpress.Utils;
+using DevExpress.Utils.Extensions;
 
 namespace DevExpress.XtraCharts
 {
@@ -126,16 +127,7 @@ namespace DevExpress.XtraCharts
                 e.Graphics.ScaleTransform(scale, scale);
                 Render(e.Graphics, new Rectangle(Point.Empty, size), null);
             };
-            try
-            {
-                using var dialog = new PrintPreviewDialog { Document = document };
-                dialog.ShowDialog(FindForm());
-            }
-            catch (InvalidPrinterException ex)
-            {
-                // No printer is set up on this machine.
-                MessageBox.Show(FindForm(), ex.Message, "Print Preview", MessageBoxButtons.OK, MessageBoxIcon.Information);
-            }
+            PrintPreview.Show(this, document);
         }
 
         protected override void OnPaint(PaintEventArgs e)

@@ -34,4 +34,22 @@ namespace DevExpress.Utils.Extensions
             foreach (var item in items) set.Add(item);
         }
     }
+
+    /// <summary>The print preview of the chart controls.</summary>
+    internal static class PrintPreview
+    {
+        internal static void Show(Control owner, System.Drawing.Printing.PrintDocument document)
+        {
+            try
+            {
+                using var dialog = new PrintPreviewDialog { Document = document };
+                dialog.ShowDialog(owner.FindForm());
+            }
+            catch (System.Drawing.Printing.InvalidPrinterException ex)
+            {
+                // No printer is set up on this machine.
+                MessageBox.Show(owner.FindForm(), ex.Message, "Print Preview", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+        }
+    }
 }
