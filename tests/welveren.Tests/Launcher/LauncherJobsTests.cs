@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
@@ -147,6 +148,45 @@ public class LauncherJobsTests(ServerFixture fixture) : LauncherTest(fixture)
         Field<MainFormLeftPane>(main, "leftPane").FillProductList();
         Assert.Equal(path, PathOf("SAMPLE2020"));
         Assert.Equal("Up-to-date", Rows(main)[0].Item3);
+    });
+
+    [Fact]
+    public void ADemoArchiveUnderAKeyTheServerDoesNotListOpensInDemoMode() => Ui.Run(() =>
+    {
+        Install("SAMPLE2020_DEMO", "chkTypeFull");
+        var path = Path.Combine(dir, "attached.rac");
+        File.Copy(PathOf("SAMPLE2020_DEMO")!, path);
+        using (var zip = ZipFile.Open(path, ZipArchiveMode.Update))
+        {
+            var entry = zip.GetEntry("manifest.json")!;
+            string manifest;
+            using (var reader = new StreamReader(entry.Open()))
+                manifest = reader.ReadToEnd();
+            entry.Delete();
+            using var writer = new StreamWriter(zip.CreateEntry("manifest.json").Open());
+            writer.Write(manifest.Replace("\"SAMPLE2020_DEMO\"", "\"SAMPLE2019\""));
+        }
+        Program.registrySettings.SuppressGettingStarted = true;
+        Program.AttachFile(path);
+        foreach (var reload in new[] { false, true })
+        {
+            if (reload)
+                Program.ActualizeVersionInfo();   // the server's schema does not know the key
+            var form = Program.LaunchProduct("SAMPLE2019")!;
+            try
+            {
+                Ui.Pump();
+                Assert.Equal("SAMPLE2019", RequestHost.Instance.Manifest.versionKey);
+                using var dialogs = new Dialogs().ThenMessage();
+                Call(form, "OnExport", null, null);
+                dialogs.Wait();
+                Assert.Equal(["Export is not allowed in the Demo mode."], dialogs.Messages);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
     });
 
     [Fact]

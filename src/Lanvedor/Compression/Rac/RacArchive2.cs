@@ -3,6 +3,8 @@ using System.IO.Compression;
 namespace Lanvedor.Compression.Rac;
 
 /// <summary>
+/// Stand-in written for this project: the maker's own archive format can't be had, so the maker's
+/// real .rac files won't open here.
 /// A random access compression archive, kept as a zip container. Entries are listed sorted
 /// ordinally by name; each Open() gives an independent, seekable copy of the entry's data, so
 /// several entries can be read at once.
