@@ -573,7 +573,7 @@ namespace MiscUtils {
                 num /= num2;
                 num4++;
             }
-            if (num4 > 2) {
+            if (num4 >= 2) {
                 return $"{(decimal)size / num3:F2} {(usePowerOfTwo ? names2 : names)[num4]}";
             }
             return $"{num} {(usePowerOfTwo ? names2 : names)[num4]}";

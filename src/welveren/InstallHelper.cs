@@ -236,6 +236,7 @@ namespace welveren {
                         throw new Exception(response.ReasonPhrase);
 
                     using Stream source = response.Content.ReadAsStream();
+                    Directory.CreateDirectory(Path.GetDirectoryName(task.targetFile));
                     using (FileStream target = new(task.targetFile, FileMode.Create)) {
                         var bytesRead = 0;
                         var remainingBytes = response.Content.Headers.ContentLength ?? size;
@@ -249,7 +250,8 @@ namespace welveren {
                         }
                     }
 
-                    if (useBak) {
+                    // An old archive that could not be opened (an invalid file) has nothing to keep.
+                    if (useBak && rac != null) {
                         using var target = RacFile2.OpenWrite(task.targetFile);
                         using var saved = RacFile2.OpenRead(bak);
                         target.Merge(saved, true, name => !LanvedorReportsUtils.TestEntryName(name, disallowedFilePatterns));
@@ -319,6 +321,7 @@ namespace welveren {
                     if (!response.IsSuccessStatusCode)
                         throw new Exception(response.ReasonPhrase);
 
+                    Directory.CreateDirectory(Path.GetDirectoryName(task.targetFile));
                     using (Stream source = response.Content.ReadAsStream())
                     using (FileStream target = new(task.targetFile, FileMode.Create)) {
                         var bytesRead = 0;

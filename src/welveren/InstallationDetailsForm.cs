@@ -586,7 +586,9 @@ public partial class InstallationDetailsForm : XtraForm
                 var updateFile = t.Any(c => c.mapInst);
 
                 return new InstallMapTask(id, oldFile, updateFile);
-            })]
+            })
+            // As on uninstall, a map that another installed version uses is not removed.
+            .Where(task => task.install || GetNumberOfProductsUsingTheFile(task.summaryLevelId) == 0)]
     );
 
     private IEnumerable<(NodeData data, bool dataInst, bool mapInst)> NodeDataCollection

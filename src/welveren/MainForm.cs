@@ -1,6 +1,5 @@
 namespace welveren
 {
-    using DevExpress.Utils.Extensions;
     using DevExpress.XtraBars;
     using DevExpress.XtraEditors;
     using DevExpress.XtraSplashScreen;
@@ -78,10 +77,11 @@ namespace welveren
         /// <param name="ver">The version to run.</param>
         private void OnRun(object? sender, ProductVersion ver)
         {
-            // The close is queued rather than done now, so the launch below runs first and the
-            // event handler returns before the form goes away.
-            this.SafeBeginInvoke(_ => this.Close());
+            // The product is launched before this form closes, as Product > Run does. A queued
+            // close would run inside the viewer's Quick Tour, while this form is disabled, and be
+            // ignored (Mono).
             Program.LaunchProduct(ver.key);
+            this.Close();
         }
 
         /// <summary>

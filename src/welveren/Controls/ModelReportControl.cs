@@ -63,6 +63,7 @@ namespace welveren.Controls
 			OnStyleChanged(null, EventArgs.Empty);
 
 			UserLookAndFeel.Default.StyleChanged += OnStyleChanged;
+			Disposed += (_, _) => UserLookAndFeel.Default.StyleChanged -= OnStyleChanged;
 			// Started without awaiting; SetModel reads CoreWebView2 and needs this to have
 			// finished first.
 			webView21.EnsureCoreWebView2Async();

@@ -45,6 +45,7 @@ namespace welveren.Controls {
             // skin change is raised.
             Default_StyleChanged(null, EventArgs.Empty);
             DevExpress.LookAndFeel.UserLookAndFeel.Default.StyleChanged += Default_StyleChanged;
+            Disposed += (_, _) => DevExpress.LookAndFeel.UserLookAndFeel.Default.StyleChanged -= Default_StyleChanged;
         }
 
         void Default_StyleChanged(object? sender, EventArgs e) {

@@ -13,10 +13,10 @@ namespace DevExpress.LookAndFeel
         /// <summary>The look and feel in force: always the default one (no per-control skins here).</summary>
         public UserLookAndFeel ActiveLookAndFeel => Default;
 
-        internal string SkinName => Default.skinName;
-        internal string ActiveSvgPaletteName => Default.paletteName;
+        public string SkinName => Default.skinName;
+        public string ActiveSvgPaletteName => Default.paletteName;
 
-        internal void SetSkinStyle(string skinName, string paletteName)
+        public void SetSkinStyle(string skinName, string paletteName)
         {
             var d = Default;
             if (d.skinName == skinName && d.paletteName == paletteName) return;

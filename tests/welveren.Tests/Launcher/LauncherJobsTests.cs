@@ -1,10 +1,13 @@
 using System.Windows.Forms;
+using DevExpress.LookAndFeel;
+using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
 using Lanvedor.Compression.Rac;
 using Lanvedor.Reports;
 using Lanvedor.Reports.Forms;
 using welveren.Controls;
+using welveren.Forms;
 using Xunit;
 
 namespace welveren.Tests.Launcher;
@@ -44,30 +47,44 @@ public class LauncherJobsTests(ServerFixture fixture) : LauncherTest(fixture)
     });
 
     [Fact]
-    public void InstallDownloadsTheArchiveAndMapsOfTheProfile() => Ui.Run(() =>
+    public void InstallDownloadsTheArchiveAndMapsOfTheProfileIntoNewFoldersAndASecondVersionKeepsThem() => Ui.Run(() =>
     {
         using var main = OpenLauncher();
-        using var dialogs = new Dialogs().Then<InstallationDetailsForm>(f => Choose(f, "chkTypeFull")).ThenMessage();
+        using var dialogs = new Dialogs().Then<InstallationDetailsForm>(f =>
+        {
+            // Folders that do not exist yet, as typed in the dialog.
+            Control<ButtonEdit>(f, "txDataFiles").Text = Path.Combine(dir, "New", "Data");
+            Control<ButtonEdit>(f, "txMapFiles").Text = Path.Combine(dir, "New", "Map");
+            Choose(f, "chkTypeFull");
+        }).ThenMessage();
         Call(main, "DoInstall", Ver("SAMPLE2020"));
         dialogs.Wait();
         Assert.Equal(["Installation complete."], dialogs.Messages);
-        Assert.Equal(Path.Combine(dir, "Data", "SAMPLE2020.rac"), PathOf("SAMPLE2020"));
+        Assert.Equal(Path.Combine(dir, "New", "Data", "SAMPLE2020.rac"), PathOf("SAMPLE2020"));
         Assert.True(Parts(PathOf("SAMPLE2020")!, "ST") > 0 && Parts(PathOf("SAMPLE2020")!, "CO") > 0);
-        Assert.True(File.Exists(Path.Combine(dir, "Map", "ST.rac")) && File.Exists(Path.Combine(dir, "Map", "CO.rac")));
-        Assert.Equal(Path.Combine(dir, "Map", "CO.rac"), PathOf("CO"));
+        Assert.True(File.Exists(Path.Combine(dir, "New", "Map", "ST.rac")) && File.Exists(Path.Combine(dir, "New", "Map", "CO.rac")));
+        Assert.Equal(Path.Combine(dir, "New", "Map", "CO.rac"), PathOf("CO"));
         Assert.Equal("Up-to-date", Rows(main)[0].Item3);
+        // The Minimal profile of another version leaves out the States map, which the first still uses.
+        Install("SAMPLE2020_DEMO", "chkTypeMin");
+        Assert.Equal(Path.Combine(dir, "New", "Map", "ST.rac"), PathOf("ST"));
+        Assert.True(File.Exists(PathOf("ST")));
     });
 
     [Theory]
-    [InlineData("chkTypeFull", "chkTypeMin")]
-    [InlineData("chkTypeMin", "chkTypeFull")]
-    public void ChangeAddsOrRemovesAPartWithItsMap(string from, string to) => Ui.Run(() =>
+    [InlineData("chkTypeFull", "chkTypeMin", false)]
+    [InlineData("chkTypeMin", "chkTypeFull", false)]
+    [InlineData("chkTypeMin", "chkTypeMin", true)]
+    public void ChangeAddsOrRemovesAPartWithItsMapOrRepairsAnInvalidFile(string from, string to, bool invalid) => Ui.Run(() =>
     {
         Install("SAMPLE2020", from);
+        if (invalid)
+            File.WriteAllText(PathOf("SAMPLE2020")!, "not an archive");
         using var main = OpenLauncher();
         using var dialogs = new Dialogs().Then<InstallationDetailsForm>(f => Choose(f, to)).ThenMessage();
         Call(main, "DoInstall", Ver("SAMPLE2020"));
         dialogs.Wait();
+        Assert.Equal(["Installation complete."], dialogs.Messages);
         bool added = to == "chkTypeFull";
         Assert.Equal(added, Parts(PathOf("SAMPLE2020")!, "ST") > 0);
         Assert.True(Parts(PathOf("SAMPLE2020")!, "CO") > 0);
@@ -114,16 +131,23 @@ public class LauncherJobsTests(ServerFixture fixture) : LauncherTest(fixture)
     });
 
     [Theory]
-    [InlineData("SAMPLE2020", false)]
-    [InlineData("SAMPLE2020_DEMO", true)]
-    public void RunOpensTheInstalledProductInTheViewerADemoVersionInDemoMode(string key, bool demo) => Ui.Run(() =>
+    [InlineData("SAMPLE2020", false, true)]
+    [InlineData("SAMPLE2020_DEMO", true, false)]
+    public void RunOpensTheInstalledProductInTheViewerADemoVersionInDemoMode(string key, bool demo, bool fromLauncher) => Ui.Run(() =>
     {
         Install(key, "chkTypeFull");
-        Program.registrySettings.SuppressGettingStarted = true;
-        var form = Program.Start([key]);
+        // From the launcher's right pane, with the Quick Tour showing; else from a shortcut (the key as argument).
+        Program.registrySettings.SuppressGettingStarted = !fromLauncher;
+        using var main = fromLauncher ? OpenLauncher() : null;
+        using var dialogs = fromLauncher ? new Dialogs().Then<QuickTourForm>(f => f.Close()) : new Dialogs();
+        var form = fromLauncher ? null : Program.Start([key]);
+        if (main != null)
+            Call(main, "OnRun", null, Ver(key));
+        form ??= RequestHost.Instance.Form;
         try
         {
-            Ui.Pump();
+            dialogs.Wait();
+            Assert.True(main?.IsDisposed ?? true);
             Assert.IsType<DefaultForm>(form);
             Assert.Same(form, RequestHost.Instance.Form);
             Assert.Equal(key, RequestHost.Instance.Manifest.versionKey);
@@ -154,27 +178,34 @@ public class LauncherJobsTests(ServerFixture fixture) : LauncherTest(fixture)
     {
         var logins = new List<string?>();
         EventHandler<string?> onLogin = (_, name) => logins.Add(name);
-        static void Answer(QueryCredentialsForm f, string password)
+        static void Answer(QueryCredentialsForm f, string user, string password)
         {
             var boxes = f.Controls.OfType<TextBox>().ToArray();
-            (boxes[0].Text, boxes[1].Text) = ("demo", password);
+            (boxes[0].Text, boxes[1].Text) = (user, password);
             f.AcceptButton.PerformClick();
         }
         Program.Login += onLogin;
         try
         {
-            using var dialogs = new Dialogs().Then<QueryCredentialsForm>(f => Answer(f, "wrong")).Then<QueryCredentialsForm>(f => Answer(f, "demo"));
+            using var dialogs = new Dialogs().Then<QueryCredentialsForm>(f => Answer(f, "demo", "wrong")).Then<QueryCredentialsForm>(f => Answer(f, "demo", "demo"))
+                .Then<QueryCredentialsForm>(f => Answer(f, "", "demo"));
             Assert.Throws<UnauthorizedAccessException>(Program.ReloadVersionInfo);
             Assert.NotEmpty(QueryCredentialsForm.ErrorMessage);
             Assert.Null(Program.registrySettings.UserName);
             Program.ReloadVersionInfo();
-            dialogs.Wait();
             Assert.Equal("demo", Program.registrySettings.UserName);
             Program.ActualizeVersionInfo();
             Program.LogOut();
             Assert.Null(Program.registrySettings.UserName ?? Program.registrySettings.Hash);
             Assert.Null(Program.ReadStatus());
             Assert.Equal(["demo", null], logins);
+            // Clicking the user name asks again; an empty name stays logged out.
+            using var main = OpenLauncher();
+            Call(main, "OnMenuLogin", null, null);
+            dialogs.Wait();
+            Assert.Null(Program.registrySettings.UserName ?? Program.registrySettings.Hash);
+            Assert.Null(logins.Last());
+            Assert.Equal("Log In", Field<BarButtonItem>(main, "menuLogin").Caption);
         }
         finally
         {
@@ -238,6 +269,36 @@ public class LauncherJobsTests(ServerFixture fixture) : LauncherTest(fixture)
         Assert.Equal(Path.Combine(dir, "D2"), Program.registrySettings.DataFilesLocation);
         Assert.Equal(Path.Combine(dir, "M2"), Program.registrySettings.MapFilesLocation);
         Assert.True(Program.registrySettings.AutoCheckForUpdates);
+    });
+
+    [Fact]
+    public void TheSkinIsKeptForTheNextStartAndChangesAfterAViewerClosed() => Ui.Run(() =>
+    {
+        static ToolStripItem Menu(Form form, params string[] path)
+        {
+            ToolStripItem item = null!;
+            foreach (var text in path)
+                item = (item is ToolStripDropDownItem d ? d.DropDownItems : form.MainMenuStrip!.Items).Cast<ToolStripItem>().Single(i => i.Text == text);
+            return item;
+        }
+        Install("SAMPLE2020", "chkTypeMin");
+        (Program.registrySettings.SkinName, Program.registrySettings.PaletteName) = ("Bezier", "Dark");
+        Program.registrySettings.SuppressGettingStarted = true;
+        try
+        {
+            Program.Start(["SAMPLE2020"])!.Close();
+            Assert.Equal(("Bezier", "Dark"), (UserLookAndFeel.Default.SkinName, UserLookAndFeel.Default.ActiveSvgPaletteName));
+            using var main = OpenLauncher();
+            Menu(main, "&View", "&Skin", "Skin", "WXI").PerformClick();
+            Menu(main, "&View", "&Skin", "Palette", "Light").PerformClick();
+            Assert.Equal(("WXI", "Light"), (Program.registrySettings.SkinName, Program.registrySettings.PaletteName));
+            var handlers = (Delegate)typeof(UserLookAndFeel).GetField("StyleChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(UserLookAndFeel.Default)!;
+            Assert.DoesNotContain(handlers.GetInvocationList(), h => h.Target is Control { IsDisposed: true });
+        }
+        finally
+        {
+            UserLookAndFeel.Default.SetSkinStyle("Basic", "Default");
+        }
     });
 
     [Fact]

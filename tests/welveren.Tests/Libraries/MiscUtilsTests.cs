@@ -29,6 +29,8 @@ public class MiscUtilsTests
     [Theory]
     [InlineData(0UL, false, "0 bytes")]
     [InlineData(1500UL, false, "1 KB")]
+    [InlineData(1900000UL, false, "1.90 MB")]
+    [InlineData(1536000UL, true, "1.46 MiB")]
     [InlineData(1610612736UL, true, "1.50 GiB")]
     public void FormatDataSize(ulong size, bool pow2, string expected) =>
         Assert.Equal(expected, Util.FormatDataSize(size, pow2).Replace(',', '.'));
