@@ -1,5 +1,6 @@
 namespace welveren
 {
+    using DevExpress.Utils.Extensions;
     using DevExpress.XtraBars;
     using DevExpress.XtraEditors;
     using DevExpress.XtraSplashScreen;

@@ -58,16 +58,17 @@ namespace welveren.Controls {
             textEditPainter = (TextEditPainter)textEdit.CreatePainter();
             memoEditInfo = (MemoEditViewInfo)memoEdit.CreateViewInfo();
             treeList.OptionsBehavior.AutoNodeHeight = false;
-            EventHandler onStyleChanged = (_, _) => {
-                // The cached view infos are used only for measuring, so they must copy the
-                // editors' current appearance, or heights would be calculated with old fonts.
-                textEditInfo.Appearance.Assign(textEdit.Appearance);
-                memoEditInfo.Appearance.Assign(memoEdit.Appearance);
-                this.treeListGraphics?.Dispose();
-                this.treeListGraphics = this.treeList.CreateGraphics();
-            };
-            // The default look and feel outlives the pane (a viewer that was closed).
-            DevExpress.LookAndFeel.UserLookAndFeel.Default.StyleChanged += onStyleChanged;
+            // The default look and feel outlives the pane: the handler leaves when the pane is disposed.
+            EventHandler onStyleChanged;
+            DevExpress.LookAndFeel.UserLookAndFeel.Default.StyleChanged += onStyleChanged =
+                (_, _) => {
+                    // The cached view infos are used only for measuring, so they must copy the
+                    // editors' current appearance, or heights would be calculated with old fonts.
+                    textEditInfo.Appearance.Assign(textEdit.Appearance);
+                    memoEditInfo.Appearance.Assign(memoEdit.Appearance);
+                    this.treeListGraphics?.Dispose();
+                    this.treeListGraphics = this.treeList.CreateGraphics();
+                };
             this.Disposed += (_, _) => DevExpress.LookAndFeel.UserLookAndFeel.Default.StyleChanged -= onStyleChanged;
 
             // Bursts of host events within 50 ms are merged into a single rebuild.
