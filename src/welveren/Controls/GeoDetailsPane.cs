@@ -58,7 +58,9 @@ namespace welveren.Controls {
             textEditPainter = (TextEditPainter)textEdit.CreatePainter();
             memoEditInfo = (MemoEditViewInfo)memoEdit.CreateViewInfo();
             treeList.OptionsBehavior.AutoNodeHeight = false;
-            DevExpress.LookAndFeel.UserLookAndFeel.Default.StyleChanged +=
+            // The default look and feel outlives the pane: the handler leaves when the pane is disposed.
+            EventHandler onStyleChanged;
+            DevExpress.LookAndFeel.UserLookAndFeel.Default.StyleChanged += onStyleChanged =
                 (_, _) => {
                     // The cached view infos are used only for measuring, so they must copy the
                     // editors' current appearance, or heights would be calculated with old fonts.
@@ -67,6 +69,7 @@ namespace welveren.Controls {
                     this.treeListGraphics?.Dispose();
                     this.treeListGraphics = this.treeList.CreateGraphics();
                 };
+            this.Disposed += (_, _) => DevExpress.LookAndFeel.UserLookAndFeel.Default.StyleChanged -= onStyleChanged;
 
             // Bursts of host events within 50 ms are merged into a single rebuild.
             this.updateDebouncer = new Debouncer<UpdateValuesStrategy>(
