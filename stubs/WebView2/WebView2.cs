@@ -89,7 +89,8 @@ namespace Microsoft.Web.WebView2.WinForms
             s = Regex.Replace(s, @"\s+", " ");
             s = Regex.Replace(s, @"<\s*(br|/p|/div|/h[1-6]|/tr|/li|/table|/ul|/ol)\b[^>]*>", "\r\n", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"<\s*/t[dh]\s*>", "\t", RegexOptions.IgnoreCase);
-            s = Regex.Replace(s, @"<[^>]*>", string.Empty);
+            // Only a tag goes: a '<' not followed by a letter, '/', '!' or '?' is text, as in "< 0.001".
+            s = Regex.Replace(s, @"<[A-Za-z/!?][^>]*>", string.Empty);
             s = WebUtility.HtmlDecode(s);
             return string.Join("\r\n", s.Split(new[] { "\r\n" }, StringSplitOptions.None).Select(l => l.Trim()).Where((l, i) => l.Length > 0 || i == 0));
         }

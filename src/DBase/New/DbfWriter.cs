@@ -16,6 +16,11 @@ public sealed class DbfWriter : IDisposable
     /// until Close.
     /// </summary>
     private bool _headerWritten;
+    /// <summary>
+    /// Set by the first Close, after which Close does nothing: it leaves the stream at the end of
+    /// the rewritten header, where a second end marker would overwrite record 0.
+    /// </summary>
+    private bool _closed;
 
     /// <summary>
     /// Gets the schema describing the file that will be written.
@@ -97,6 +102,10 @@ public sealed class DbfWriter : IDisposable
     /// </summary>
     public void Close()
     {
+        if (_closed) {
+            return;
+        }
+        _closed = true;
         // Ensures an empty table still gets a valid header before the end marker.
         if (!_headerWritten) {
             // If no records were written, we still need to write the header.
@@ -123,8 +132,8 @@ public sealed class DbfWriter : IDisposable
     /// </summary>
     public void Dispose()
     {
-        // Close is not guarded against repeat calls, so calling Close and then Dispose writes the
-        // end marker twice.
+        // Close does nothing once it has run, so Close and then Dispose leave the file as the
+        // first Close left it.
         Close();
         if (!_leaveOpen) {
             _stream.Dispose();

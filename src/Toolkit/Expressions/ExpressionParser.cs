@@ -74,7 +74,7 @@ public class ExpressionParser
 
             // Multiplicative
             ["*"] = (4, Associativity.Left, WrapBinary((token, left, right) => PromoteNumeric(token, Multiply, left, right))),
-            ["/"] = (4, Associativity.Left, WrapBinary((token, left, right) => PromoteNumeric(token, Divide, left, right))),
+            ["/"] = (4, Associativity.Left, WrapBinary(HandleDivide)), // Real division, even of two integers
             ["\\"] = (4, Associativity.Left, WrapBinary((token, left, right) => RequireIntegral(token, Divide, left, right))), // Integer division
             ["%"] = (4, Associativity.Left, WrapBinary((token, left, right) => PromoteNumeric(token, Modulo, left, right))),   // Modulo
 
@@ -524,6 +524,20 @@ public class ExpressionParser
         }
 
         return PromoteNumeric(token, Add, left, right);
+    }
+
+    private static Expression HandleDivide(Token token, Expression left, Expression right)
+    {
+        UnifyOperandTypesForNull(ref left, ref right);
+
+        // "/" divides as real numbers, so 7 / 2 gives 3.5: two integral operands (byte, short,
+        // int, long) are divided as double, or double? if either is nullable. "\" is the integer
+        // division.
+        static bool IsIntegral(Type t) => TypePromotionOrder.IndexOf(GetUnderlyingType(t)) is >= 0 and <= 3;
+        if (IsIntegral(left.Type) && IsIntegral(right.Type))
+            left = Convert(left, IsNullable(left.Type) || IsNullable(right.Type) ? typeof(double?) : typeof(double));
+
+        return PromoteNumeric(token, Divide, left, right);
     }
 
     private static Expression HandlePower(Token token, Expression left, Expression right)

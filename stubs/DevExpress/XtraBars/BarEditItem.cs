@@ -168,7 +168,10 @@ namespace DevExpress.XtraBars
             view.Available = IsShown && (info?.Visible ?? true);
             view.ToolTipText = Utils.HtmlText.Strip(Hint);
             if (view is ToolStripControlHost h)
+            {
+                h.Control.Visible = view.Available;   // Mono's status strip still shows the hosted control of an item not available
                 foreach (Control c in h.Control.Controls) EditorToolTip(c, Hint);
+            }
         }
 
         static ToolTip? tip;

@@ -120,6 +120,8 @@ namespace DevExpress.XtraEditors
         public TrackBarControl()
         {
             properties.PropertiesChanged += (s, e) => Apply();
+            // The event, not an OnValueChanged override: Mono's TrackBar raises ValueChanged without calling OnValueChanged.
+            ValueChanged += (s, e) => OnTrackValueChanged();
             Apply();
         }
 
@@ -165,9 +167,8 @@ namespace DevExpress.XtraEditors
             properties.RaiseEditValueChanged(this);
         }
 
-        protected override void OnValueChanged(EventArgs e)
+        void OnTrackValueChanged()
         {
-            base.OnValueChanged(e);
             if (!applying) wanted = base.Value;
             if (properties.ShowValueToolTip) EditorToolTips.Set(this, (string.IsNullOrEmpty(toolTip) ? "" : toolTip + "\n\n") + "Value: " + base.Value);
             OnEditValueChanged();

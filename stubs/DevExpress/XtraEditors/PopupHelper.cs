@@ -6,7 +6,7 @@ namespace DevExpress.XtraEditors
     {
         sealed class KeepAliveHost : ToolStripControlHost
         {
-            public KeepAliveHost(Control c) : base(c) { AutoSize = false; Margin = Padding.Empty; Padding = Padding.Empty; }
+            public KeepAliveHost(Control c) : base(c) { AutoSize = false; Margin = Padding.Empty; Padding = Padding.Empty; ControlAlign = ContentAlignment.TopLeft; }
             // Mono's host disposes its control even from the finalizer, when the display may be gone: nothing is done then.
             protected override void Dispose(bool disposing) { }
         }
@@ -20,10 +20,15 @@ namespace DevExpress.XtraEditors
             content.Visible = true;
             content.Size = size;
             var host = new KeepAliveHost(content) { Size = size };
+            // The content may grow once shown (AutoScaleMode.Font scales it to the drop-down's font): it stays at the top
+            // left and the host follows its size, so that none of it, its first row above all, is cut off.
+            EventHandler follow = (s, e) => host.Size = content.Size;
+            content.SizeChanged += follow;
             var dropDown = new ToolStripDropDown { Padding = Padding.Empty, AutoSize = true, DropShadowEnabled = false };
             dropDown.Items.Add(host);
             dropDown.Closed += (s, e) =>
             {
+                content.SizeChanged -= follow;
                 dropDown.Items.Remove(host);
                 dropDown.Controls.Remove(content);
                 content.Visible = wasVisible;

@@ -202,7 +202,8 @@ namespace DevExpress.XtraGrid.Views.Grid
         public event EventHandler? Layout;
 
         internal override bool AutoPopulateColumns => OptionsBehavior.AutoPopulateColumns;
-        internal override bool FindFilters => findPanelVisible && OptionsFind.Behavior == FindPanelBehavior.Filter;
+        // DevExpress filters by default; only Search highlights.
+        internal override bool FindFilters => findPanelVisible && OptionsFind.Behavior != FindPanelBehavior.Search;
 
         #region updates
 
@@ -489,7 +490,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
             // Rows.
             var rows = DisplayRows;
-            var terms = findPanelVisible && OptionsFind.Behavior != FindPanelBehavior.Filter ? FindTerms() : Array.Empty<string>();
+            var terms = findPanelVisible && !FindFilters ? FindTerms() : Array.Empty<string>();
             int totalWidth = TotalColumnWidth(b.Width);
             int y = RowsTop;
             for (int i = topRow; i < rows.Count && y < b.Bottom; i++, y += RowHeight)

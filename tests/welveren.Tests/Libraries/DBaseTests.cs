@@ -79,6 +79,24 @@ public class DBaseTests
 	}
 
 	[Fact]
+	public void DbfWriter_ClosedThenDisposedLeavesTheFileAsCloseLeftIt()
+	{
+		using var ms = new MemoryStream();
+		using (var w = new DbfWriter(ms, Schema(), leaveOpen: true))
+		{
+			w.Write("ab", "1.5");
+			w.Write("cd", "22.0");
+			w.Close();
+		}
+		ms.Position = 0;
+		using var table = new DbfTable(ms, DbfSchema.Read(ms), leaveOpen: true);
+		Assert.Equal(new[] { "ab|1.5", "cd|22.0" }, table.Select(r => string.Join("|", r)).ToArray());
+		var bytes = ms.ToArray();
+		Assert.Equal(new byte[] { 0x20, 0x1A }, new[] { bytes[table.Schema.HeaderSize], bytes.Last() });   // record 0 valid, one end marker
+		Assert.Equal(table.Schema.HeaderSize + 2 * table.Schema.RecordSize + 1, bytes.Length);
+	}
+
+	[Fact]
 	public void DbfReadWriteTable_UpdatesAndAppendsInPlace()
 	{
 		using var ms = new MemoryStream();

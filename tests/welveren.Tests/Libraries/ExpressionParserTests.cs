@@ -56,12 +56,22 @@ public class ExpressionParserTests
     [InlineData("1 + 2 * 3", 7)]
     [InlineData("2 ^ 3 ^ 2", 512.0)]      // right-associative power
     [InlineData("7 \\ 2", 3)]             // integer division
+    [InlineData("7 / 2", 3.5)]            // real division, even of two integers
     [InlineData("10 % 4 - -1", 3)]
     [InlineData("1 < 2 & !(3 <> 3)", true)]
     [InlineData("\"a\" + ToUpper(\"b\")", "aB")]
     [InlineData("Max(2, 5.5)", 5.5)]
     public void OperatorsAndFunctionsEvaluate(string expression, object expected) =>
         Assert.Equal(expected, Convert.ChangeType(Evaluate(Parser().Analyze(expression, Meta), new()), expected.GetType()));
+
+    [Fact]
+    public void DivisionOfIntegralColumnsIsReal()
+    {
+        var plan = Parser().Analyze("[B] * 100 / 8", Meta);   // B is an int column
+        Assert.Equal(typeof(double), plan.ResultType);
+        Assert.Equal(16, plan.Scale);
+        Assert.Equal(87.5, Evaluate(plan, new() { ["B"] = 7 }));
+    }
 
     [Fact]
     public void AggregateCallsBecomeSeparateInputs()

@@ -145,15 +145,26 @@ public class ViewerJobTests
         product.Ui(() => Pane<BarEditItem>("barComboTimeSeries").EditValue = "2018");
         Assert.Equal(0, Host.SelectedTimeSeries);
         Assert.Equal("12,450", Column("POP")[0]);
+        string[] Levels() => product.Ui(() => Pane<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>("repComboSumLevel").Items.Cast<object>().Select(i => i.ToString()!).ToArray());
+        // The simple view holds the default level, Counties: the window opens with Core Geographies, and turned off
+        // and on again at Counties it keeps Counties.
+        Assert.Equal(true, product.Ui(() => Pane<BarEditItem>("barCheckView").EditValue));
+        product.Ui(() => Pane<BarEditItem>("barCheckView").EditValue = false);
+        Assert.Equal(["States", "    Counties"], Levels());
+        product.Ui(() => Pane<BarEditItem>("barCheckView").EditValue = true);
+        product.Idle();
+        Assert.Equal(["States", "Counties"], Levels());
+        Assert.Equal(("CO", "Counties"), (Host.TableSource.sl, product.Ui(() => Pane<BarEditItem>("barComboSumLevel").EditValue?.ToString())));
         var items = product.Ui(() => Pane<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>("repComboSumLevel").Items.Cast<object>().ToArray());
         product.Ui(() => Pane<BarEditItem>("barComboSumLevel").EditValue = items.First(i => i.ToString()!.Contains("States")));
         product.Idle();
         Assert.Equal("ST", Host.TableSource.sl);
         Assert.Equal(["Northland", "Southland"], Column("NAME"));
         Assert.Equal(2, product.Ui(() => Get<TreeList>(Pane<GeoPane>("geoPane"), "tvGeos").Nodes.Count));
-        product.Ui(() => Pane<BarEditItem>("barCheckView").EditValue = true);
-        Assert.Single(product.Ui(() => Pane<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>("repComboSumLevel").Items.Cast<object>().ToArray()));
         product.Ui(() => Pane<BarEditItem>("barCheckView").EditValue = false);
+        Assert.Equal(["States", "    Counties"], Levels());
+        Assert.Equal("States", product.Ui(() => Pane<BarEditItem>("barComboSumLevel").EditValue?.ToString()));
+        product.Ui(() => Pane<BarEditItem>("barCheckView").EditValue = true);
     }
 
     [Fact]
@@ -212,6 +223,9 @@ public class ViewerJobTests
         product.Ui(() => Pane<BarButtonItem>("barButtonShowFindPanel").Down = true);
         Run(Form, "OnShowFindPanel", "barButtonShowFindPanel");
         Assert.True(product.Ui(() => Grid.IsFindPanelVisible && Pane<BarItem>("barButtonFindPanelModeFind").Enabled));
+        product.Call(Grid, "SetFindText", "ir");
+        Assert.Equal(["Birch", "Fairview"], Column("NAME"));   // filters, as Filter Mode shows
+        product.Call(Grid, "SetFindText", "");
         Run(Form, "OnToggleSparklinesItemClick", "menuToggleSparklines");
         Assert.True(Host.ShowSparklines);
         Assert.Equal(["POP"], Get<HashSet<string>>(Pane<DataPane>("dataPane"), "sparklines"));
@@ -238,7 +252,7 @@ public class ViewerJobTests
         Assert.False(Expression(() => Run(Form, "OnAddCalculatedColumn", "barButtonCalcCol"), "[POPM] / ("));
         Assert.True(Expression(() => Run(Form, "OnAddCalculatedColumn", "barButtonCalcCol"), "[POPM] * 100 / [POP]"));
         Assert.Equal("CALC0001", VisibleColumns().Last());
-        Assert.Equal("49", Column("CALC0001")[0]);
+        Assert.Equal("49.593877", Column("CALC0001")[0]);   // 6,350 * 100 / 12,804, divided as real numbers
         var calc = (CalculatedVariable)Host.GetVariable("CALC0001");
         Assert.True(Expression(() => Menu([new List<IVariable> { calc }], typeof(DataPane), "Edit"), "Percentile([POP], 50)"));
         Assert.Equal("17,355", Column("CALC0001")[1]);
@@ -255,19 +269,37 @@ public class ViewerJobTests
         Assert.Equal("12,804", Column(VisibleColumns().Last())[0]);
     }
 
+    /// <summary>The rows of a DBF file, numbers as the invariant culture writes them.</summary>
+    private static string[][] DbfRows(Stream stream)
+    {
+        using var dbf = new DBase.DbfIn("t.dbf", stream);
+        return [dbf.Columns(), .. dbf.Records().Select(r => r.Select(Number).ToArray())];
+    }
+
+    private static string Number(string text)
+        => double.TryParse(text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture, out var d) ? d.ToString(System.Globalization.CultureInfo.InvariantCulture) : text;
+
     [Fact]
     public void Export_WritesCsvDbfAndShapefileOfTheShownRows()
     {
-        Host.ApplyCountSelection(["NAME", "POP"]);
+        Host.ApplyCountSelection(["NAME", "POP", "MEDINC"]);
         Host.ApplyGeoSelection(["01003", "02003"]);
         product.Idle();
+        // The table as shown, and the same rows read back from each export.
+        string[][] table = [VisibleColumns(), .. Enumerable.Range(0, 2).Select(r => VisibleColumns().Select(f => Number(Column(f)[r])).ToArray())];
+        Assert.Equal(["Birch", "49730", "61750"], table[1]);
         var csv = Saved("rows.csv", () => Run(Form, "OnExport", "barButtonExport"));
-        Assert.Equal(["NAME,POP", "Birch,49730", "Elmwood,97950"], File.ReadAllLines(csv).Take(3));
+        Assert.Equal(table, File.ReadAllLines(csv).Take(3).Select(l => l.Split(',').Select(Number).ToArray()));
         var dbf = Saved("rows.dbf", () => Run(Form, "OnExport", "barButtonExport"));
         Assert.Equal(3, File.ReadAllBytes(dbf)[0] & 7);
+        Assert.Equal(table, DbfRows(File.OpenRead(dbf)));
         var zip = Saved("rows.zip", () => Run(Form, "OnExport", "barButtonExport"));
         using var archive = System.IO.Compression.ZipFile.OpenRead(zip);
         Assert.Equal([".dbf", ".prj", ".shp", ".shx", ".txt"], archive.Entries.Select(e => Path.GetExtension(e.Name)).OrderBy(e => e));
+        var shapeDbf = new MemoryStream();
+        archive.Entries.Single(e => e.Name.EndsWith(".dbf")).Open().CopyTo(shapeDbf);
+        shapeDbf.Position = 0;
+        Assert.Equal(table, DbfRows(shapeDbf));
     }
 
     [Fact]
@@ -344,6 +376,13 @@ public class ViewerJobTests
         items = MapItems().Where(i => i.Tag is Spatial.Geography).OrderBy(i => BitConverter.ToInt32(((Spatial.Geography)i.Tag!).Data(), 0)).ToArray();
         Assert.NotEqual(Fill(items[1]), Fill(items[5]));
         Assert.Equal(Fill(items[0]), Fill(items[5]));
+        var thematic = Get<ThematicMapPane>(Map, "thematicMapPane");
+        int changes = 0;
+        EventHandler onChange = (_, _) => changes++;
+        product.Ui(() => thematic.ThematicMapOptionsChanged += onChange);
+        product.Ui(() => Get<DevExpress.XtraEditors.TrackBarControl>(thematic, "tbRanges").Value = 3);
+        product.Ui(() => thematic.ThematicMapOptionsChanged -= onChange);
+        Assert.Equal(1, changes);   // the Ranges slider alone redraws the map
     }
 
     [Fact]
@@ -450,18 +489,23 @@ public class ViewerJobTests
         var pane = Pane<KeyDriversPane>("keyDriversPane1");
         product.Modal(() => Run(pane, "OnSetupModel", "btnSetupModel"), f =>
         {
-            Get<DevExpress.XtraEditors.BaseEdit>(f, "pcTargetVariable").EditValue = Host.GetVariable("MEDINC");
+            Get<DevExpress.XtraEditors.BaseEdit>(f, "pcTargetVariable").EditValue = Host.GetVariable("HH");
             var tokens = Get<DevExpress.XtraEditors.TokenEdit>(f, "tokenEdit1");
-            foreach (var driver in new[] { "POP", "HH" })
+            foreach (var driver in new[] { "POP", "POPF" })
             {
                 tokens.Properties.Tokens.Add(new DevExpress.XtraEditors.TokenEditToken(driver));
                 tokens.SelectItem(driver);
             }
+            typeof(DevExpress.XtraEditors.TokenEdit).GetMethod("ShowPopup", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(tokens, null);
+            var popupTop = tokens.Properties.CustomDropDownControl!.Top;
+            tokens.ClosePopup();
+            Assert.Equal(0, popupTop);   // the variables popup shows its first row
             Press(f, "Create Model");
         });
         product.Idle();
-        var report = Get<string>(Get<object>(Get<object>(pane, "modelReportControl1"), "webView21"), "DocumentHtml");
-        Assert.Contains("MEDINC", report);
+        var webView = Get<Control>(Get<object>(pane, "modelReportControl1"), "webView21");
+        Assert.Contains("Key Drivers for <code>HH</code>", Get<string>(webView, "DocumentHtml"));
+        Assert.Contains("(p-value: < 0.001)", product.Ui(() => Get<TextBox>(webView, "view").Text));   // '<' and a space is text
         Run(pane, "OnAddAllColumns", "btnAddAllColumns");
         product.Idle();
         Assert.Equal(["PRD", "RSD", "STDR"], VisibleColumns().Skip(5).Select(c => c.Split('_')[0]));
@@ -524,10 +568,13 @@ public class ViewerJobTests
         product.Ui(() => Application.DoEvents());
         Assert.Equal((BarItemVisibility.Never, BarItemVisibility.OnlyInRuntime, BarItemVisibility.OnlyInRuntime), State());
         Assert.Equal(("Counting", (object)40.0), product.Ui(() => (Item("taskName").Caption, Pane<BarEditItem>("barProgress").EditValue)));
+        bool ProgressShown() => product.Ui(() => Descendants(Form).OfType<StatusStrip>().Single().Items.OfType<ToolStripControlHost>().Single(h => h.Control.Controls.OfType<ProgressBar>().Any()).Control.Visible);
+        Assert.True(ProgressShown());
         Run(Form, "OnButtonExportCancel", "barButtonCancel");
         product.Idle();
         Assert.Equal(BarItemVisibility.OnlyInRuntime, State().Item1);
         Assert.Equal(BarItemVisibility.Never, State().Item2);
+        Assert.False(ProgressShown());   // the status strip hides the bar's control too
     }
 
     [Fact]
