@@ -748,18 +748,10 @@ namespace welveren.Controls
                             && newDisplayedGeographies.Count <= displayedGeographies.Count
                             && newDisplayedGeographies.All(key => displayedGeographies.Contains(key)))
                     {
+                        ctsMap?.Dispose();
+                        ctsMap = null;
                         // On the UI thread, as below: the overlay must not change while the map draws.
-                        this.SafeBeginInvoke(
-                            _ =>
-                            {
-                                lock (this)
-                                {
-                                    ctsMap?.Dispose();
-                                    ctsMap = null;
-
-                                    UpdateLoadingIndicator();
-                                }
-                            });
+                        this.SafeBeginInvoke(_ => UpdateLoadingIndicator());
                         return;
                     }
                     else
