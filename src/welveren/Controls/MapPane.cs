@@ -750,7 +750,8 @@ namespace welveren.Controls
                     {
                         ctsMap?.Dispose();
                         ctsMap = null;
-                        UpdateLoadingIndicator();
+                        // On the UI thread, as below: the overlay must not change while the map draws.
+                        this.SafeBeginInvoke(_ => UpdateLoadingIndicator());
                         return;
                     }
                     else
