@@ -67,6 +67,7 @@ public class DBaseTests
 		{
 			w.Write("ab", "1.5");
 			w.Write("cd", "22.0");
+			w.Close();   // then Dispose closes again: the file stays as the first Close left it
 		}
 		ms.Position = 0;
 		var schema = DbfSchema.Read(ms);
@@ -74,26 +75,12 @@ public class DBaseTests
 		Assert.Equal(1, schema.GetFieldIndex("val"));
 		using var table = new DbfTable(ms, schema, leaveOpen: true);
 		Assert.Equal(2, table.Count);
+		Assert.Equal(new[] { "ab", "1.5" }, table[0]);
 		Assert.Equal(new[] { "cd", "22.0" }, table[1]);
 		Assert.Throws<ArgumentOutOfRangeException>(() => table[2]);
-	}
-
-	[Fact]
-	public void DbfWriter_ClosedThenDisposedLeavesTheFileAsCloseLeftIt()
-	{
-		using var ms = new MemoryStream();
-		using (var w = new DbfWriter(ms, Schema(), leaveOpen: true))
-		{
-			w.Write("ab", "1.5");
-			w.Write("cd", "22.0");
-			w.Close();
-		}
-		ms.Position = 0;
-		using var table = new DbfTable(ms, DbfSchema.Read(ms), leaveOpen: true);
-		Assert.Equal(new[] { "ab|1.5", "cd|22.0" }, table.Select(r => string.Join("|", r)).ToArray());
 		var bytes = ms.ToArray();
-		Assert.Equal(new byte[] { 0x20, 0x1A }, new[] { bytes[table.Schema.HeaderSize], bytes.Last() });   // record 0 valid, one end marker
-		Assert.Equal(table.Schema.HeaderSize + 2 * table.Schema.RecordSize + 1, bytes.Length);
+		Assert.Equal(new byte[] { 0x20, 0x1A }, new[] { bytes[schema.HeaderSize], bytes.Last() });   // record 0 valid, one end marker
+		Assert.Equal(schema.HeaderSize + 2 * schema.RecordSize + 1, bytes.Length);
 	}
 
 	[Fact]
