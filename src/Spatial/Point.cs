@@ -97,7 +97,7 @@ namespace Spatial
         {
             // The operators use the tolerant Equals(object), so == may be true where the exact
             // IEquatable Equals is false.
-            return left.Equals(right);
+            return left.Equals((object)right);
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace Utils.Concurrency;
 
 /// <summary>
 /// Lets an action run at most once per interval across threads; the first call always runs because
-/// the stored time starts at zero.
+/// a stored time of zero means no run yet.
 /// </summary>
 public sealed class Throttler {
 	private long _lastExecutionTicks;
@@ -24,7 +24,7 @@ public sealed class Throttler {
 		long lastExecution = Volatile.Read (ref _lastExecutionTicks);
 		// Elapsed time is measured from the shared stopwatch, so with a 500 ms interval a call 300
 		// ms after the last run is skipped.
-		if (currentTicks - lastExecution < _intervalTicks)
+		if (lastExecution != 0 && currentTicks - lastExecution < _intervalTicks)
 			return true;
 		// CAS: If value matches 'lastExecution', update to 'currentTicks' (returns false)
 		bool updated = Interlocked.CompareExchange (
@@ -65,8 +65,8 @@ public sealed class Throttler<TKey> {
 		long currentTicks = Throttler._stopwatch.Elapsed.Ticks;
 		long lastExecution = Volatile.Read (ref state.LastExecutionTicks);
 
-		// A new key's state starts at zero, so its first call always runs.
-		if (currentTicks - lastExecution < _interval.Ticks)
+		// A new key's state starts at zero, which means no run yet, so its first call always runs.
+		if (lastExecution != 0 && currentTicks - lastExecution < _interval.Ticks)
 			return true;
 
 		// Attempt atomic update; skip if another thread beat us

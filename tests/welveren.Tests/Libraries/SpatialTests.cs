@@ -43,6 +43,16 @@ public class SpatialTests
     }
 
     [Fact]
+    public void PointOperatorsCompareWithinMarginAndEqualsPointExactly()
+    {
+        var near = P(1 + Point.MARGIN / 2, 1);
+        Assert.True(P(1, 1) == near);
+        Assert.False(P(1, 1) != near);
+        Assert.False(P(1, 1).Equals(near));
+        Assert.True(P(1, 1) != P(1 + Point.MARGIN, 1));
+    }
+
+    [Fact]
     public void UnionAndIntersectionGoThroughTheClipper()
     {
         var a = Geo("A", Square(0, 0, 2));

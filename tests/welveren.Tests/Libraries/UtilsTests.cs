@@ -128,8 +128,7 @@ public class UtilsTests
 	[Fact]
 	public void Throttler_SkipsCallsInsideTheInterval()
 	{
-		var interval = TimeSpan.FromMilliseconds(500);
-		WaitForClock(interval);
+		var interval = Throttler._stopwatch.Elapsed + TimeSpan.FromMinutes(10);   // longer than the run so far
 		var t = new Throttler(interval);
 		Assert.False(t.ShouldSkip());
 		Assert.True(t.ShouldSkip());
