@@ -108,9 +108,9 @@ public abstract class LauncherTest : IDisposable
 }
 
 /// <summary>
-/// Answers, in order, the modal dialogs a job opens, from a timer on the test's UI thread. A dialog not
-/// expected (a message box, or any dialog once nothing is left to expect) is closed and makes
-/// <see cref="Wait"/> fail; so does a dialog that never opens.
+/// Answers, in order, the modal dialogs a job opens (a nested one before the one under it), from a
+/// timer on the test's UI thread. A dialog not expected (a message box, or any dialog once nothing is
+/// left to expect) is closed and makes <see cref="Wait"/> fail; so does a dialog that never opens.
 /// </summary>
 internal sealed class Dialogs : IDisposable
 {
@@ -148,13 +148,13 @@ internal sealed class Dialogs : IDisposable
 
     private static bool IsMessageBox(Form f) => f.GetType().Name == "MessageBoxForm";
 
-    private static string MessageText(Form f)
+    internal static string MessageText(Form f)
         => f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string ?? f.Text;
 
     private void OnTick()
     {
         var open = Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToList();
-        if (expected.Count > 0 && open.FirstOrDefault(expected.Peek().match) is Form form)
+        if (expected.Count > 0 && open.LastOrDefault(expected.Peek().match) is Form form)
         {
             // Acts on the tick after the dialog is first seen, so that its Shown has run.
             if (form != candidate)

@@ -97,8 +97,6 @@ public class ViewerJobTests
     }
 
     /// <summary>The text of a message box (Mono draws it, so it is read from the box's own field).</summary>
-    private static string? MessageText(Form box) => box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(box) as string;
-
     private string Saved(string name, Action act)
     {
         var path = Path.Combine(product.Dir, name);
@@ -592,7 +590,7 @@ public class ViewerJobTests
             string? message = null;
             product.Modal(() => product.Call(demo, "OnExport", demo, Click(Get<BarItem>(demo, "barButtonExport"))), f =>
             {
-                message = MessageText(f);
+                message = Launcher.Dialogs.MessageText(f);
                 Press(f, "OK");
             });
             Assert.Equal("Export is not allowed in the Demo mode.", message);
@@ -606,7 +604,7 @@ public class ViewerJobTests
                 Application.DoEvents();
             }, f =>
             {
-                message = MessageText(f);
+                message = Launcher.Dialogs.MessageText(f);
                 Press(f, "No");
             });
             Assert.True(changing.Cancel);

@@ -71,34 +71,16 @@ public sealed class ViewerProduct : IDisposable
 
     /// <summary>
     /// Runs <paramref name="act"/>, which opens modal windows one after another, and answers each new one with the next of
-    /// <paramref name="answers"/> once it shows; an answer that fails closes its window and the failure is thrown after.
+    /// <paramref name="answers"/> once it shows, as <see cref="Launcher.Dialogs"/> does.
     /// </summary>
     internal void Modal(Action act, params Action<Form>[] answers)
         => Ui(() =>
         {
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            var answered = Application.OpenForms.Cast<Form>().ToList();
-            int count = 0;
-            Exception? failure = null;
-            Form? seen = null;
-            timer.Tick += (_, _) =>
-            {
-                // A window is answered on the tick after the one that first finds it, once it has loaded.
-                var modal = count < answers.Length ? Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !answered.Contains(f)) : null;
-                if (modal != seen)
-                    seen = modal;
-                else if (modal != null)
-                {
-                    answered.Add(modal);
-                    try { answers[count++](modal); }
-                    catch (Exception ex) { failure = ex; count = answers.Length; modal.Close(); }
-                }
-            };
-            timer.Start();
-            try { act(); }
-            finally { timer.Dispose(); }
-            if (failure != null)
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+            using var dialogs = new Launcher.Dialogs();
+            foreach (var answer in answers)
+                dialogs.Then(answer);
+            act();
+            dialogs.Wait();
         });
 
     /// <summary>Clicks the button with the given text (mnemonics ignored) in a window.</summary>
