@@ -512,8 +512,8 @@ public static class Clustering
             // Simple random selection of initial centroids
             cancellationToken.ThrowIfCancellationRequested();
             // This shuffle draws from the shared unseeded generator, so results differ between
-            // runs.
-            return data.OrderBy(x => _random.Next()).Take(k).ToArray();
+            // runs. The generator is not thread-safe, so each draw takes its lock.
+            return data.OrderBy(x => { lock (_random) return _random.Next(); }).Take(k).ToArray();
         }
     }
 
@@ -842,7 +842,8 @@ public static class Clustering
             var coords = new double[dimensions];
             for (int d = 0; d < dimensions; d++)
             {
-                coords[d] = _random.NextDouble() * (maxBounds[d] - minBounds[d]) + minBounds[d];
+                lock (_random)
+                    coords[d] = _random.NextDouble() * (maxBounds[d] - minBounds[d]) + minBounds[d];
             }
             refData.Add(new Point(coords));
         }
