@@ -234,7 +234,7 @@ public sealed class DbfSchema
         }
 
         // --- End of header ---
-        header[HeaderSize - 1] = 0x0D;
+        header[32 + (Fields.Count * 32)] = 0x0D;
         stream.Write(header, 0, HeaderSize);
     }
 }
