@@ -27,6 +27,7 @@ namespace DataContainers
         
         public TValue GetValue(TArg1 newArg1)
         {
+            lock (_lock)
             if (_isInitialized && 
                 _arg1Comparer.Equals(_lastArg1, newArg1))
             {
@@ -108,6 +109,7 @@ namespace DataContainers
         public TValue GetValue(TArg1 newArg1, TArg2 newArg2, TArg3 newArg3, TArg4 newArg4)
         {
             // Check if we need to update the cached value
+            lock (_lock)
             if (_isInitialized && 
                 _arg1Comparer.Equals(_lastArg1, newArg1) && 
                 _arg2Comparer.Equals(_lastArg2, newArg2) && 
@@ -191,8 +193,9 @@ namespace DataContainers
         
         public TValue GetValue(TArg1 newArg1, TArg2 newArg2, TArg3 newArg3, TArg4 newArg4, TArg5 newArg5)
         {
-            // Returns without locking only if every stored argument matches; any mismatch falls
-            // through to the locked recheck.
+            // Returns at once, under the lock, only if every stored argument matches; any mismatch
+            // falls through to the locked recheck.
+            lock (_lock)
             if (_isInitialized && 
                 _arg1Comparer.Equals(_lastArg1, newArg1) && 
                 _arg2Comparer.Equals(_lastArg2, newArg2) && 
@@ -274,6 +277,7 @@ namespace DataContainers
         
         public TValue GetValue(TArg1 newArg1, TArg2 newArg2, TArg3 newArg3, TArg4 newArg4, TArg5 newArg5, TArg6 newArg6)
         {
+            lock (_lock)
             if (_isInitialized && 
                 _arg1Comparer.Equals(_lastArg1, newArg1) && 
                 _arg2Comparer.Equals(_lastArg2, newArg2) && 
@@ -362,6 +366,7 @@ namespace DataContainers
         
         public TValue GetValue(TArg1 newArg1, TArg2 newArg2, TArg3 newArg3, TArg4 newArg4, TArg5 newArg5, TArg6 newArg6, TArg7 newArg7)
         {
+            lock (_lock)
             if (_isInitialized && 
                 _arg1Comparer.Equals(_lastArg1, newArg1) && 
                 _arg2Comparer.Equals(_lastArg2, newArg2) && 
@@ -456,6 +461,7 @@ namespace DataContainers
         
         public TValue GetValue(TArg1 newArg1, TArg2 newArg2, TArg3 newArg3, TArg4 newArg4, TArg5 newArg5, TArg6 newArg6, TArg7 newArg7, TArg8 newArg8)
         {
+            lock (_lock)
             if (_isInitialized && 
                 _arg1Comparer.Equals(_lastArg1, newArg1) && 
                 _arg2Comparer.Equals(_lastArg2, newArg2) && 
