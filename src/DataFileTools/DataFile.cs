@@ -304,7 +304,7 @@ namespace DataFileTools
                 // a temporary file; a zip without such an entry is analyzed as it stands.
                 if (Path.GetExtension(fileName).ToLowerInvariant() == ".zip")
                 {
-                    var zipFile = ZipFile.OpenRead(fileName);
+                    using var zipFile = ZipFile.OpenRead(fileName);
                     var entry = zipFile.Entries.FirstOrDefault(e => Path.GetExtension(e.Name).ToLowerInvariant() == ".dbf");
 
                     if (entry != null)
