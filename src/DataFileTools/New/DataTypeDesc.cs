@@ -35,8 +35,8 @@ internal sealed class DataTypeDesc
 		_maxWidth = Math.Max(_maxWidth, value.Length);
 
 		// String is treated as the top of the promotion order, so once reached later values only
-		// update widths.
-		if (DataType == DataType.String) return;   // no further analysis
+		// update widths and the non-ASCII flag.
+		if (DataType == DataType.String) { IsUnicode = IsUnicode || value.Any(ch => ch > 127); return; }   // no further analysis
 
 		// Plain 0 and 1 also count as Boolean, so a column of only those digits is never seen as
 		// numeric.
