@@ -74,9 +74,10 @@ namespace DataView
         {
             get
             {
-                // Reads lineOffsets without a lock while the scanner appends to it, so a row can
+                // Reads lineOffsets under its lock while the scanner appends to it, so a row can
                 // only be served after the scanner has recorded the offset of the next line.
                 lock (fileStream)
+                lock (lineOffsets)
                 {
                     // Skips the header line, so row 0 is the first data line.
                     if (dataFile.Header)
@@ -105,7 +106,7 @@ namespace DataView
         /// The final entry marks an end rather than a row, and the header line is excluded when
         /// present. Example: 5 offsets with a header give 3 rows.
         /// </summary>
-        public int RowCount => lineOffsets.Count - (dataFile.Header ? 2 : 1);
+        public int RowCount { get { lock (lineOffsets) return lineOffsets.Count - (dataFile.Header ? 2 : 1); } }
         public bool ScanComplete { get; private set; }
         public event EventHandler ReadRowCountChanged;
 
@@ -126,7 +127,8 @@ namespace DataView
         {
             int totalRead = 0, n, bytesRemaining = 0;
             var position = 0L;
-            lineOffsets.Add(0);
+            lock (lineOffsets)
+                lineOffsets.Add(0);
             while ((n = scanStream.Read(scanBuffer, 0, scanBuffer.Length)) != 0)
             {
                 cts.Token.ThrowIfCancellationRequested();
@@ -139,7 +141,8 @@ namespace DataView
                     }
                     byte b = scanBuffer[i];
                     if (b == 0x0a)
-                        lineOffsets.Add(position + (i + 1));
+                        lock (lineOffsets)
+                            lineOffsets.Add(position + (i + 1));
                     else if (b >= 0x80)
                     {
                         // The lead byte gives the sequence length: 0xF0 and above means 3
@@ -157,7 +160,8 @@ namespace DataView
             // Adds the end of the file when the last line lacks a line feed. A tail of 2 bytes or
             // fewer, such as a stray CR, is ignored.
             if (lineOffsets.Count < 2 || position - lineOffsets[^1] > 2)          // last line not ended with 0x0a?
-                lineOffsets.Add(position);                                        // Add EOF as last entry.
+                lock (lineOffsets)
+                    lineOffsets.Add(position);                                    // Add EOF as last entry.
         }
 
         public bool GetColumn(int index, out string key, out string name, out DataType type)
