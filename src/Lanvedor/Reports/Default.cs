@@ -57,8 +57,10 @@ namespace Lanvedor.Reports
         /// </summary>
         void UpdateMarginsSelection()
         {
-            if (DoUpdateMarginsSelection())
+            if (DoUpdateMarginsSelection()) {
+                SubsetData.Invalidate();
                 FireCountSelectionChanged();
+            }
         }
 
         /// <summary>
