@@ -204,7 +204,7 @@ namespace Search
         /// Comparer of the first comma-separated values, parsed as <see cref="Int32"/>.
         /// </summary>
         public static readonly Func<string, string, int> CompareByFirstInt =
-            CompareByFirst(int.Parse, (x, y) => x - y);
+            CompareByFirst(int.Parse, (x, y) => x.CompareTo(y));
 
         /// <summary>
         /// Ordinal comparer of the first comma-separated values.
@@ -264,7 +264,7 @@ namespace Search
                     : string.IsNullOrEmpty(b) ? 1 : Math.Sign(float.Parse(a) - float.Parse(b)) },
                 { typeof(int), (a,b) => string.IsNullOrEmpty(a)
                     ? string.IsNullOrEmpty(b) ? 0 : -1
-                    : string.IsNullOrEmpty(b) ? 1 : int.Parse(a) - int.Parse(b) },
+                    : string.IsNullOrEmpty(b) ? 1 : int.Parse(a).CompareTo(int.Parse(b)) },
                 { typeof(uint), (a,b) => string.IsNullOrEmpty(a)
                     ? string.IsNullOrEmpty(b) ? 0 : -1
                     : string.IsNullOrEmpty(b) ? 1 : Math.Sign(uint.Parse(a) - (long)uint.Parse(b)) },
