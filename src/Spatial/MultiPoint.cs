@@ -49,8 +49,8 @@ namespace Spatial
 		/// <param name="points">Array of Point values.</param>
 		public MultiPoint(string key, byte[] data, Point[] points) : base(key, data)
 		{
-			// Only the first half of the array is exposed: 10 points give Count 5.
-			Points = new PointsArrayAdapter(points, 0, points.Length / 2);
+			// The whole array is exposed: 10 points give Count 10.
+			Points = new PointsArrayAdapter(points, 0, points.Length);
 			MBR = SpatialUtils.CalcMBR(Points);
 		}
 
