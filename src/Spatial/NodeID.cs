@@ -136,7 +136,7 @@ namespace Spatial
 			// OR is enough here because the child's level bits are still zero below this node.
 			return new NodeID(this.id | ((ulong)n + 4) << 3 * (MAX_DEPTH - (depth + 1)),
 				depth + 1,
-				new Rectangle(this.rect.Center, childPt));
+				new Rectangle(GetSplitEqual(this.id) ? this.rect.Center : this.rect.Center + (this.rect.Width * .05 * (1 - (depth + 1) % 2 * 2), this.rect.Height * .05 * (1 - (depth + 1) % 2 * 2)), childPt));
 		}
 
 		public NodeID GetParent()
