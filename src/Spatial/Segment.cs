@@ -86,7 +86,7 @@ namespace Spatial
         /// <summary>
         /// Direction-independent, unlike CompareTo, which is directional.
         /// </summary>
-        public static bool operator ==(Segment left, Segment right) => left.Equals(right);
+        public static bool operator ==(Segment left, Segment right) => left.Equals((object)right);
 
         public static bool operator !=(Segment left, Segment right) => !(left == right);
 
