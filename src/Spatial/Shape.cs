@@ -144,7 +144,7 @@ namespace Spatial
         {
         // A file path is split into its folder and an exact-name filter, which enumerates just
         // that file.
-        path = Path.GetDirectoryName(zipFileNameOrDir);
+        path = Path.GetDirectoryName(Path.GetFullPath(zipFileNameOrDir));
         filter = Path.GetFileName(zipFileNameOrDir);
         }
       else
@@ -197,7 +197,7 @@ namespace Spatial
         {
         // A path to a single file becomes its folder plus its own name as the filter.
         filter = Path.GetFileName(path);
-        path = Path.GetDirectoryName(path);
+        path = Path.GetDirectoryName(Path.GetFullPath(path));
         }
 
       return EnumShapes(Directory.EnumerateFiles(path , filter) , getKey , getName , init , newFileHandler);
@@ -522,6 +522,8 @@ namespace Spatial
 
       private void ReadShapeData( BinaryReader r , out Point[] points )
         {
+        // The record's bounding box (four doubles) comes before the point count.
+        r.ReadBytes(32);
         uint numberOfPoints = r.ReadUInt32();
         points = ReadArray(r , numberOfPoints , 16 , rd => new Point(rd.ReadDouble() , rd.ReadDouble()));
         }
