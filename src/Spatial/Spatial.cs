@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Spatial;
@@ -261,6 +262,9 @@ namespace Spatial {
 		}
 
 		public void Close() {
+			if ( closed )
+				return;
+			closed = true;
 			// When no shape was written, xMin is still double.MaxValue, so the bounds are written
 			// as 0. Any xMin above 180 counts as empty here.
 			if ( xMin > 180 )
@@ -304,6 +308,7 @@ namespace Spatial {
 		private readonly Action<IShape> save;
 		private readonly ShapeTypes shapeType;
 		private int recordNumber = 0;
+		private bool closed = false;
 
 		public double xMin = double.MaxValue;
 		public double yMin = double.MaxValue;
@@ -421,11 +426,10 @@ namespace Spatial {
 			if ( !dirtyFlag )
 				return;
 
-			// Sorts by node ID alone, so shapes sharing a node keep no order by Compare. Remove
-			// binary-searches on (nodeID, Compare), so within a node it may miss a shape that is
-			// present. The subtraction is done in decimal because ulong minus ulong would wrap
-			// instead of going negative.
-			shapes.Sort( ( a, b ) => Math.Sign( (decimal)a.nodeID - b.nodeID ) );
+			// Sorts by node ID, then by Compare, matching the order Remove binary-searches on. The
+			// subtraction is done in decimal because ulong minus ulong would wrap instead of going
+			// negative.
+			shapes.Sort( ( a, b ) => a.nodeID != b.nodeID ? Math.Sign( (decimal)a.nodeID - b.nodeID ) : Compare( a.geo, b.geo ) );
 
 			dirtyFlag = false;
 		}
@@ -447,7 +451,7 @@ namespace Spatial {
 
 			using var wr = new StreamWriter( fileName );
 			foreach ( var (nodeId, pt) in shapes ) {
-				wr.WriteLine( $"{nodeId},{pt.x:F6},{pt.y:F6}" );
+				wr.WriteLine( FormattableString.Invariant( $"{nodeId},{pt.x:F6},{pt.y:F6}" ) );
 			}
 		}
 		public static PointsIndex Load( string fileName ) {
@@ -455,7 +459,7 @@ namespace Spatial {
 			// The loaded lines are taken as sorted and dirtyFlag stays false. This relies on the
 			// file having come from Save, which writes in node order.
 			index.shapes.AddRange( File.ReadLines( fileName )
-				.Select( line => line.Split( ',' ).Transform( parts => (ulong.Parse( parts[0] ), new Point( double.Parse( parts[1] ), double.Parse( parts[2] ) ))) )
+				.Select( line => line.Split( ',' ).Transform( parts => (ulong.Parse( parts[0], CultureInfo.InvariantCulture ), new Point( double.Parse( parts[1], CultureInfo.InvariantCulture ), double.Parse( parts[2], CultureInfo.InvariantCulture ) ))) )
 			);
 			return index;
 		}
