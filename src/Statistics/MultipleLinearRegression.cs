@@ -399,6 +399,12 @@ namespace Statistics
         #region Private/Internal Methods
 
         /// <summary>
+        /// Square roots of the observation weights from the last IRLS pass, used for the robust
+        /// residual variance in the standard errors.
+        /// </summary>
+        private Vector<double>? _irlsSqrtWeights;
+
+        /// <summary>
         /// Raises the event.
         /// </summary>
         /// <param name="e">The event data.</param>
@@ -471,9 +477,13 @@ namespace Statistics
 
                 Vector<double> betaOld = beta.Clone();
                 Vector<double> residuals = y - X * beta;
+                // Residuals are divided by a robust scale (median absolute residual / 0.6745), so
+                // the threshold does not depend on the units of y.
+                double medianAbsResidual = residuals.PointwiseAbs().Median();
+                double residualScale = medianAbsResidual > 1e-10 ? medianAbsResidual / 0.6745 : 1.0;
                 // The square root of the weight is used, because scaling both the rows of X and y
                 // by √w makes plain least squares minimize Σ w·r².
-                Vector<double> weights = residuals.Map(r => Math.Sqrt(weightFunc(r, delta)), Zeros.AllowSkip);
+                Vector<double> weights = residuals.Map(r => Math.Sqrt(weightFunc(r / residualScale, delta)), Zeros.AllowSkip);
 
                 Matrix<double> weightedX = Matrix<double>.Build.Dense(numberOfObservations, numberOfColumns);
                 for (var j = 0; j < numberOfObservations; j++)
@@ -484,6 +494,7 @@ namespace Statistics
 
                 beta = weightedX.QR(MathNet.Numerics.LinearAlgebra.Factorization.QRMethod.Thin).Solve(weightedY);
                 finalWeightedX = weightedX;
+                this._irlsSqrtWeights = weights;
 
                 // Check for convergence
                 if ((beta - betaOld).L1Norm() < 1e-6)
@@ -524,7 +535,7 @@ namespace Statistics
 
             double sumOfSquaredResiduals = residuals.PointwisePower(2).Sum();
             // Divides by n - p, which is the unbiased residual variance. It is also used as the σ²
-            // in the standard errors below.
+            // in the OLS standard errors below.
             double meanSquaredError = degreesOfFreedom > 0 ? sumOfSquaredResiduals / degreesOfFreedom : 0;
             this.RMSE = Math.Sqrt(meanSquaredError);
             // MAE divides by n and not by degrees of freedom, unlike RMSE.
@@ -604,11 +615,14 @@ namespace Statistics
 
             if (degreesOfFreedom > 0)
             {
+                double coefficientVariance = this.Solver != SolverType.OLS && this._irlsSqrtWeights != null
+                    ? residuals.PointwiseMultiply(this._irlsSqrtWeights).PointwisePower(2).Sum() / degreesOfFreedom
+                    : meanSquaredError;
                 for (var i = 0; i < numberOfCoefficients; i++)
                 {
-                    // For LAD and Huber, the unweighted MSE is combined with the weighted-design
-                    // inverse.
-                    this.StandardErrors[i] = Math.Sqrt(meanSquaredError * xtxInverse[i, i]);
+                    // For LAD and Huber, the weighted residual variance is combined with the
+                    // weighted-design inverse.
+                    this.StandardErrors[i] = Math.Sqrt(coefficientVariance * xtxInverse[i, i]);
                     // Zero standard error gives an infinite t, and its p-value works out to 0.
                     this.TStats[i] = this.StandardErrors[i] > 1e-10 ? this.Coefficients![i] / this.StandardErrors[i] : double.PositiveInfinity;
                     // Two-sided p-value from Student's t with n - p degrees of freedom. Example:

@@ -47,6 +47,18 @@ public class StatisticsTests
         else Assert.True(m.PseudoR2 > 0.5 && m.R2 == null);
     }
 
+    [Fact]
+    public void HuberFitScalesWithTheUnitsOfY()
+    {
+        var (x, y) = Data(200);
+        var m = new MultipleLinearRegression();
+        m.Fit(x, y, SolverType.Huber);
+        var scaled = new MultipleLinearRegression();
+        scaled.Fit(x, y.Select(v => v * 1000).ToArray(), SolverType.Huber);
+        Assert.Equal(m.Weights[0] * 1000, scaled.Weights[0], 3);
+        Assert.Equal(m.StandardErrors[1] * 1000, scaled.StandardErrors[1], 4);
+    }
+
     [Theory]
     [InlineData(0, SolverType.OLS)]
     [InlineData(200, SolverType.LAD)]     // largest standardised residual 5 or more
