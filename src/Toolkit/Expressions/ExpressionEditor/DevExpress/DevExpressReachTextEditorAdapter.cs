@@ -121,7 +121,9 @@ public sealed class RichEditControlAdapter : IExpressionEditorView, IDisposable
             {
                 // _lastText is assigned before the control raises TextChanged, so OnTextChanged
                 // sees no change and the owner is notified only once.
-                Owner.NotifyTextChanged(_lastText = _control.Text = value);
+                _lastText = value;
+                _control.Text = value;
+                Owner.NotifyTextChanged(value);
             }
         }
     }
