@@ -78,9 +78,9 @@ public sealed class ExpressionEditor<TConst, TFunc, TOper>
         _errorView = errorView;
 
         // Assign adapters, using default if not provided
-        _constAdapter = constAdapter ?? CreateDefaultAdapter<TConst>();
-        _funcAdapter = funcAdapter ?? CreateDefaultAdapter<TFunc>();
-        _operAdapter = operAdapter ?? CreateDefaultAdapter<TOper>();
+        _constAdapter = constAdapter ?? CreateDefaultAdapter<TConst>(constantsView is not null);
+        _funcAdapter = funcAdapter ?? CreateDefaultAdapter<TFunc>(functionsView is not null);
+        _operAdapter = operAdapter ?? CreateDefaultAdapter<TOper>(operatorsView is not null);
 
         // The logic gets a separate parser holding copies of the function types, so the two
         // parsers do not share that collection.
@@ -151,15 +151,19 @@ public sealed class ExpressionEditor<TConst, TFunc, TOper>
     /// </summary>
     /// <typeparam name="T">The data object type.</typeparam>
     /// <returns>A default adapter instance.</returns>
-    private static IExpressionPartAdapter<T>? CreateDefaultAdapter<T>()
+    private static IExpressionPartAdapter<T>? CreateDefaultAdapter<T>(bool viewGiven)
         where T : class
     {
-        // Defaults exist only for types implementing IExpressionPart; otherwise an exception is
-        // thrown even if that kind of view is never passed.
+        // Defaults exist only for types implementing IExpressionPart; otherwise there is none,
+        // and an exception is thrown when that kind of view is passed.
         if (typeof(IExpressionPart).IsAssignableFrom(typeof(T)))
         {
             return (IExpressionPartAdapter<T>)Activator.CreateInstance(
                 typeof(DefaultPartAdapter<>).MakeGenericType(typeof(TConst), typeof(TFunc), typeof(TOper), typeof(T)))!;
+        }
+        if (!viewGiven)
+        {
+            return null;
         }
         
         throw new InvalidOperationException(
