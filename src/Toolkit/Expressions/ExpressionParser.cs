@@ -235,7 +235,11 @@ public class ExpressionParser
                         }
                         else if (match.Groups["Number"].Success)
                         {
-                            rawTokens.Add(new(text, TokenType.Number, position, text.Length, ParseNumberToken(text)!.Value));
+                            ConstantExpression? number = ParseNumberToken(text);
+
+                            rawTokens.Add(number is not null
+                                ? new Token(text, TokenType.Number, position, text.Length, number.Value)
+                                : new Token(text, TokenType.Unknown, position, text.Length));
                         }
                         else if (match.Groups["Identifier"].Success)
                         {
@@ -333,7 +337,7 @@ public class ExpressionParser
             // The result of this check is discarded. Only the errors it raises are recorded.
             Analyze(partialResult, getVariableMetadata);
         }
-        catch (SemanticErrorException ex)
+        catch (ExpressionException ex)
         {
             errors.Add(ex);
 
