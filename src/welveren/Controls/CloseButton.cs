@@ -15,21 +15,25 @@ namespace welveren.Controls
         protected override void OnMouseDown(MouseEventArgs e)
         {
             this.objectState = ObjectState.Pressed;
+            this.Invalidate();
             base.OnMouseDown(e);
         }
         protected override void OnMouseUp(MouseEventArgs e)
         {
             this.objectState = ObjectState.Normal;
+            this.Invalidate();
             base.OnMouseUp(e);
         }
         protected override void OnMouseEnter(EventArgs e)
         {
             this.objectState = ObjectState.Hot;
+            this.Invalidate();
             base.OnMouseEnter(e);
         }
         protected override void OnMouseLeave(EventArgs e)
         {
             this.objectState = ObjectState.Normal;
+            this.Invalidate();
             base.OnMouseLeave(e);
         }
         /// <summary>
