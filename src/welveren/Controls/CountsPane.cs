@@ -214,10 +214,9 @@ namespace welveren.Controls
         {
             if (Host != null)
             {
-                // The tree is rebuilt on a worker thread and only EndUnboundLoad is marshalled
-                // back to the UI thread. The finally block closes the unbound load even if the
-                // rebuild throws.
-                Task.Run(() =>
+                // The tree is rebuilt on the UI thread. The finally block closes the unbound load
+                // even if the rebuild throws.
+                Action reload = () =>
                 {
                     try
                     {
@@ -240,9 +239,13 @@ namespace welveren.Controls
                     }
                     finally
                     {
-                        tvCounts.Invoke(new Action(() => tvCounts.EndUnboundLoad()));
+                        tvCounts.EndUnboundLoad();
                     }
-                });
+                };
+                if (tvCounts.InvokeRequired)
+                    tvCounts.Invoke(reload);
+                else
+                    reload();
             }
         }
 
@@ -354,9 +357,12 @@ namespace welveren.Controls
         void UnbindEventHandlers()
         {
             Load -= onLoad;
-            // These lines assume a host was assigned before the form closes.
-            host.TableSourceChanged -= OnHostTableSourceChanged;
-            host.CountSelectionChanged -= OnHostCountSelectionChanged;
+            // A host may not have been assigned before the form closes.
+            if (host != null)
+            {
+                host.TableSourceChanged -= OnHostTableSourceChanged;
+                host.CountSelectionChanged -= OnHostCountSelectionChanged;
+            }
             txtFilter.EditValueChanged -= OnFilterValueChanged;
             repositoryItemButtonEdit1.EditValueChanged -= OnTextboxFilterValueChanged;
             repositoryItemButtonEdit1.ButtonClick -= OnFilterClear;
