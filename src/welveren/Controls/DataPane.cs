@@ -235,13 +235,22 @@ public class DataPane : XtraUserControl {
 		host!.TableSourceChanged -= OnHostTableSourceChanged;
 		host!.GeographySelectionChanged -= OnHostGeographySelectionChanged;
 		host!.FocusedGeographyChanged -= OnHostFocusedGeographyChanged;
+		host!.SelectedTimeSeriesChanged -= OnHostSelectedTimeSeriesChanged;
+		host!.FocusedVariableChanged -= OnHostFocusedVariableChanged;
+		host!.SparklineToggleRequested -= OnHostSparklineToggleRequested;
+		host!.SparklineStyleChanged -= OnHostSparklineStyleChanged;
+		host!.ToggleSparklines -= OnHostToggleSparklines;
+		host!.CalculatedVariableChanged -= OnCalculatedVariableChanged;
+		host!.SubsetData.CalculationCompleted -= OnHostSubsetDataCalculationCompleted;
+		host!.ClusteringChanged -= OnHostClusteringChanged;
+		host!.SimilarityDataChanged -= OnHostSimilarityDataChanged;
 	}
 
 	internal int[] GetExportRows() {
 		lock (gridView1) {
 			// Returns the visible rows in on-screen order, that is after filtering and sorting,
 			// mapped to unfiltered geography indices.
-			return [.. Enumerable.Range(0, gridView1.RowCount).Select(row => Host.GetGeographyIndex(gridView1.GetDataSourceRowIndex(gridView1.GetVisibleRowHandle(row)), RequestHost.GeoMappingType.FilteredToUnfiltered))];
+			return [.. Enumerable.Range(0, gridView1.RowCount).Select(row => gridView1.GetVisibleRowHandle(row)).Where(handle => handle >= 0).Select(handle => Host.GetGeographyIndex(gridView1.GetDataSourceRowIndex(handle), RequestHost.GeoMappingType.FilteredToUnfiltered))];
 		}
 	}
 
@@ -339,7 +348,7 @@ public class DataPane : XtraUserControl {
 	/// because the selection now holds only those rows.
 	/// </summary>
 	internal void Snapshot() {
-		Host.ReplaceSelectedGeographies([.. Enumerable.Range(0, gridView1.RowCount).Select(row => Host.GetGeographyIndex(gridView1.GetDataSourceRowIndex(gridView1.GetVisibleRowHandle(row)), RequestHost.GeoMappingType.FilteredToUnfiltered))]);
+		Host.ReplaceSelectedGeographies([.. Enumerable.Range(0, gridView1.RowCount).Select(row => gridView1.GetVisibleRowHandle(row)).Where(handle => handle >= 0).Select(handle => Host.GetGeographyIndex(gridView1.GetDataSourceRowIndex(handle), RequestHost.GeoMappingType.FilteredToUnfiltered))]);
 		gridView1.ActiveFilterString = string.Empty;
 	}
 
@@ -488,7 +497,7 @@ public class DataPane : XtraUserControl {
 			List<IVariable> selectedVariables = [.. rowHandles.SelectMany(gridView1.GetSelectedCells).Select(col => col.Tag as IVariable).Where(v => v is not null).Distinct()!.OrderBy(v => v!.Ordinal)];
 
 			// selected geographies
-			List<int> selectedGeographies = [.. rowHandles.Select(rowHandle => gridView1.GetDataSourceRowIndex(rowHandle)).Select(geoIndex => Host.GetGeographyIndex(geoIndex, RequestHost.GeoMappingType.FilteredToUnfiltered))];
+			List<int> selectedGeographies = [.. rowHandles.Where(rowHandle => rowHandle >= 0).Select(rowHandle => gridView1.GetDataSourceRowIndex(rowHandle)).Select(geoIndex => Host.GetGeographyIndex(geoIndex, RequestHost.GeoMappingType.FilteredToUnfiltered))];
 
 			ContextMenuHelper.PopulateMenu(e.Menu, [selectedVariables, selectedGeographies], typeof(DataPane));
 		}
