@@ -270,11 +270,11 @@ public class KeyDriversPane : XtraUserControl
         => $"[{_model!.Value.Item1.TargetVariable}] - ({GetPredictionExpr()})";
 
     /// <summary>
-    /// This divides by the standard deviation of the target column, as evaluated by the host's
+    /// This divides by the standard deviation of the residuals, as evaluated by the host's
     /// StDev function.
     /// </summary>
     private string GetStdResidualsExpr()
-        => $"({GetResidualsExpr()}) / StDev([{_model!.Value.Item1.TargetVariable}])";
+        => $"({GetResidualsExpr()}) / StDev({GetResidualsExpr()})";
 
     /// <summary>
     /// Clean up any resources being used.

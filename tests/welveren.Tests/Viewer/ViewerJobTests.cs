@@ -508,6 +508,8 @@ public class ViewerJobTests
         product.Idle();
         Assert.Equal(["PRD", "RSD", "STDR"], VisibleColumns().Skip(5).Select(c => c.Split('_')[0]));
         Assert.All(Column(VisibleColumns()[5]), v => Assert.NotEmpty(v));
+        var standardized = Column(VisibleColumns()[7]).Select(double.Parse).ToArray();
+        Assert.Equal(1, Math.Sqrt(standardized.Average(v => v * v) - Math.Pow(standardized.Average(), 2)), 3);   // residuals over their own spread
     }
 
     [Fact]
