@@ -125,7 +125,10 @@ public class SunburstChart : XtraUserControl
             // these same child items.
             foreach (LanvedorSunburstItem item in flattenedItems)
                 item.Update(rowIndex);
-            sunburstControl.DataAdapter = dataSource;
+            if (detailedView != null)
+                Expand(detailedView);
+            else
+                sunburstControl.DataAdapter = dataSource;
         }
     }
 

@@ -525,6 +525,9 @@ public class ViewerJobTests
         Assert.Equal([49730.0, 19880.0], product.Ui(() => storage.Items.Select(i => i.Value)));
         product.Call(sunburst, "Expand", storage.Items[0]);
         Assert.NotNull(Get<object>(sunburst, "detailedView"));
+        Host.FocusedGeography = 2;
+        product.Idle();
+        Assert.NotSame(storage, Get<DevExpress.XtraTreeMap.SunburstControl>(sunburst, "sunburstControl").DataAdapter);   // still drilled down
         product.Modal(() => Run(pane, "OnAddTsDiagram", "btnAddTsDiagram"), f =>
         {
             var tree = Get<TreeList>(f, "tvCounts");
