@@ -91,7 +91,7 @@ public partial class ThematicMapPane : DevExpress.XtraEditors.XtraUserControl {
       chkIgnoreNulls.Checked);
 
   public string SelectedCount {
-    get => ((CountDescriptor)cbCounts.SelectedItem).key;
+    get => ((CountDescriptor)cbCounts.SelectedItem)?.key;
     internal set {
       if (value == null) {
         cbCounts.SelectedIndex = -1;
