@@ -41,8 +41,8 @@ public partial class TimeSeriesDiagram : XtraUserControl
 
     internal void Update(int rowIndex)
     {
-        var t = RequestHost.Instance.GetDataset();
-        var timeSeriesVariables = t.timeSeries;
+        var t = RequestHost.Instance?.GetDataset();
+        var timeSeriesVariables = t?.timeSeries;
         // Series are cleared on every call. A null time-series list or a negative row therefore
         // leaves an empty chart rather than stale lines.
         chartControl1.Series.Clear();
