@@ -48,8 +48,10 @@ namespace welveren.DataManagement
                     double? val = vars[d].GetValue(adapter, geos[g], timeSeries)?.Transform(obj => Convert.ToDouble(obj));
                     if(val != null) {
                    
-                        minValues[d] = Math.Min(minValues[d], val.Value);
-                        maxValues[d] = Math.Max(maxValues[d], val.Value);
+                        if(!double.IsNaN(val.Value)) {
+                            minValues[d] = Math.Min(minValues[d], val.Value);
+                            maxValues[d] = Math.Max(maxValues[d], val.Value);
+                        }
                         values[d][g] = val.Value;
                     } else {
                         values[d][g] = null;
