@@ -774,7 +774,7 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm,I
         // entries here. The two groups sit side by side in a horizontal DockingContainer0. Their
         // star lengths follow the pixel lengths 1118 and 1117: 1118 / 1117.5 ≈ 1.000447 and 1117 /
         // 1117.5 ≈ 0.999553. The star lengths sum to 2, which gives a near even split.
-        documentManager1.View.RestoreLayoutFromXml(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(
+        documentManager1.View.RestoreLayoutFromStream(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(
             """
             <XtraSerializer version="1.0" application="TabbedView">
               <property name="#LayoutVersion" />

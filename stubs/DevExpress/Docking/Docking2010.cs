@@ -282,7 +282,7 @@ namespace DevExpress.XtraBars.Docking2010.Views
             if (key?.GetValue(RegistryValueName) is string xml) RestoreLayout(XDocument.Parse(xml));
         }
 
-        public void RestoreLayoutFromXml(Stream stream) => RestoreLayout(XDocument.Load(stream));
+        public void RestoreLayoutFromStream(Stream stream) => RestoreLayout(XDocument.Load(stream));
 
         internal static XElement Property(string name, object? value) => new XElement("property", new XAttribute("name", name), value?.ToString() ?? string.Empty);
 
