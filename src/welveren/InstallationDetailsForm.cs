@@ -210,7 +210,7 @@ public partial class InstallationDetailsForm : XtraForm
             // Changing, and the map and profile updates below read the node.
             node[COLIDX_DATA] = (bool)e.Value;
             if ((bool)e.Value)
-                node[COLIDX_MAP] = true;
+                node[COLIDX_MAP] = ndata.sl.boundariesFile is not null;
             else
                 node[COLIDX_MAP] = ndata.isBoundaryFileUsedByOtherProduct ? node[COLIDX_MAP] : false;
             tlSumLevels.CloseEditor();
