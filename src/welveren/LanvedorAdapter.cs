@@ -73,7 +73,9 @@ public sealed class LanvedorAdapter : IDataAdapter {
 				{
 					buffer = new byte[BLOCK_SIZE];
 					stream.Seek((long)BLOCK_SIZE * block, SeekOrigin.Begin);
-					stream.Read(buffer, 0, BLOCK_SIZE);
+					int read = 0, n;
+					while (read < BLOCK_SIZE && (n = stream.Read(buffer, read, BLOCK_SIZE - read)) > 0)
+						read += n;
 					cache.PutRef(block, buffer);
 				}
 
