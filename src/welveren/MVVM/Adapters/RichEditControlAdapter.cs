@@ -522,6 +522,7 @@ namespace welveren.MVVM.Adapters
             {
                 if (!_disposed)
                 {
+                    _richEditControl.TextChanged -= OnRichEditTextChanged;
                     _richEditControl.TextChanged += OnRichEditTextChanged;
                 }
             }
