@@ -256,9 +256,17 @@ namespace welveren
                 InstallHelper.InstallationCancelled -= onCancel;
                 InstallHelper.InstallationFailed -= onFailure;
                 // The product list belongs to the UI thread, so it is refreshed through Invoke.
-                this.Invoke(() => this.leftPane.UpdateProductList());
+                // The dialog is also closed here in case no handler closed it.
+                this.Invoke(() =>
+                {
+                    this.leftPane.UpdateProductList();
+                    if (progressForm.Visible)
+                    {
+                        progressForm.Close();
+                    }
+                });
             });
-            // This blocks until one of the handlers above closes the dialog.
+            // This blocks until one of the handlers above or the continuation closes the dialog.
             progressForm.ShowDialog();
         }
 
