@@ -13,7 +13,7 @@ public class MiscUtilsTests
     [Fact]
     public void SkipDuplicatesDropsAdjacentRepeatsFromTheFirstItemOn()
     {
-        Assert.Equal(new[] { 1, 2 }, new[] { 1, 1, 2 }.SkipDuplicates());      // kept both 1s before the mend
+        Assert.Equal(new[] { 1, 2 }, new[] { 1, 1, 2 }.SkipDuplicates());      // the repeat of the first item goes too
         Assert.Equal(new[] { 1, 2, 1 }, new[] { 1, 1, 2, 2, 1 }.SkipDuplicates());
         Assert.Equal(new[] { 0, 5 }, new[] { 0, 5 }.SkipDuplicates());          // a leading default(T) is kept
     }

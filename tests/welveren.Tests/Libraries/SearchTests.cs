@@ -42,7 +42,7 @@ public class SearchTests
     [Fact]
     public void PreloadReadsTheWholeStreamEvenOnShortReads()
     {
-        // Before the mend a single Read filled 3 of 12 bytes and the rest read back as zeros.
+        // The stream hands out 3 bytes a Read; the rest of the 12 must not read back as zeros.
         using var file = new RandomAccessibleFile<int>(new TrickleStream(Records(7, 8, 9)), 4, b => BitConverter.ToInt32(b, 0));
         Assert.Equal(new[] { 7, 8, 9 }, file.ToArray());
     }

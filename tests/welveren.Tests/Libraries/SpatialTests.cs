@@ -91,7 +91,7 @@ public class SpatialTests
         Assert.True(outer.Square() > 0);                            // counter-clockwise whatever the stored winding
         Assert.Equal(5, outer.Length);
 
-        using var lines = JsonDocument.Parse(g.ToGeoJSON());          // closed with one brace too many before the mend
+        using var lines = JsonDocument.Parse(g.ToGeoJSON());          // valid JSON: as many closing braces as opening ones
         Assert.Equal("MultiLineString", lines.RootElement.GetProperty("geometry").GetProperty("type").GetString());
         Assert.Equal(2, lines.RootElement.GetProperty("geometry").GetProperty("coordinates").GetArrayLength());
     }
