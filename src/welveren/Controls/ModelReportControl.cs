@@ -119,10 +119,10 @@ namespace welveren.Controls
 
 		internal void SetModel(string target, IReadOnlyList<string> drivers, int geoCount, Statistics.MultipleLinearRegression mlr)
 		{
-			var filePath = welveren.Model.ModelReportGenerator.GenerateModelReport(target, drivers, geoCount,mlr);
+			var html = welveren.Model.ModelReportGenerator.GenerateModelReport(target, drivers, geoCount,mlr);
 			// Complete paints no guide text, leaving only the border around the browser.
 			Status = ModelStatus.Complete;
-			webView21.NavigateToString(filePath);
+			webView21.NavigateToString(html);
 			webView21.CoreWebView2.Settings.IsStatusBarEnabled = false;
 			webView21.Visible = true;
 		}
