@@ -319,12 +319,12 @@ namespace welveren
             // Each layout is saved under a key per product (ShortName) and tagged with "Ver" =
             // "1"; changing the layout format needs a new version value so old layouts can be
             // recognised.
-            barManager1.SaveLayoutToRegistry(@$"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Bars");
-            Program.registrySettings.SetStringValue(@$"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Bars", "Ver", "1");
-            dockManager1.SaveLayoutToRegistry(@$"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Docking");
-            Program.registrySettings.SetStringValue(@$"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Docking", "Ver", "1");
-            documentManager1.View.SaveLayoutToRegistry(@$"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Documents");
-            Program.registrySettings.SetStringValue(@$"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Documents", "Ver", "1");
+            barManager1.SaveLayoutToRegistry(@$"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Bars");
+            Program.registrySettings.SetStringValue(@$"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Bars", "Ver", "1");
+            dockManager1.SaveLayoutToRegistry(@$"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Docking");
+            Program.registrySettings.SetStringValue(@$"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Docking", "Ver", "1");
+            documentManager1.View.SaveLayoutToRegistry(@$"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Documents");
+            Program.registrySettings.SetStringValue(@$"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Documents", "Ver", "1");
             // Layouts are saved before base.OnClosing, so they are written even when a handler
             // later cancels the close.
             base.OnClosing(e);

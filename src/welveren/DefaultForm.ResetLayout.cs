@@ -26,13 +26,13 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm,I
         // example when no layout was ever saved or it was already reset. Without that flag,
         // resetting twice in a row would throw.
         Registry.CurrentUser.DeleteSubKeyTree(
-            "Software\\TorneRen\\Data&Maps\\Layout\\" + Host.ShortName + "\\Docking", throwOnMissingSubKey: false);
+            LAYOUT_REGISTRY_PATH + "\\" + Host.ShortName + "\\Docking", throwOnMissingSubKey: false);
 
         // Same removal for the saved document layout, kept under a sibling "Documents" key. It
         // must use the same product-specific path prefix as the Docking key above, or a stale
         // document layout could stay behind while the dock layout is reset.
         Registry.CurrentUser.DeleteSubKeyTree(
-            "Software\\TorneRen\\Data&Maps\\Layout\\" + Host.ShortName + "\\Documents", throwOnMissingSubKey: false);
+            LAYOUT_REGISTRY_PATH + "\\" + Host.ShortName + "\\Documents", throwOnMissingSubKey: false);
 
         dockManager1.RestoreLayoutFromStream(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(
             """

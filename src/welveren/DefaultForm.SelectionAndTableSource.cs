@@ -495,19 +495,19 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
         dockManager1.ForceInitialize();
         // A layout is restored only when its "Ver" value is "1", so layouts saved with any other
         // version marker are ignored and the designer defaults stay.
-        if ("1" == Program.registrySettings.GetStringValue($@"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Bars", "Ver", string.Empty))
+        if ("1" == Program.registrySettings.GetStringValue($@"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Bars", "Ver", string.Empty))
         {
-            barManager1.RestoreLayoutFromRegistry($@"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Bars");
+            barManager1.RestoreLayoutFromRegistry($@"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Bars");
         }
 
-        if ("1" == Program.registrySettings.GetStringValue($@"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Docking", "Ver", string.Empty))
+        if ("1" == Program.registrySettings.GetStringValue($@"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Docking", "Ver", string.Empty))
         {
-            dockManager1.RestoreLayoutFromRegistry($@"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Docking");
+            dockManager1.RestoreLayoutFromRegistry($@"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Docking");
         }
 
-        if ("1" == Program.registrySettings.GetStringValue($@"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Documents", "Ver", string.Empty))
+        if ("1" == Program.registrySettings.GetStringValue($@"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Documents", "Ver", string.Empty))
         {
-            documentManager1.View.RestoreLayoutFromRegistry($@"Software\TorneRen\Data&Maps\Layout\{Host.ShortName}\Documents");
+            documentManager1.View.RestoreLayoutFromRegistry($@"{LAYOUT_REGISTRY_PATH}\{Host.ShortName}\Documents");
         }
 
         Host.Initialize();
