@@ -245,7 +245,7 @@ public class CorrelationsPane : XtraUserControl
             ds.Columns
               .Intersect(
                   Host.GetSelectedVariables()
-                      .Where(var => var.Kind != VariableKind.Special && var.Type.IsNumeric())
+                      .Where(v => v.Kind != VariableKind.Special && v.Type.IsNumeric())
                       .Select(v => v.PropertyName))
               .OrderBy(col => Host.GetVariable(col).Ordinal)
               .ToList();
@@ -288,8 +288,8 @@ public class CorrelationsPane : XtraUserControl
                 .Select(v => v.PropertyName)
                 .ToList();
         clb.Items.Clear();
-        foreach (var var in variables)
-            clb.Items.Add(var, ds.Columns.IndexOf(var) >= 0);
+        foreach (var propertyName in variables)
+            clb.Items.Add(propertyName, ds.Columns.IndexOf(propertyName) >= 0);
         suppressEvents = false;
     }
 
@@ -436,8 +436,8 @@ public class CorrelationsPane : XtraUserControl
             }
             if (colName is not null)
             {
-                var var = Host.GetVariable(colName);
-                e.Info = new(var.PropertyName, var.ToolTip);
+                var variable = Host.GetVariable(colName);
+                e.Info = new(variable.PropertyName, variable.ToolTip);
             }
         }
     }

@@ -601,11 +601,10 @@ public class DataPane : XtraUserControl {
 					IVariable v = Host.GetVariable(hti.Column.FieldName);
 					if (v.IsMultivalued && ts != null) {
 						string format = "{0:" + hti.Column.DisplayFormat.FormatString + "}";
-						int id = GetColumnId(hti.Column);
 						// Lists every series value, with the selected series in bold. Values that
 						// parse as double are formatted with the column's display format, and
 						// other values are shown as they are.
-						string? columnToolTipContent = $"{hti.Column.ToolTip}<br><br>" + string.Join(string.Empty, ts.Select((ts, n) => $@"<p>{(n == Host.SelectedTimeSeries ? "<b>" : string.Empty)}{ts} : {string.Format(format, v.GetRawValue(Host.FilteredAdapter, gridView1.GetDataSourceRowIndex(hti.RowHandle), n).Transform(val => { if (!double.TryParse(val, out double dbl)) { return val; } return (object)dbl; }))}{(n == Host.SelectedTimeSeries ? "</b>" : string.Empty)}</p>"));
+						string? columnToolTipContent = $"{hti.Column.ToolTip}<br><br>" + string.Join(string.Empty, ts.Select((period, n) => $@"<p>{(n == Host.SelectedTimeSeries ? "<b>" : string.Empty)}{period} : {string.Format(format, v.GetRawValue(Host.FilteredAdapter, gridView1.GetDataSourceRowIndex(hti.RowHandle), n).Transform(val => { if (!double.TryParse(val, out double dbl)) { return val; } return (object)dbl; }))}{(n == Host.SelectedTimeSeries ? "</b>" : string.Empty)}</p>"));
 						if (columnToolTipContent != null) {
 							// The key joins field name and row handle, so the tooltip is rebuilt
 							// when the mouse moves to another cell.
@@ -646,7 +645,6 @@ public class DataPane : XtraUserControl {
 			Rectangle bounds = new(valueTextBounds.Right + 2, cell.CellValueRect.Top, Math.Min(SPARKLINE_WIDTH, cell.CellValueRect.Width - valueTextBounds.Width), cell.CellValueRect.Height);
 			e.Appearance.DrawBackground(e.Cache, e.Bounds);
 			e.Appearance.DrawString(e.Cache, e.DisplayText, valueTextBounds);
-			int id = GetColumnId(e.Column);
 			for (int n = 0, n2 = Host.TimeSeries.Length; n < n2; n++) {
 				// Missing values become NaN, so the series keeps one point per time step.
 				timeSeriesValues[n] = Convert.ToDouble(variable.GetValue(Host.FilteredAdapter, gridView1.GetDataSourceRowIndex(e.RowHandle), n) ?? double.NaN);
@@ -665,9 +663,8 @@ public class DataPane : XtraUserControl {
 
 	private void OnGridViewDoubleClick(object? sender, EventArgs e) {
 		// Double-clicking a column edge auto-sizes the column and includes the sparkline's width.
-		if (e is DXMouseEventArgs ea && gridView1.CalcHitInfo(ea.Location) is var info && info.HitTest == GridHitTest.ColumnEdge && info.Column is var column) {
-			int autoWidth = column.GetBestWidth() + (sparklines.Contains(column.FieldName) ? SPARKLINE_WIDTH : 0);
-			column.Width = autoWidth;
+		if (e is DXMouseEventArgs ea && gridView1.CalcHitInfo(ea.Location) is var hitInfo && hitInfo.HitTest == GridHitTest.ColumnEdge && hitInfo.Column is var column) {
+			column.Width = column.GetBestWidth() + (sparklines.Contains(column.FieldName) ? SPARKLINE_WIDTH : 0);
 			ea.Handled = true;
 		}
 	}

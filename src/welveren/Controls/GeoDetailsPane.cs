@@ -321,9 +321,9 @@ It also disables the meaningless SUM calculation for this variable.",
                     if (updateStrategy == UpdateValuesStrategy.None 
                     || (updateStrategy == UpdateValuesStrategy.CalculatedOnly && obj is not CalculatedVariable))
                         return;
-                    var variables = GetValues(obj);
-                    for (var i = 0; i < variables.Length; i++) {
-                        node[i] = variables[i];
+                    var cellValues = GetValues(obj);
+                    for (var i = 0; i < cellValues.Length; i++) {
+                        node[i] = cellValues[i];
                     }
 
                     node.Tag = obj;
@@ -464,10 +464,10 @@ It also disables the meaningless SUM calculation for this variable.",
             if (fileSaveFileDialog.ShowDialog((IWin32Window)this.Host?.Form) is DialogResult.OK) {
                 // Despite the button hint, every visible node is exported, not just the selected
                 // ones. The first row is the column captions.
-                var selectedNodes = treeList.Nodes.Flatten(n => n.Nodes).Where(n => n.Visible).ToList();
+                var visibleNodes = treeList.Nodes.Flatten(n => n.Nodes).Where(n => n.Visible).ToList();
                 var columns = Enumerable.Range(0, treeList.Columns.Count);
                 File.WriteAllLines(fileSaveFileDialog.FileName,
-                    selectedNodes
+                    visibleNodes
                         .Select(n => string.Join(",", columns.Select(col => (col < 3 ? n[col]?.ToString() : this.StripValue(n[col])).Quote(',')))!)
                         .Prepend(string.Join(",", columns.Select(col => treeList.Columns[col].Caption))));
             }
@@ -495,13 +495,13 @@ It also disables the meaningless SUM calculation for this variable.",
 
         void treeList_CalcNodeHeight(object sender, CalcNodeHeightEventArgs e) {
             // Group rows and the CALC row have no IVariable tag, so they keep the default height.
-            if (e.Node is null || e.Node.Tag is not IVariable node) {
+            if (e.Node is null || e.Node.Tag is not IVariable variable) {
                 return;
             }
             // Rows whose variable is not multivalued, or any row while the toggle is up, get a
             // single-line height. Multivalued rows with the toggle down are sized to their tallest
             // cell, plus 4 pixels.
-            if (!node.IsMultivalued || btnShowPeriodChange.Down is not true) {
+            if (!variable.IsMultivalued || btnShowPeriodChange.Down is not true) {
                 textEditInfo.EditValue = string.Empty;
                 e.NodeHeight = textEditInfo.CalcMinHeight(treeListGraphics);
             } else {

@@ -57,7 +57,7 @@ namespace welveren.Controls
             FireEvent(WelveRenMapControl.SelectionModifier.Remove);
         }
 
-        private void FireEvent(WelveRenMapControl.SelectionModifier replace)
+        private void FireEvent(WelveRenMapControl.SelectionModifier modifier)
         {
             // Parses again rather than trusting the enabled state, and fires nothing if any field
             // fails to parse. Range is not rechecked here; only ValidateCoordinates enforces it.
@@ -69,7 +69,7 @@ namespace welveren.Controls
                 // order.
                 this.Fire(SelectionRequested, new WelveRenMapControl.RegionSelectionEventArgs(
                     new WelveRenMapControl.RectangularSelection(
-                        replace, new DevExpress.Map.MapBounds(lon1, lat1, lon2, lat2))));
+                        modifier, new DevExpress.Map.MapBounds(lon1, lat1, lon2, lat2))));
             }
         }
 

@@ -142,19 +142,19 @@ namespace welveren.Controls {
             var selectedStatus = ver != null ? Program.GetStatus(ver) : default(ProductHelper.ProductVersionStatus);
             // Obsolete counts as installed here, so an installed but outdated product still offers
             // Uninstall, Change, Run and the shortcuts.
-            bool isUpToDate = (selectedStatus & (ProductHelper.ProductVersionStatus.UpToDate | ProductHelper.ProductVersionStatus.Obsolete)) != 0;
+            bool isInstalled = (selectedStatus & (ProductHelper.ProductVersionStatus.UpToDate | ProductHelper.ProductVersionStatus.Obsolete)) != 0;
             // Missing or BadFile marks an installation that is present but damaged: it can be
             // uninstalled, changed or updated, but not run.
-            bool isUpDamagedToDate = (selectedStatus & (ProductHelper.ProductVersionStatus.Missing | ProductHelper.ProductVersionStatus.BadFile)) != 0;
+            bool isDamaged = (selectedStatus & (ProductHelper.ProductVersionStatus.Missing | ProductHelper.ProductVersionStatus.BadFile)) != 0;
             var hasUpdate = ver != null && InstallHelper.HasUpdates(ver);
 
             // Show/enable menu items.
-            this.menuInstall.Visible = Program.IsAdmin && ver != null && !isUpToDate && !isUpDamagedToDate;
-            this.menuUninstall.Visible = Program.IsAdmin && (isUpToDate || isUpDamagedToDate);
-            this.menuChange.Visible = Program.IsAdmin && (isUpToDate || isUpDamagedToDate);
-            this.menuUpdate.Visible = Program.IsAdmin && (isUpToDate || isUpDamagedToDate) && hasUpdate;
-            this.menuRun.Visible = isUpToDate;
-            this.submenuShortcuts.Visible = this.menuShortcutDesktop.Visible = this.menuShortcutStartMenu.Visible = isUpToDate || isUpDamagedToDate;
+            this.menuInstall.Visible = Program.IsAdmin && ver != null && !isInstalled && !isDamaged;
+            this.menuUninstall.Visible = Program.IsAdmin && (isInstalled || isDamaged);
+            this.menuChange.Visible = Program.IsAdmin && (isInstalled || isDamaged);
+            this.menuUpdate.Visible = Program.IsAdmin && (isInstalled || isDamaged) && hasUpdate;
+            this.menuRun.Visible = isInstalled;
+            this.submenuShortcuts.Visible = this.menuShortcutDesktop.Visible = this.menuShortcutStartMenu.Visible = isInstalled || isDamaged;
             this.menuShortcutDesktop.Enabled = this.menuShortcutStartMenu.Enabled = Program.IsAdmin;
             // Set checkmarks.
             this.menuShortcutDesktop.Checked = (ver != null && File.Exists(Program.GetDesktopShortcutName(ver)));
@@ -174,11 +174,11 @@ namespace welveren.Controls {
                 if (ver != null) {
                     // Perform default action.
                     var selectedStatus = ver != null ? Program.GetStatus(ver) : default(ProductHelper.ProductVersionStatus);
-                    bool isUpToDate = (selectedStatus & (ProductHelper.ProductVersionStatus.UpToDate | ProductHelper.ProductVersionStatus.Obsolete)) != 0;
+                    bool isInstalled = (selectedStatus & (ProductHelper.ProductVersionStatus.UpToDate | ProductHelper.ProductVersionStatus.Obsolete)) != 0;
                     bool isObsolete = (selectedStatus & ProductHelper.ProductVersionStatus.Obsolete) != 0;
-                    // Obsolete is included in isUpToDate, so it must be tested inside this branch:
+                    // Obsolete is included in isInstalled, so it must be tested inside this branch:
                     // an obsolete install updates, a current one runs, anything else installs.
-                    if (isUpToDate) {
+                    if (isInstalled) {
                         if (isObsolete)
                             this.UpdateLatest?.Invoke(this, ver);
                         else
@@ -222,7 +222,7 @@ namespace welveren.Controls {
                 ? e.Node.Tag is ProductVersion ver
                     ? ProductHelper.GetLocalPath(ver) != null
                     : e.Node.Tag is string g
-                        ? Program.Groups[g].SelectMany(ds => ds.versions).Any(ver => ProductHelper.GetLocalPath(ver) != null)
+                        ? Program.Groups[g].SelectMany(edition => edition.versions).Any(ver => ProductHelper.GetLocalPath(ver) != null)
                         : false
                 : true;
             // Handled must be set or the tree list applies its own filtering on top of the result.
@@ -250,7 +250,7 @@ namespace welveren.Controls {
             foreach (var g in Program.Groups.OrderBy(g => g.Key)) {
                 // Groups whose editions have no versions at all get no node, so an empty group
                 // never appears in the tree.
-                if (g.Value.Any(ds => ds.versions.Any())) {
+                if (g.Value.Any(edition => edition.versions.Any())) {
                     // Add a group node.
                     var group = this.treeList.Nodes.Add(new object[] { g.Key });
                     group.Tag = g.Key;

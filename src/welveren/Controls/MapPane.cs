@@ -384,7 +384,7 @@ namespace welveren.Controls
         {
             lock (this)
             {
-                if ((vectorItemsLayer1.Colorizer as DummyColorizer) is DummyColorizer d)
+                if (vectorItemsLayer1.Colorizer is DummyColorizer d)
                     d.Refresh();
             }
         }
@@ -648,13 +648,13 @@ namespace welveren.Controls
                         var topLeft = mbr.NW.Transform(p => new GeoPoint(p.y, p.x));
                         var bottomRight = mbr.SE.Transform(p => new GeoPoint(p.y, p.x));
 
-                        // The view moves only when the top left corner is out of view; a pan is
-                        // used if the other corner still shows.
-                        var (topLeftIsInView, bottomRightIsInView) = mapControl.Test(topLeft, bottomRight);
+                        // The view moves only when either corner is out of view; a pan is used
+                        // if the region's span still fits within the visible span.
+                        var (bothCornersInView, regionFitsInView) = mapControl.Test(topLeft, bottomRight);
 
-                        if (!topLeftIsInView)
+                        if (!bothCornersInView)
                         {
-                            if (bottomRightIsInView)        // If top left corner is out of view, but BR corner is in, we can perform 'pan' instead of 'zoom'
+                            if (regionFitsInView)        // If a corner is out of view, but the region fits within the view, we can perform 'pan' instead of 'zoom'
                                 mapControl.SetCenterPoint(new GeoPoint((topLeft.GetY() + bottomRight.GetY()) / 2, (topLeft.GetX() + bottomRight.GetX()) / 2), true);
                             else
                                 mapControl.ZoomToRegion(topLeft, bottomRight, 0.2, true);
@@ -863,8 +863,8 @@ namespace welveren.Controls
 
             for (int n = 0; n < count; n++)
             {
-                Point on = g.points[firstIndex + n];
-                pts[n] = new GeoPoint(on.y, on.x);
+                Point point = g.points[firstIndex + n];
+                pts[n] = new GeoPoint(point.y, point.x);
             }
 
             return pts;
@@ -1272,13 +1272,13 @@ namespace welveren.Controls
             });
         }
 
-        private void OnRectGeocodingButtonClicked(object? sender, bool param)
+        private void OnRectGeocodingButtonClicked(object? sender, bool isBottomRightCorner)
         {
             Host!.FindAddress(null, (res) =>
             {
                 this.SafeBeginInvoke(_ =>
                 {
-                    geoSelectRectPane.SetLatLon(res.lat, res.lon, param);
+                    geoSelectRectPane.SetLatLon(res.lat, res.lon, isBottomRightCorner);
                 });
             });
         }

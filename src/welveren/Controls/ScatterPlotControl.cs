@@ -49,8 +49,8 @@ namespace welveren.Controls {
         }
 
         void Default_StyleChanged(object? sender, EventArgs e) {
-            var caption = DevExpress.Skins.CommonSkins.GetSkin(LookAndFeel.ActiveLookAndFeel);
-            Appearance.BackColor = caption.Colors[DevExpress.Skins.CommonColors.Window];
+            var skin = DevExpress.Skins.CommonSkins.GetSkin(LookAndFeel.ActiveLookAndFeel);
+            Appearance.BackColor = skin.Colors[DevExpress.Skins.CommonColors.Window];
             Appearance.Options.UseBackColor = true;
         }
 
@@ -182,8 +182,7 @@ namespace welveren.Controls {
                 // any point, giving an empty object list; the menu is shown only when it ends up
                 // with items.
                 if (hi != null && hi.SeriesPoint != null && hi.SeriesPoint.Tag is int) {
-                    int ps = (int)hi.SeriesPoint.Tag;
-                    objects.Add(ps);
+                    objects.Add((int)hi.SeriesPoint.Tag);
                 }
 
                 var menu = new DXPopupMenu(chartControl1);

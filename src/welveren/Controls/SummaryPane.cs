@@ -36,7 +36,7 @@ public class SummaryPane : VariableListControl
     /// Used for CSV export. The F formats have no group separators, so 12345.6 with F2 becomes
     /// "12345.60" and the exported value reads as a single number.
     /// </summary>
-    private static readonly string[] formatStrings2 = ["F0", "F1", "F2", "F3", "F4", "F5", "F6", "F7", "F8", "F9", "F10",
+    private static readonly string[] exportFormatStrings = ["F0", "F1", "F2", "F3", "F4", "F5", "F6", "F7", "F8", "F9", "F10",
         "F11", "F12", "F13", "F14", "F15", "F16"];
 
     private RequestHost? _host;
@@ -267,7 +267,7 @@ public class SummaryPane : VariableListControl
 
         builder.Build(_host.GetVariableListToShowSummaries());
 
-        object[] CalsToRow(object arg)
+        object[] ToRowValues(object arg)
         {
             return arg switch
             {
@@ -326,7 +326,7 @@ public class SummaryPane : VariableListControl
             ObjToKey,
             (parent, previous, obj) =>
             {
-                TreeListNode node = treeList.AppendNode(CalsToRow(obj), parent, checkState: CheckState.Unchecked, tag: obj);
+                TreeListNode node = treeList.AppendNode(ToRowValues(obj), parent, checkState: CheckState.Unchecked, tag: obj);
                 // AppendNode always adds at the end. Moving the node to just after its previous
                 // sibling keeps the tree order the same as the builder's order.
                 if (previous != null) treeList.MoveNode(node, parent, false, (parent?.Nodes ?? treeList.Nodes).IndexOf(previous) + 1);
@@ -336,7 +336,7 @@ public class SummaryPane : VariableListControl
             node => node.Remove(),
             (node, obj) =>
             {
-                var vs = CalsToRow(obj);
+                var vs = ToRowValues(obj);
                 for (int i = 0; i < vs.Length; i++) node[i] = vs[i];
                 node.Tag = obj;
             }
@@ -453,7 +453,7 @@ public class SummaryPane : VariableListControl
         // contains a comma.
         return string.Join(",", columns.Select(col => (v switch
         {
-            not null when col > 1 => FormatValue(n[col], formatStrings2[Math.Max(vPrec, columnMinPrecision[col])]),
+            not null when col > 1 => FormatValue(n[col], exportFormatStrings[Math.Max(vPrec, columnMinPrecision[col])]),
             _ => n[col]?.ToString()
         }).Quote(','!, '"'!)));
     }

@@ -66,11 +66,11 @@ public class SunburstChart : XtraUserControl
                     // Searches the whole tree for the item whose children contain the current
                     // detail view. If one is found, the view steps up one level to it. If none is
                     // found, the detail view was a top-level item, so the full chart is restored.
-                    SunburstItem? sub = dataSource.Items.Cast<SunburstItem>().Flatten(i => i.Children)
+                    SunburstItem? parent = dataSource.Items.Cast<SunburstItem>().Flatten(i => i.Children)
                         .Where(i => i.Children.IndexOf(detailedView) >= 0)
                         .FirstOrDefault();
-                    if (sub != null)
-                        Expand(sub);
+                    if (parent != null)
+                        Expand(parent);
                     else
                     {
                         detailedView = null;

@@ -41,8 +41,7 @@ public partial class TimeSeriesDiagram : XtraUserControl
 
     internal void Update(int rowIndex)
     {
-        var t = RequestHost.Instance?.GetDataset();
-        var timeSeriesVariables = t?.timeSeries;
+        var timeSeriesVariables = RequestHost.Instance?.GetDataset()?.timeSeries;
         // Series are cleared on every call. A null time-series list or a negative row therefore
         // leaves an empty chart rather than stale lines.
         chartControl1.Series.Clear();
@@ -134,13 +133,13 @@ public partial class TimeSeriesDiagram : XtraUserControl
         // A diagram that is not an XYDiagram shows both axis options unticked.
         logarithmicScaleToolStripMenuItem.Checked = (chartControl1.Diagram as XYDiagram)?.AxisY.Logarithmic ?? false;
         alwaysShowZeroLevelToolStripMenuItem.Checked = (chartControl1.Diagram as XYDiagram)?.AxisY.WholeRange.AlwaysShowZeroLevel ?? false;
-        var yw = chartControl1.Legend;
-        var o = (yw.AlignmentHorizontal, yw.AlignmentVertical);
-        bool hidden = yw.Visibility == DevExpress.Utils.DefaultBoolean.False;
-        topToolStripMenuItem.Checked = !hidden && o == alignTop;
-        bottomToolStripMenuItem.Checked = !hidden && o == alignBottom;
-        leftToolStripMenuItem.Checked = !hidden && o == alignLeft;
-        rightToolStripMenuItem.Checked = !hidden && o == alignRight;
+        var legend = chartControl1.Legend;
+        var alignment = (legend.AlignmentHorizontal, legend.AlignmentVertical);
+        bool hidden = legend.Visibility == DevExpress.Utils.DefaultBoolean.False;
+        topToolStripMenuItem.Checked = !hidden && alignment == alignTop;
+        bottomToolStripMenuItem.Checked = !hidden && alignment == alignBottom;
+        leftToolStripMenuItem.Checked = !hidden && alignment == alignLeft;
+        rightToolStripMenuItem.Checked = !hidden && alignment == alignRight;
         hideToolStripMenuItem.Checked = hidden;
         keyToolStripMenuItem.Checked = SeriesTitle == TitleKind.Key;
         nameToolStripMenuItem.Checked = SeriesTitle == TitleKind.Name;

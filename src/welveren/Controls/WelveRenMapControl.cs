@@ -401,7 +401,7 @@ public sealed class WelveRenMapControl : MapControl
     /// true when the span between the points fits within the visible span, regardless of where the
     /// points sit.
     /// </summary>
-    internal (bool readyToPopulate, bool fullWorld) Test(CoordPoint pt1, CoordPoint pt2)
+    internal (bool bothCornersInView, bool regionFitsInView) Test(CoordPoint pt1, CoordPoint pt2)
     {
 
         var topRight = ScreenPointToCoordPoint(new Point(ClientRectangle.Right, 0));
