@@ -219,11 +219,7 @@ namespace welveren
         {
             var hintPos = DevExpress.Drawing.Native.RectangleExtensions.Center(barProgress.Links[0].Bounds);
             hintPos = barProgress.Links[0].LinkPointToScreen(hintPos);
-            notificationPanel.Text =
-                $"<b>Another Task is in Progress</b>\r\n" +
-                $"\r\n" +
-                $"Please wait for the current task to complete before starting a new one. \r\n" +
-                $"You can monitor its progress in the status bar at the bottom of the window.";
+            notificationPanel.Text = Constants.MSG_ANOTHER_TASK_IN_PROGRESS;
             notificationPanel.ShowBeakForm(hintPos);
         }
 
@@ -332,7 +328,7 @@ namespace welveren
 
         private void OnMenuInstaller(object sender, ItemClickEventArgs e)
         {
-            ((Form)new MainForm()).Show();
+            new MainForm().Show();
             this.Close();
         }
 
@@ -486,7 +482,7 @@ namespace welveren
                 // straight away and the install form, if chosen, opens later.
                 this.SafeBeginInvoke((self) =>
                 {
-                    if (DevExpress.XtraEditors.XtraMessageBox.Show($"The requested part of the product is not installed. Do you want to install it now?", "TorneRen Data & Maps", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                    if (DevExpress.XtraEditors.XtraMessageBox.Show(Constants.MSG_PRODUCT_PART_ISNT_INSTALLED, Constants.TITLE, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
                         var mainForm = new MainForm(new MainForm.Intent(Host.Manifest.versionKey, name, sl));
                         mainForm.Show();

@@ -8,7 +8,7 @@ using Lanvedor.Reports;
 using Lanvedor.Reports.Core;
 using static Lanvedor.Reports.RequestHost;
 using Utils.Hierarchy;
-using MapDocument = DevExpress.XtraBars.Docking2010.Views.Tabbed.Document;
+using TabbedDocument = DevExpress.XtraBars.Docking2010.Views.Tabbed.Document;
 
 namespace welveren;
 
@@ -64,7 +64,7 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
             // Special variables are left out; calculated ones are written as Name=Expression so
             // the formula travels with the file. Two plain variables A and B and a calculated C
             // give "COUNTS=A,B,C=<expression>".
-            string counts = "COUNTS=" + string.Join(
+            string counts = KEY_COUNTS + "=" + string.Join(
                 ",",
                 Host.SelectedVariables.Select(key => Host.GetVariable(key))
                     .Where(var => var.Kind != VariableKind.Special)
@@ -76,7 +76,7 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
                                                    + ((var as CalculatedVariable)?.Expression)));
 
             // Each selected geography is stored by its area key, not by its position in the list.
-            string geos = "GEOS=" + string.Join(",", Host.SelectedGeographies.Select(n => areas[n].key));
+            string geos = KEY_GEOS + "=" + string.Join(",", Host.SelectedGeographies.Select(n => areas[n].key));
             System.IO.File.WriteAllLines(saveDialog.FileName, new[] { counts, geos });
         }
     }
@@ -383,7 +383,7 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
 
         var ds = Host.GetDataset();
         var hierarchy = (bool)barCheckView.EditValue ? ds.summaryLevelHierarchies.simpleView : ds.summaryLevelHierarchies.fullView;
-        foreach (var hnode in
+        foreach (var item in
                  hierarchy.FlattenWithLevel(node => node.subnodes)
                      .Select(hnode => new SummaryLevelListItem(
                                          Program.schema.SummaryLevels[hnode.Item2.summaryLevelId],
@@ -391,7 +391,7 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
                                          hnode.Item1)
                      ))
         {
-            repComboSumLevel.Items.Add(hnode);
+            repComboSumLevel.Items.Add(item);
         }
 
         // Prefers the current summary level and falls back to the dataset default when the current
@@ -513,7 +513,7 @@ public partial class DefaultForm : DevExpress.XtraBars.ToolbarForm.ToolbarForm, 
         Host.Initialize();
 
         // Tooltips are set again from the panes after the layout restore.
-        foreach (var d in documentManager1.View.Documents.Cast<MapDocument>())
+        foreach (var d in documentManager1.View.Documents.Cast<TabbedDocument>())
         {
             d.Tooltip = FindTooltip(d.Control);
         }

@@ -66,13 +66,13 @@ namespace welveren {
                 var archiveFilename = Path.GetTempFileName();
                 using (FileStream target = new(archiveFilename, FileMode.Create)) {
                     var bytesRead = 0;
-                    var remainingBytes = response.Content.Headers.ContentLength ?? 100000000L;
+                    var expectedBytes = response.Content.Headers.ContentLength ?? 100000000L;
                     var totalBytesRead = 0L;
                     CurrentFileName = Path.GetFileName(@"update.zip");
                     while ((bytesRead = source.ReadAsync(chunk, 0, chunk.Length, csrc.Token).GetAwaiter().GetResult()) != 0) {
                         totalBytesRead += bytesRead;
                         target.Write(chunk, 0, bytesRead);
-                        CurrentTaskProgress = totalBytesRead * 1.0 / remainingBytes;
+                        CurrentTaskProgress = totalBytesRead * 1.0 / expectedBytes;
                         InstallationProgress?.Invoke(typeof(InstallHelper), EventArgs.Empty);
                     }
                 }
@@ -239,13 +239,13 @@ namespace welveren {
                     Directory.CreateDirectory(Path.GetDirectoryName(task.targetFile));
                     using (FileStream target = new(task.targetFile, FileMode.Create)) {
                         var bytesRead = 0;
-                        var remainingBytes = response.Content.Headers.ContentLength ?? size;
+                        var expectedBytes = response.Content.Headers.ContentLength ?? size;
                         var totalBytesRead = 0L;
                         CurrentFileName = task.targetFile;
                         while ((bytesRead = source.ReadAsync(chunk, 0, chunk.Length, csrc.Token).GetAwaiter().GetResult()) != 0) {
                             totalBytesRead += bytesRead;
                             target.Write(chunk, 0, bytesRead);
-                            CurrentTaskProgress = totalBytesRead * 1.0 / remainingBytes;
+                            CurrentTaskProgress = totalBytesRead * 1.0 / expectedBytes;
                             InstallationProgress?.Invoke(typeof(InstallHelper), EventArgs.Empty);
                         }
                     }
@@ -260,8 +260,8 @@ namespace welveren {
                 else if(useBak) {
                     using var source = RacFile2.OpenRead(bak);
                     using var target = new FileStream(task.targetFile, FileMode.Create);
-                    using var predicate = source.GetSubset(name => !LanvedorReportsUtils.TestEntryName(name, disallowedFilePatterns));
-                    predicate.CopyTo(target);
+                    using var subset = source.GetSubset(name => !LanvedorReportsUtils.TestEntryName(name, disallowedFilePatterns));
+                    subset.CopyTo(target);
                 }
             };
             Action cleanup = () => {
@@ -325,13 +325,13 @@ namespace welveren {
                     using (Stream source = response.Content.ReadAsStream())
                     using (FileStream target = new(task.targetFile, FileMode.Create)) {
                         var bytesRead = 0;
-                        var remainingBytes = response.Content.Headers.ContentLength ?? size;
+                        var expectedBytes = response.Content.Headers.ContentLength ?? size;
                         var totalBytesRead = 0L;
                         CurrentFileName = task.targetFile;
                         while ((bytesRead = source.ReadAsync(chunk, 0, chunk.Length, csrc.Token).GetAwaiter().GetResult()) != 0) {
                             totalBytesRead += bytesRead;
                             target.Write(chunk, 0, bytesRead);
-                            CurrentTaskProgress = totalBytesRead * 1.0 / remainingBytes;
+                            CurrentTaskProgress = totalBytesRead * 1.0 / expectedBytes;
                             InstallationProgress?.Invoke(typeof(InstallHelper), EventArgs.Empty);
                         }
                     }

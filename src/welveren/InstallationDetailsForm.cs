@@ -367,10 +367,10 @@ public partial class InstallationDetailsForm : XtraForm
         {
             try
             {
-                var tile = GetDataKey(data.dataset.name, data.sl.id);
+                var partKey = GetDataKey(data.dataset.name, data.sl.id);
 
                 if (dataInst)
-                    Add(dataDrive, expectedParts[tile]);
+                    Add(dataDrive, expectedParts[partKey]);
 
                 // Frees the bytes the current installation already holds for this part, so a part
                 // kept checked nets to zero and an unchecked one gives space back.
@@ -462,7 +462,7 @@ public partial class InstallationDetailsForm : XtraForm
         {
             // The default summary level of each dataset starts checked and is made read-only
             // further down.
-            var isEmpty = data.sl.id == data.dataset.defaultSummaryLevel;
+            var isDefaultLevel = data.sl.id == data.dataset.defaultSummaryLevel;
             var isFocused = intendedDatasetName is not null && intendedSummaryLevel is not null
                 && data.dataset.name == intendedDatasetName && data.sl.id == intendedSummaryLevel;
 
@@ -471,8 +471,8 @@ public partial class InstallationDetailsForm : XtraForm
                 data.dataset.name,
                     data.sl.key,
                     data.sl.name,
-                    isEmpty | isFocused || (installedParts.TryGetValue(data.Key, out var size) ? size : 0) > 0,
-                    (isEmpty && IsInstallMode) || isFocused || File.Exists(Program.registrySettings.GetPath(data.sl.id))
+                    isDefaultLevel | isFocused || (installedParts.TryGetValue(data.Key, out var size) ? size : 0) > 0,
+                    (isDefaultLevel && IsInstallMode) || isFocused || File.Exists(Program.registrySettings.GetPath(data.sl.id))
             ]).Tag = data;
 
             var dataEditor = new RepositoryItemCheckEdit()
@@ -494,7 +494,7 @@ public partial class InstallationDetailsForm : XtraForm
                 editors.Add(data.dataset.name + "_" + data.sl.id + "_map", mapEditor);
             }
 
-            if (isEmpty) // setting the default summary level data as non-editable and always checked
+            if (isDefaultLevel) // setting the default summary level data as non-editable and always checked
                 dataEditor.ReadOnly = true;
         }
 

@@ -56,7 +56,7 @@ namespace welveren
         private void OnCancel(object sender, EventArgs e)
         {
             // No is the default button, so pressing Enter keeps the installation running.
-            if (XtraMessageBox.Show(this, "Are you sure you want to cancel current installation?", "TorneRen Data & Maps", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
+            if (XtraMessageBox.Show(this, Constants.QUESTION_CANCEL_INSTALLATION, Constants.TITLE, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
             {
                 InstallHelper.Cancel();
             }

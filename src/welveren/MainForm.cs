@@ -28,7 +28,7 @@ namespace welveren
             : base()
         {
             this.InitializeComponent();
-            this.Text = "TorneRen Data & Maps";
+            this.Text = Constants.TITLE;
             this.leftPane.SelectedProductChanged += this.rightPane.OnSelectedProductChanged;
             this.rightPane.Install += (object? _, ProductVersion ver) => this.DoInstall(ver);
             this.rightPane.UpdateLatest += (object? _, ProductVersion ver) => this.DoUpdate(ver);
@@ -165,11 +165,11 @@ namespace welveren
             if (System.IO.File.Exists(Program.GetStartMenuShortcutName(ver))) System.IO.File.Delete(Program.GetStartMenuShortcutName(ver));
             if (errors > 0)
             {
-                Program.ShowWarningMessage(this, "The product was uninstalled. Several errors occured during the process.");
+                Program.ShowWarningMessage(this, Constants.MSG_PRODUCT_UNINSTALLED_WITH_ERRORS);
             }
             else
             {
-                Program.ShowInformationMessage(this, "The product was uninstalled");
+                Program.ShowInformationMessage(this, Constants.MSG_PRODUCT_UNINSTALLED);
             }
             this.leftPane.UpdateProductList();
 
@@ -213,7 +213,7 @@ namespace welveren
                     progressForm.Close();
                     this.BeginInvoke(() =>
                     {
-                        Program.ShowInformationMessage(this, "Installation complete.");
+                        Program.ShowInformationMessage(this, Constants.MSG_INSTALLATION_COMPLETE);
                     });
                 });
             EventHandler onCancel = (_, _) => progressForm.BeginInvoke(
@@ -222,7 +222,7 @@ namespace welveren
                     progressForm.Close();
                     this.BeginInvoke(() =>
                     {
-                        Program.ShowWarningMessage(this, "Installation canceled.");
+                        Program.ShowWarningMessage(this, Constants.MSG_INSTALLATION_CANCELED);
                     });
                 });
             EventHandler<Exception> onFailure = (_, e) => progressForm.BeginInvoke(
@@ -319,10 +319,10 @@ namespace welveren
                 int latestNews = Program.registrySettings.LatestNews;
                 // With no news items this is null. A lifted comparison with null is false, so no
                 // dialog opens.
-                int? latestVersion = Program.News.FirstOrDefault()?.Date;
+                int? newestNewsDate = Program.News.FirstOrDefault()?.Date;
                 // News is shown only when the newest item's date is later than the one last
                 // recorded in settings.
-                if (latestNews < latestVersion)
+                if (latestNews < newestNewsDate)
                 {
                     this.ShowNews();
                 }
@@ -576,7 +576,7 @@ namespace welveren
         private void OnBarButtonUninstall(object? sender, ItemClickEventArgs e)
         {
             var selectedProduct = this.leftPane.GetSelectedProduct();
-            if (selectedProduct != null && XtraMessageBox.Show(this.LookAndFeel, this, $"Are you sure you want to uninstall '{selectedProduct.Title()}'?", "TorneRen Data & Maps", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
+            if (selectedProduct != null && XtraMessageBox.Show(this.LookAndFeel, this, $"Are you sure you want to uninstall '{selectedProduct.Title()}'?", Constants.TITLE, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
             {
                 this.DoUninstall(selectedProduct);
             }
@@ -771,7 +771,7 @@ namespace welveren
                     progressForm.Close();
                     this.BeginInvoke(() =>
                     {
-                        XtraMessageBox.Show("Installation canceled.", "TorneRen Data & Maps", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        XtraMessageBox.Show(Constants.MSG_INSTALLATION_CANCELED, Constants.TITLE, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     });
                 });
             EventHandler<Exception> onFailure = (_, e) => progressForm.BeginInvoke(
@@ -813,7 +813,7 @@ namespace welveren
         /// <returns>Whether the user wants to update the software version.</returns>
         private static bool AskForSoftwareUpdate()
         {
-            return XtraMessageBox.Show("A new software version is available. Do you want to update now?", "TorneRen Data & Maps", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+            return XtraMessageBox.Show(Constants.MSG_SOFTWARE_UPDATE_PROMPT, Constants.TITLE, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
         }
     }
 }

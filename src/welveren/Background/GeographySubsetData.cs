@@ -43,7 +43,7 @@ namespace welveren.Background
 		public Task<T> GetOrAdd<T>(string key, Func<Task<T>> factory)
 		{
 			return (Task<T>) _cache.GetOrAdd(key, _ => 
-				((Task<T>) factory()).Callback(task =>
+				factory().Callback(task =>
 				{
 					// Raised on any completion: success, fault or cancellation.
 					task.ContinueWith(_ => TaskFinished?.Invoke(this, EventArgs.Empty));
@@ -170,11 +170,11 @@ namespace welveren.Background
 
 					for(int p = 0; p < periods; ++p)
 					{
-						var memo = variable.GetValue(this, i, p);
-						if(memo is SpecialResult)
+						var value = variable.GetValue(this, i, p);
+						if(value is SpecialResult)
 							throw new InvalidOperationException("Calculated variable returned a special result when fetching data.");
 						// Null becomes NaN, which the statistics then skip.
-						results[i, p] = memo == null ? double.NaN : (double)memo;
+						results[i, p] = value == null ? double.NaN : (double)value;
 					}
 				}
 				return results;

@@ -197,16 +197,16 @@ public static class AggregateFunctions
             }
 
             // use the currently cached values without waiting
-            var retval = Lanvedor.Reports.RequestHost.Instance.SubsetData.Value;
+            var subsetData = Lanvedor.Reports.RequestHost.Instance.SubsetData.Value;
 
             // In non-blocking mode null means not ready yet and isFailed stays false, so callers
             // tell this apart from a failure by the flag.
-            if (retval == null)
+            if (subsetData == null)
             {
                 return null; // value is not computed yet
             }
 
-            var task = retval.CalcStatistics(variable, period);
+            var task = subsetData.CalcStatistics(variable, period);
 
             if (task.IsCompleted == false)
             {

@@ -438,8 +438,7 @@ Calculated column based on the expression:
                     {
                         return SpecialResult.CalcPending;
                     }
-                    var result_of_agg = methodInfo.Invoke(null, [data]);
-                    return result_of_agg;
+                    return methodInfo.Invoke(null, [data]);
                 }
                 if (methodInfo.GetParameters()[0].ParameterType == typeof(VariableStatistic))
                 {
@@ -490,8 +489,7 @@ Calculated column based on the expression:
             {
                 if (methodInfo.GetParameters()[0].ParameterType == typeof(GeographySubsetData))
                 {
-                    var result_of_agg = methodInfo.Invoke(null, [dataSource]);
-                    return result_of_agg;
+                    return methodInfo.Invoke(null, [dataSource]);
                 }
                 if (methodInfo.GetParameters()[0].ParameterType == typeof(VariableStatistic))
                 {

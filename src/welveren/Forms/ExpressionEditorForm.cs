@@ -136,12 +136,12 @@ namespace welveren.Forms
             // Suspends redraw while nodes are appended. It must be paired with EndUpdate below.
             tlFunctions.BeginUpdate();
 
-            foreach (var (categoryName, fooType) in functionLocations)
+            foreach (var (categoryName, functionType) in functionLocations)
             {
                 var parentNode = tlFunctions.AppendNode(categoryName, null);
 
                 var functions =
-                    fooType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Static | BindingFlags.Public)
+                    functionType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Static | BindingFlags.Public)
                     .DistinctBy(m => m.Name)
                     .ToList();
 

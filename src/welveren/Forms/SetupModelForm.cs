@@ -191,18 +191,18 @@ public partial class SetupModelForm : XtraForm {
     void pcTargetVariable_EditValueChanged(object sender, EventArgs e) {
         if (suppressEvents) return;
 
-        string newDriver = (pcTargetVariable.EditValue as IVariable)?.PropertyName;
-        if (newDriver != null){
-            bool isCurrentlyADriver = tokenEdit1.SelectedItems.Select(t => t.Value).Contains(newDriver);
+        string newTarget = (pcTargetVariable.EditValue as IVariable)?.PropertyName;
+        if (newTarget != null){
+            bool isCurrentlyADriver = tokenEdit1.SelectedItems.Select(t => t.Value).Contains(newTarget);
             if (isCurrentlyADriver){
                 suppressEvents = true;
                 try{
-                    var token = new TokenEditToken(newDriver);
+                    var token = new TokenEditToken(newTarget);
                     // Makes sure the token exists in the list before RemoveItem, so the variable
                     // stays available to pick again later.
                     if (!tokenEdit1.Properties.Tokens.Contains(token))
                         tokenEdit1.Properties.Tokens.Add(token);
-                    tokenEdit1.RemoveItem(newDriver);
+                    tokenEdit1.RemoveItem(newTarget);
                 } finally{
                     suppressEvents = false;
                 }
@@ -218,8 +218,8 @@ public partial class SetupModelForm : XtraForm {
     void tokenEdit1_Properties_SelectedItemsChanged(object sender, ListChangedEventArgs e) {
         if (suppressEvents) return;
 
-        string newTarget = (pcTargetVariable.EditValue as IVariable)?.PropertyName;
-        if (tokenEdit1.SelectedItems.Select(t => t.Value).Contains(newTarget)){
+        string target = (pcTargetVariable.EditValue as IVariable)?.PropertyName;
+        if (tokenEdit1.SelectedItems.Select(t => t.Value).Contains(target)){
             suppressEvents = true;
             pcTargetVariable.EditValue = null;
             suppressEvents = false;

@@ -145,18 +145,18 @@ internal sealed class CalculateCorrelationMatrixTask : BackgroundTaskBase<(strin
     }
     private (double?[][], double?[,]) CalculateKendallTauACorrelationCoefficient(double?[][] snapshot, CancellationToken ct) {
 
-        return MiscCalculateKendallTauCorrelationCoefficient(snapshot, KendallTau.TauA_Fast, ct);
+        return CalculateKendallTauCorrelationMatrix(snapshot, KendallTau.TauA_Fast, ct);
     }
 
     private (double?[][], double?[,]) CalculateKendallTauBCorrelationCoefficient(double?[][] snapshot, CancellationToken ct) {
-        return MiscCalculateKendallTauCorrelationCoefficient(snapshot, KendallTau.TauB_Fast, ct);
+        return CalculateKendallTauCorrelationMatrix(snapshot, KendallTau.TauB_Fast, ct);
     }
 
     private (double?[][], double?[,]) CalculateKendallTauCCorrelationCoefficient(double?[][] snapshot, CancellationToken ct) {
-        return MiscCalculateKendallTauCorrelationCoefficient(snapshot, KendallTau.TauC_Fast, ct);
+        return CalculateKendallTauCorrelationMatrix(snapshot, KendallTau.TauC_Fast, ct);
     }
 
-    private (double?[][] snapshot, double?[,] matrixData) MiscCalculateKendallTauCorrelationCoefficient(double?[][] snapshot, Func<double?[], double?[], CancellationToken, double?> calculator, CancellationToken ct) {
+    private (double?[][] snapshot, double?[,] matrixData) CalculateKendallTauCorrelationMatrix(double?[][] snapshot, Func<double?[], double?[], CancellationToken, double?> calculator, CancellationToken ct) {
         var columnPairs = Util.Pairs(_variables.Count).ToList();
         var matrixData = new double?[_variables.Count, _variables.Count];
 

@@ -98,10 +98,10 @@ namespace welveren.MVVM.Adapters
                 // Example: text "f(a" with the caret at 3 and ')' typed gives "f(a)"; if that
                 // parses, the key is left unhandled and the control inserts the single character.
                 int pos = document.CaretPosition.ToInt();
-                string additionalText = document.Text.Insert(pos, e.KeyChar.ToString());
+                string trialText = document.Text.Insert(pos, e.KeyChar.ToString());
                 try
                 {
-                    _twinParser.Analyze(additionalText, _viewModel.ConstantInfoProvider ?? (name => null));
+                    _twinParser.Analyze(trialText, _viewModel.ConstantInfoProvider ?? (name => null));
                     return;
                 }
                 catch (ExpressionParser.ExpressionException)
@@ -243,7 +243,7 @@ namespace welveren.MVVM.Adapters
                 {
                     // Get the current caret position
                     DocumentPosition insertPos = document.CaretPosition;
-                    int offsetAfterInsertion = insertPos.ToInt(); // Position of caret before inserting the pair
+                    int offsetBeforeInsertion = insertPos.ToInt(); // Position of caret before inserting the pair
 
                     // Construct the text to insert: OpeningChar + ClosingChar
                     string insertText = $"{e.KeyChar}{closingChar}";
@@ -253,7 +253,7 @@ namespace welveren.MVVM.Adapters
 
                     // Position the caret between the inserted characters
                     // It should be after the first char (e.KeyChar) which is at insertPos
-                    finalCaretPos = offsetAfterInsertion + 1;
+                    finalCaretPos = offsetBeforeInsertion + 1;
                     document.CaretPosition = ((SubDocument)document).CreatePosition(finalCaretPos);
                     
                     // End of no selection case
