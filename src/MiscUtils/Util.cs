@@ -56,27 +56,27 @@ namespace MiscUtils {
             }
         }
 
-        private static readonly string[] names = new string[9] { "bytes", "KB", "MB", "GB", "TB", "PB", "EB", "ZB", "YB" };
+        private static readonly string[] decimalUnitNames = new string[9] { "bytes", "KB", "MB", "GB", "TB", "PB", "EB", "ZB", "YB" };
 
-        private static readonly string[] names2 = new string[9] { "bytes", "KiB", "MiB", "GiB", "TiB", "PiB", "EiB", "ZiB", "YiB" };
+        private static readonly string[] binaryUnitNames = new string[9] { "bytes", "KiB", "MiB", "GiB", "TiB", "PiB", "EiB", "ZiB", "YiB" };
 
         /// <summary>
         /// Writes each byte as two lowercase hex digits, high nibble first, so { 0x1F, 0xA0 }
         /// becomes "1fa0". A null array throws, and an empty array gives an empty string.
         /// </summary>
         public static string ToHex(this byte[] array) {
-            byte[] array2 = new byte[array.Length * 2];
-            int num = 0;
-            int num2 = array.Length;
-            while (num < num2) {
-                byte b = array[num];
+            byte[] hexDigits = new byte[array.Length * 2];
+            int i = 0;
+            int length = array.Length;
+            while (i < length) {
+                byte b = array[i];
                 // Casting to uint keeps the shifted value non-negative, so the index stays within
                 // 0..15.
-                array2[num * 2] = symbols[(uint)(b >> 4)];
-                array2[num * 2 + 1] = symbols[b & 0xF];
-                num++;
+                hexDigits[i * 2] = symbols[(uint)(b >> 4)];
+                hexDigits[i * 2 + 1] = symbols[b & 0xF];
+                i++;
             }
-            return Encoding.ASCII.GetString(array2);
+            return Encoding.ASCII.GetString(hexDigits);
         }
 
         public static T[] ReverseOrder<T>(this T[] array) {
@@ -203,12 +203,12 @@ namespace MiscUtils {
             if (predicate == null) {
                 throw new ArgumentNullException("predicate");
             }
-            int num = 0;
+            int index = 0;
             foreach (T item in items) {
                 if (predicate(item)) {
-                    return num;
+                    return index;
                 }
-                num++;
+                index++;
             }
             return -1;
         }
@@ -229,12 +229,12 @@ namespace MiscUtils {
             if (items == null) {
                 throw new ArgumentNullException("items");
             }
-            int num = 0;
+            int index = 0;
             foreach (T item in items) {
                 if (item.Equals(value)) {
-                    return num;
+                    return index;
                 }
-                num++;
+                index++;
             }
             return -1;
         }
@@ -264,11 +264,11 @@ namespace MiscUtils {
 
         [return: NotNullIfNotNull("s")]
         public static string Quote(this string s, char ch = ',', char q = '"') {
-            bool flag = false;
-            if (s == null || (!(flag = s.Contains(q)) && !s.Contains(ch)) || (s.Length >= 2 && s[0] == q && s[s.Length - 1] == q)) {
+            bool hasQuote = false;
+            if (s == null || (!(hasQuote = s.Contains(q)) && !s.Contains(ch)) || (s.Length >= 2 && s[0] == q && s[s.Length - 1] == q)) {
                 return s;
             }
-            return $"{q}{(flag ? s.Replace(new string(q, 1), new string(q, 2)) : s)}{q}";
+            return $"{q}{(hasQuote ? s.Replace(new string(q, 1), new string(q, 2)) : s)}{q}";
         }
 
         public static string ForceQuote(this string s, char q = '"') {
@@ -362,9 +362,9 @@ namespace MiscUtils {
             if (array == null) {
                 return null;
             }
-            T[] array2 = new T[array.Length];
-            Array.Copy(array, 0, array2, 0, array.Length);
-            return array2;
+            T[] copy = new T[array.Length];
+            Array.Copy(array, 0, copy, 0, array.Length);
+            return copy;
         }
         
         /// <summary>
@@ -376,9 +376,8 @@ namespace MiscUtils {
                 return s;
             }
             StringBuilder stringBuilder = new StringBuilder();
-            string text = s;
-            for (int i = 0; i < text.Length; i++) {
-                char c = text[i];
+            for (int i = 0; i < s.Length; i++) {
+                char c = s[i];
                 switch (c) {
                 case '"':
                 case '\'':
@@ -409,7 +408,7 @@ namespace MiscUtils {
                 this.comparison = comparison;
                 // The default hash calls obj.GetHashCode(), which throws when obj is null. Callers
                 // that compare nulls need to pass hashcalc.
-                this.hashcalc = hashcalc ?? ((Func<T, int>)((T obj) => obj.GetHashCode()));
+                this.hashcalc = hashcalc ?? ((T obj) => obj.GetHashCode());
             }
 
             public bool Equals(T x, T y) {
@@ -453,23 +452,23 @@ namespace MiscUtils {
 
         public static Comparison<T> MultiCompare<T>(Comparison<T> comparison, params Comparison<T>[] extraComparisons) {
             return delegate (T a, T b) {
-                int num = comparison(a, b);
-                int num2 = 0;
-                while (num == 0 && num2 < extraComparisons.Length) {
-                    num = extraComparisons[num2++](a, b);
+                int result = comparison(a, b);
+                int i = 0;
+                while (result == 0 && i < extraComparisons.Length) {
+                    result = extraComparisons[i++](a, b);
                 }
-                return num;
+                return result;
             };
         }
 
         public static Func<T, T, int> MultiCompare2<T>(Func<T, T, int> comparison, params Func<T, T, int>[] extraComparisons) {
             return delegate (T a, T b) {
-                int num = comparison(a, b);
-                int num2 = 0;
-                while (num == 0 && num2 < extraComparisons.Length) {
-                    num = extraComparisons[num2++](a, b);
+                int result = comparison(a, b);
+                int i = 0;
+                while (result == 0 && i < extraComparisons.Length) {
+                    result = extraComparisons[i++](a, b);
                 }
-                return num;
+                return result;
             };
         }
 
@@ -479,12 +478,12 @@ namespace MiscUtils {
         /// </summary>
         public static Func<T, int> MultiInspect<T>(Func<T, int> inspector, params Func<T, int>[] inspectors) {
             return delegate (T item) {
-                int num = inspector(item);
-                int num2 = 0;
-                while (num == 0 && num2 < inspectors.Length) {
-                    num = inspectors[num2++](item);
+                int result = inspector(item);
+                int i = 0;
+                while (result == 0 && i < inspectors.Length) {
+                    result = inspectors[i++](item);
                 }
-                return num;
+                return result;
             };
         }
 
@@ -564,19 +563,19 @@ namespace MiscUtils {
             if (size == 0) {
                 return "0 bytes";
             }
-            ulong num = size;
-            ulong num2 = (uint)(usePowerOfTwo ? 1024 : 1000);
-            decimal num3 = decimal.One;
-            int num4 = 0;
-            while (num >= num2) {
-                num3 *= num2;
-                num /= num2;
-                num4++;
+            ulong value = size;
+            ulong unitBase = (uint)(usePowerOfTwo ? 1024 : 1000);
+            decimal divisor = decimal.One;
+            int unitIndex = 0;
+            while (value >= unitBase) {
+                divisor *= unitBase;
+                value /= unitBase;
+                unitIndex++;
             }
-            if (num4 >= 2) {
-                return $"{(decimal)size / num3:F2} {(usePowerOfTwo ? names2 : names)[num4]}";
+            if (unitIndex >= 2) {
+                return $"{(decimal)size / divisor:F2} {(usePowerOfTwo ? binaryUnitNames : decimalUnitNames)[unitIndex]}";
             }
-            return $"{num} {(usePowerOfTwo ? names2 : names)[num4]}";
+            return $"{value} {(usePowerOfTwo ? binaryUnitNames : decimalUnitNames)[unitIndex]}";
         }
         
         /// <summary>
@@ -740,17 +739,15 @@ namespace MiscUtils {
         public static int CompareArrays<T>(this IReadOnlyCollection<T> first, IReadOnlyCollection<T> second) where T : IComparable<T> {
             // A shorter collection sorts first, whatever its contents. Elements are compared only
             // when the counts are equal.
-            int num = first.Count.CompareTo(second.Count);
-            if (num == 0) {
-                var source = first.Zip(second, (First, Second) => (First, Second));
-                foreach (var item in source) {
-                    T item2 = item.First;
-                    if ((num = item2.CompareTo(item.Second)) != 0) {
-                        return num;
+            int result = first.Count.CompareTo(second.Count);
+            if (result == 0) {
+                foreach (var item in first.Zip(second, (First, Second) => (First, Second))) {
+                    if ((result = item.First.CompareTo(item.Second)) != 0) {
+                        return result;
                     }
                 }
             }
-            return num;
+            return result;
         }
 
         public static T[] Mins<T>(this IEnumerable<T> col, int n) where T : IComparable<T> {
@@ -802,42 +799,42 @@ namespace MiscUtils {
         }
 
         public static double? WeightedAverage<T>(this IEnumerable<T> col, Func<T, double?> valueSelector, Func<T, double?> weightSelector, out double weightSum) {
-            double num = 0.0, num2 = 0.0;
+            double weightedSum = 0.0, totalWeight = 0.0;
             foreach (T item in col) {
-                double? num3 = valueSelector(item);
-                double? num4 = weightSelector(item);
+                double? value = valueSelector(item);
+                double? weight = weightSelector(item);
                 // Items whose value or weight is null are skipped entirely, so they count toward
                 // neither the sum nor weightSum.
-                if (num3.HasValue && num4.HasValue) {
-                    num += num3.Value * num4.Value;
-                    num2 += num4.Value;
+                if (value.HasValue && weight.HasValue) {
+                    weightedSum += value.Value * weight.Value;
+                    totalWeight += weight.Value;
                 }
             }
-            weightSum = num2;
+            weightSum = totalWeight;
             // A total weight of 0 gives null. This also happens when positive and negative weights
             // cancel out.
-            if (num2 != 0.0) {
-                return num / num2;
+            if (totalWeight != 0.0) {
+                return weightedSum / totalWeight;
             }
             return null;
         }
 
         public static double? AlternateSum<T>(this IEnumerable<T> col, Func<T, double?> selector) {
-            double num = 0.0;
-            bool flag = false;
+            double sum = 0.0;
+            bool anyValue = false;
             foreach (T item in col) {
-                double? num2 = selector(item);
-                if (num2.HasValue) {
-                    flag = true;
-                    num += num2.Value;
+                double? value = selector(item);
+                if (value.HasValue) {
+                    anyValue = true;
+                    sum += value.Value;
                 }
             }
             // null is returned only when every selected value is null. This keeps that case apart
             // from a real sum of 0.
-            if (!flag) {
+            if (!anyValue) {
                 return null;
             }
-            return num;
+            return sum;
         }
 
         public static bool IsNumeric(this Type type) {
@@ -868,18 +865,17 @@ namespace MiscUtils {
             if (!e.Any()) {
                 return null;
             }
-            double num = double.MaxValue;
-            double num2 = double.MinValue;
-            double num3 = num;
+            double min = double.MaxValue;
+            double max = double.MinValue;
             foreach (double item in e) {
-                if (item < num3) {
-                    num3 = item;
+                if (item < min) {
+                    min = item;
                 }
-                if (item > num2) {
-                    num2 = item;
+                if (item > max) {
+                    max = item;
                 }
             }
-            return (num3, num2);
+            return (min, max);
         }
 
         public static bool IsAdmin() {

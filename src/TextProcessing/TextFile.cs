@@ -41,8 +41,7 @@ public static class TextFile
 				writer.WriteLine(File.ReadLines(backupFile).First());
 			}
 
-			var lines = Lines(backupFile, header);
-			foreach (var line in lines)
+			foreach (var line in Lines(backupFile, header))
 			{
 				// Only consecutive repeats are removed, so a line equal to an earlier,
 				// non-adjacent line is kept.

@@ -183,11 +183,11 @@ namespace Lanvedor.Reports
         {
             if (node?.Tag is GeographyHierarchyNodeInfo nodeInfo)
             {
-                var id = Host.FindSelectedGeographiesInRange(nodeInfo.firstGrandchild, nodeInfo.lastGrandchild);
+                var selected = Host.FindSelectedGeographiesInRange(nodeInfo.firstGrandchild, nodeInfo.lastGrandchild);
 
-                if (id.Count == 0)
+                if (selected.Count == 0)
                     node.CheckState = System.Windows.Forms.CheckState.Unchecked;
-                else if (id.Count == nodeInfo.lastGrandchild - nodeInfo.firstGrandchild + 1)
+                else if (selected.Count == nodeInfo.lastGrandchild - nodeInfo.firstGrandchild + 1)
                     node.CheckState = System.Windows.Forms.CheckState.Checked;
                 else
                     node.CheckState = System.Windows.Forms.CheckState.Indeterminate;

@@ -504,13 +504,13 @@ namespace Lanvedor.Reports
         /// first selected row, or to -1 when the selection is empty. A change that swaps rows but
         /// keeps the count the same reports false.
         /// </summary>
-        private bool DoSelectGeographies(Action selector, out int newSelectedGeo)
+        private bool DoSelectGeographies(Action selector, out int newFocusedGeography)
         {
             lock (selectedGeographies)
             {
                 int geosCount = selectedGeographies.Count;
                 selector();
-                newSelectedGeo = selectedGeographies.Count == 0 ? -1 : (IsGeoSelected(FocusedGeography) ? FocusedGeography : selectedGeographies[0]);
+                newFocusedGeography = selectedGeographies.Count == 0 ? -1 : (IsGeoSelected(FocusedGeography) ? FocusedGeography : selectedGeographies[0]);
                 return selectedGeographies.Count == geosCount ? false : true;
             }
         }
@@ -591,7 +591,7 @@ namespace Lanvedor.Reports
         /// </summary>
         internal void SelectGeographies(IEnumerable<int> geos)
         {
-            int newSelectedGeo;
+            int newFocusedGeography;
             lock (selectedGeographies)
             {
                 selectedGeographies.Clear();
@@ -599,13 +599,13 @@ namespace Lanvedor.Reports
                 {
                     selectedGeographies.Add(geo, geo);
                 }
-                newSelectedGeo = selectedGeographies.Count == 0 ? -1 : (FocusedGeography == -1 ? selectedGeographies[0] : FocusedGeography);
+                newFocusedGeography = selectedGeographies.Count == 0 ? -1 : (FocusedGeography == -1 ? selectedGeographies[0] : FocusedGeography);
             }
             ClearClustering();
             ClearSimilarity();
             SubsetData.Invalidate();
             Event.Fire(this, GeographySelectionChanged, null);
-            FocusedGeography = newSelectedGeo;
+            FocusedGeography = newFocusedGeography;
         }
         /// <summary>
         /// Like the geography version, this invalidates and notifies only when the number of
@@ -616,7 +616,7 @@ namespace Lanvedor.Reports
             bool invalidate;
             using (RangeList<int>.WriteScope rw = selectedCounts.WriteLock())
             {
-                int geosCount = selectedCounts.Count;
+                int oldCount = selectedCounts.Count;
                 if (select)
                 {
                     selectedCounts.Add(first, last);
@@ -625,7 +625,7 @@ namespace Lanvedor.Reports
                 {
                     selectedCounts.Remove(first, last);
                 }
-                invalidate = selectedCounts.Count != geosCount;
+                invalidate = selectedCounts.Count != oldCount;
             }
             if (invalidate)
             {
@@ -683,7 +683,7 @@ namespace Lanvedor.Reports
             string fileName = FileNamingConvention.GetGeographyHierarchyNodeInfoFileNameBin(DatasetName, TableSource.sl, TableSource.gc, TableSource.ci, level);
             if (!areaLists.TryGetValue(fileName, out ReadOnlyList<GeographyHierarchyNodeInfo>? ret))
             {
-                // Each record has a 12-byte header of three Int32 values: name length, key length
+                // Each record has a 12-byte header of three Int32 values: key length, name length
                 // and format. The body size is (l0 + l1) * 2 bytes of UTF-16 text plus (format -
                 // 2) * 4 bytes of Int32 indices. For example, l0 = 10, l1 = 5 and format 6 give a
                 // 30 + 16 = 46-byte body.
@@ -720,9 +720,9 @@ namespace Lanvedor.Reports
                     }
                     // Both text fields are fixed-width UTF-16 with no byte order mark, so padding
                     // is removed by Trim.
-                    string name = uniEnc.GetString(buf, 0, l0 * 2).Trim();
-                    string key = uniEnc.GetString(buf, l0 * 2, l1 * 2).Trim();
-                    return new GeographyHierarchyNodeInfo(name, key, firstChild, lastChild, firstGrandchild, lastGrandchild);
+                    string key = uniEnc.GetString(buf, 0, l0 * 2).Trim();
+                    string name = uniEnc.GetString(buf, l0 * 2, l1 * 2).Trim();
+                    return new GeographyHierarchyNodeInfo(key, name, firstChild, lastChild, firstGrandchild, lastGrandchild);
                 }, (buf) => (
                     BitConverter.ToInt32(buf, 0),
                     BitConverter.ToInt32(buf, 4),

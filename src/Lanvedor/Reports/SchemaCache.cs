@@ -38,7 +38,7 @@ namespace Lanvedor.Reports {
         [JsonIgnore] public ProductVersion[] _ProductVersions { get; init; }
 
         [JsonIgnore] private Dictionary<string, ProductEdition> _productDict;
-        [JsonIgnore] private Dictionary<string, ProductVersion> _versionsDict2;
+        [JsonIgnore] private Dictionary<string, ProductVersion> _versionsDict;
         [JsonIgnore] private Dictionary<string, SummaryLevelInformation> _sumlevsDict; 
 
 
@@ -47,7 +47,7 @@ namespace Lanvedor.Reports {
         /// </summary>
         [JsonIgnore]
         public Dictionary<string, ProductVersion> ProductVersions =>
-            _versionsDict2 ?? (_versionsDict2 = _ProductVersions.ToDictionary(v => v.key));
+            _versionsDict ?? (_versionsDict = _ProductVersions.ToDictionary(v => v.key));
 
         [JsonIgnore]
         public Dictionary<string, SummaryLevelInformation> SummaryLevels =>

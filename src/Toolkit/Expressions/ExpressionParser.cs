@@ -629,7 +629,6 @@ public class ExpressionParser
                 {
                     if (rawTokens[i + 1].Type == TokenType.CloseQuote)
                     {
-                        _ = rawTokens[i + 1];
                         consolidatedTokens.Add(new("\"\"", TokenType.StringLiteral, openQuote.Position, 2, String.Empty));
                         i++;
 
@@ -790,7 +789,6 @@ public class ExpressionParser
 
                 var details1 = _operators[op1.Value];
                     
-                // Modified loop to correctly handle precedence with all operators, including associativity
                 while (tokenStack.Count > 0 && tokenStack.Peek().Type is TokenType.Operator or TokenType.UnaryOperator)
                 {
                     Token op2 = tokenStack.Peek();
@@ -918,9 +916,9 @@ public class ExpressionParser
         IReadOnlyDictionary<string, ParameterExpression> scalarContext,
         IReadOnlyDictionary<int, ParameterExpression> aggregatePlaceholders)
     {
-        var tokens = Parse(expression);
+        var parseResult = Parse(expression);
         
-        return BuildScalarTree(tokens.RpnTokens, scalarContext, aggregatePlaceholders);
+        return BuildScalarTree(parseResult.RpnTokens, scalarContext, aggregatePlaceholders);
     }
 
     public Expression BuildScalarTree(
@@ -1247,10 +1245,10 @@ public class ExpressionParser
         
     public QueryPlan Analyze(string expression, Func<string, ConstantInfo> getVariableMetadata)
     {
-        var tokens = Parse(expression);
+        var parseResult = Parse(expression);
         
         // The cast holds because Parse builds RpnTokens from the List returned by ParseInternal.
-        return BuildQueryPlan(expression, (List<Token>)tokens.RpnTokens, getVariableMetadata);
+        return BuildQueryPlan(expression, (List<Token>)parseResult.RpnTokens, getVariableMetadata);
     }
         
     public QueryPlan Analyze(ParseResult parseResult, Func<string, ConstantInfo> getVariableMetadata)

@@ -32,7 +32,7 @@ namespace Lanvedor.Reports.Core
         internal const string FOLDERNAME_DATA = "Data";
         internal const string FOLDERNAME_MAP = "Map";
 
-        bool? viewAll;
+        bool? viewInstalledOnly;
         bool? autoCheck;
         bool? suppressGettingStarted;
 
@@ -81,8 +81,8 @@ namespace Lanvedor.Reports.Core
             // Cached after the first read, so a change made to the registry by another process is
             // not seen until this object is recreated. The setter updates the cache before it
             // writes.
-            get => viewAll ??= GetOption(VALUENAME_VIEW_INSTALLED, false);
-            set => SetOption(VALUENAME_VIEW_INSTALLED, (viewAll = value).Value);
+            get => viewInstalledOnly ??= GetOption(VALUENAME_VIEW_INSTALLED, false);
+            set => SetOption(VALUENAME_VIEW_INSTALLED, (viewInstalledOnly = value).Value);
         }
 
         internal bool AutoCheckForUpdates

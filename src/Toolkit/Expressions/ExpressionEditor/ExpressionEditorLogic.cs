@@ -278,12 +278,12 @@ public sealed class ExpressionEditorLogic : IExpressionEditorViewOwner
         
         // If there are more opening than closing quotes to the left, we are currently inside an active quote
         // (which is why the character to the right is also a quote). So we should skip typing a new pair.
-        int openBrackets = tokens.Count(t => t.Type == ExpressionParser.TokenType.OpenQuote && t.Position < _view.CaretPosition);
+        int openQuotes = tokens.Count(t => t.Type == ExpressionParser.TokenType.OpenQuote && t.Position < _view.CaretPosition);
         // Quote tokens left of the caret are counted; more openers than closers means the caret is
         // inside a string, so the quote to the right closes it and is stepped over.
-        int closeBrackets = tokens.Count(t => t.Type == ExpressionParser.TokenType.CloseQuote && t.Position < _view.CaretPosition);
+        int closeQuotes = tokens.Count(t => t.Type == ExpressionParser.TokenType.CloseQuote && t.Position < _view.CaretPosition);
         
-        if (openBrackets - closeBrackets > 0)
+        if (openQuotes - closeQuotes > 0)
         {
             _view.CaretPosition++;
             e.Handled = true;
