@@ -36,13 +36,13 @@ public interface ITaskManager : IDisposable
 
     /// <summary>
     /// Whether there is currently a "global" task running.
-    /// Global task is a task with <see cref="TaskRunOptions.HasGlobalScope"/> property set to true.
+    /// Global task is a task with <see cref="TaskRunOptions.IsGlobal"/> property set to true.
     /// </summary>
     bool IsGlobalTaskRunning { get; }
     
     /// <summary>
     /// The metadata of the currently running "global" task, or null if there is no "global" task running at the moment.
-    /// "Global" task is a task with <see cref="TaskRunOptions.HasGlobalScope"/> property set to true.
+    /// "Global" task is a task with <see cref="TaskRunOptions.IsGlobal"/> property set to true.
     /// </summary>
     TaskMetadata? CurrentGlobalTaskMetadata { get; }
 
@@ -70,7 +70,7 @@ public interface ITaskManager : IDisposable
 
     /// <summary>
     /// Requests cancellation of the currently running task
-    /// as long as it has the <see cref="TaskRunOptions.HasGlobalScope"/> property set to true.
+    /// as long as it has the <see cref="TaskRunOptions.IsGlobal"/> property set to true.
     /// </summary>
     /// <returns><c>true</c> if cancellation was requested, <c>false</c> if there is no global task currently running.</returns>
     bool CancelCurrentGlobalTask();

@@ -195,16 +195,16 @@ public static class Clustering
 
         // Normalize distortion values
         var normalized = new List<Tuple<double, double>>();
-        // yMax takes the last distortion and yMin the first, because distortion normally falls as
-        // k rises. After normalisation the first k maps to (0, 1) and the last k to (1, 0).
-        double xMin = minK, xMax = maxK, yMax = distortions.Last(), yMin = distortions.First();
+        // yLast is the last distortion and yFirst the first; distortion normally falls as k rises,
+        // so after normalisation the first k maps to (0, 1) and the last k to (1, 0).
+        double xMin = minK, xMax = maxK, yLast = distortions.Last(), yFirst = distortions.First();
 
         for (int i = 0; i < distortions.Count; i++)
         {
             double xNorm = (minK + i - xMin) / (xMax - xMin);
             // Worked example: minK=2, maxK=5, distortions 100, 40, 25, 20. For k=3, xNorm = 1/3
             // and yNorm = (40-20)/(100-20) = 0.25.
-            double yNorm = (distortions[i] - yMax) / (yMin - yMax);
+            double yNorm = (distortions[i] - yLast) / (yFirst - yLast);
             normalized.Add(Tuple.Create(xNorm, yNorm));
         }
 

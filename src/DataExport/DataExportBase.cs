@@ -130,15 +130,15 @@ public sealed class DataExportDbf : DataExportBase<(string name, bool strType, i
 {
     private readonly DBase.DbfOut dbf;
 
-    public DataExportDbf(string fileName, (string name, bool isStr, int width, int decCount)[] columns) : this(File.Create(fileName), columns) { }
+    public DataExportDbf(string fileName, (string name, bool isNumeric, int width, int decCount)[] columns) : this(File.Create(fileName), columns) { }
 
-    public DataExportDbf(Stream s, (string name, bool isStr, int width, int decCount)[] columns) : base(columns)
+    public DataExportDbf(Stream s, (string name, bool isNumeric, int width, int decCount)[] columns) : base(columns)
     {
         dbf = new DBase.DbfOut(s, false, null);
-        foreach (var (name, isStr, width, decCount) in columns)
+        foreach (var (name, isNumeric, width, decCount) in columns)
         {
             // Columns are added in array order, so every rowData array must follow the same order.
-            dbf.AddColumn(name, isStr, width, decCount);
+            dbf.AddColumn(name, isNumeric, width, decCount);
         }
     }
 
@@ -151,21 +151,21 @@ public sealed class DataExportDbf : DataExportBase<(string name, bool strType, i
 /// <summary>
 /// Shapefile格式数据输出器
 /// </summary>
-public sealed class DataExportShapefile : DataExportBase<(string name, bool isStr, int width, int decCount), (string[] cols, Spatial.IShape geo)>
+public sealed class DataExportShapefile : DataExportBase<(string name, bool isNumeric, int width, int decCount), (string[] cols, Spatial.IShape geo)>
 {
     private readonly Spatial.ShapeWriter/*!*/ shp;
     private readonly DBase.DbfOut/*!*/ dbf;
 
-    public DataExportShapefile(string dbfFileName, string shpFileName, string shxFileName, Spatial.ShapeTypes shapeType, (string name, bool isStr, int width, int decCount)[] columns)
+    public DataExportShapefile(string dbfFileName, string shpFileName, string shxFileName, Spatial.ShapeTypes shapeType, (string name, bool isNumeric, int width, int decCount)[] columns)
         : this(File.Create(dbfFileName), File.Create(shpFileName), File.Create(shxFileName), shapeType, columns) { }
 
-    public DataExportShapefile(Stream sdbf, Stream sshp, Stream sshx, Spatial.ShapeTypes shapeType, (string name, bool isStr, int width, int decCount)[] columns) : base(columns)
+    public DataExportShapefile(Stream sdbf, Stream sshp, Stream sshx, Spatial.ShapeTypes shapeType, (string name, bool isNumeric, int width, int decCount)[] columns) : base(columns)
     {
         dbf = new DBase.DbfOut(sdbf, false, null);
         shp = new Spatial.ShapeWriter(sshp, sshx, shapeType, false);
-        foreach (var (name, isStr, width, decCount) in columns)
+        foreach (var (name, isNumeric, width, decCount) in columns)
         {
-            dbf.AddColumn(name, isStr, width, decCount);
+            dbf.AddColumn(name, isNumeric, width, decCount);
         }
     }
 

@@ -281,16 +281,14 @@ namespace DataFileTools
                 throw new Exception();
             }
 
-            var result = formatAndFieldDescriptor;
-
             // A description is written only when it was freshly analyzed, so a cached one is not
             // rewritten with a newer time stamp.
             if (!canUseJsonFile && !disableFormatFileUsage)
             {
-                result.Save(jsonFile);
+                formatAndFieldDescriptor.Save(jsonFile);
             }
             
-            return result;
+            return formatAndFieldDescriptor;
         }
 
         private static DataFile DoAnalyze(string fileName, DataFileType fileType, bool? hasHeader, string[] nullValues, int nRows)
@@ -410,7 +408,7 @@ namespace DataFileTools
                         // The first line is left out of the sample because it may be a header; it
                         // is judged separately below.
                         var lines = File.ReadLines(fileName).Skip(1).Take(nRows);
-                        var enumerable = fileType == DataFileType.CSV
+                        var sampleRows = fileType == DataFileType.CSV
                             ? lines.Select(line => line.CsvSplit().ToArray())
                             : lines.Select(line => line.Split('\t'));
 
@@ -428,7 +426,7 @@ namespace DataFileTools
                         var headerTypes = Enumerable.Range(0, fieldCount).Select(n => new DataTypeDesc(headerValues[n], nullValues)).ToArray();
                         var types = Enumerable.Range(0, fieldCount).Select(n => new DataTypeDesc()).ToArray();
                         
-                        foreach (var values in enumerable)
+                        foreach (var values in sampleRows)
                         {
                             for (var f = 0; f < fieldCount; f++)
                             {

@@ -16,9 +16,8 @@ namespace DataView
     public class CsvFileAdapter : IFileAdapter
     {
         /// <summary>
-        /// Row i occupies the byte range from lineOffsets[i] up to lineOffsets[i + 1]. The list
-        /// starts with 0 and gains one entry for each line feed, so it holds one more entry than
-        /// there are complete lines.
+        /// Description of the CSV file: its file name, whether the first line is a header, and its
+        /// fields, which give the column count, names and types.
         /// </summary>
         private readonly DataFile dataFile;
         private readonly Stream fileStream;

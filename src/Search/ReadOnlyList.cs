@@ -24,7 +24,7 @@ namespace Search
             this.Dispose(true);
             GC.SuppressFinalize(this);
         }
-        protected virtual void Dispose(bool v) { }
+        protected virtual void Dispose(bool disposing) { }
 
         public IEnumerator<T> GetEnumerator()
         {

@@ -93,11 +93,11 @@ namespace Spatial
 
 			//	Find out interior\exterior ring arrangement's orientation.
 
-			var allSquare = parts.Length == 0 ? 0 : this.points.Square(this.parts[0].firstPtidx, this.parts[0].count);
+			var firstRingSquare = parts.Length == 0 ? 0 : this.points.Square(this.parts[0].firstPtidx, this.parts[0].count);
 
 			// The first ring is taken as an exterior, so its winding decides the orientation: a
 			// negative signed area counts as clockwise.
-			outerClockwise = allSquare < 0;
+			outerClockwise = firstRingSquare < 0;
 
 			//	Calculate area arrangement.
 
@@ -108,11 +108,11 @@ namespace Spatial
 
 			for (int i = 0; i < parts.Length; ++i)      //  Parts - rings composing areas.
 			{
-				var pts = i == 0 ? allSquare : this.points.Square(this.parts[i].firstPtidx, this.parts[i].count);
+				var ringSquare = i == 0 ? firstRingSquare : this.points.Square(this.parts[i].firstPtidx, this.parts[i].count);
 
 				// A ring whose signed area has the opposite sign to the first ring is a hole. It
 				// joins the most recent exterior, so holes must follow their own outer ring.
-				if (pts * exteriorDir > 0)
+				if (ringSquare * exteriorDir > 0)
 				{
 					// Holes must come after an exterior ring; a leading hole is rejected.
 					if (area == null)
@@ -224,15 +224,15 @@ namespace Spatial
 					{
 						//	Check if this point is inside a hole.
 
-						var ok = false;
+						var inHole = false;
 
-						for (int i = 0, n = area.holeCount; !ok && i < n; ++i)
+						for (int i = 0, n = area.holeCount; !inHole && i < n; ++i)
 						{
 							var (pidx2, count2) = parts[area.firstHoleIdx + i];
-							ok = SpatialUtils.IsPointInPolygon(points, pidx2, count2, p.x, p.y);
+							inHole = SpatialUtils.IsPointInPolygon(points, pidx2, count2, p.x, p.y);
 						}
 
-						if (!ok)
+						if (!inHole)
 							return true;
 					}
 				}
@@ -432,7 +432,7 @@ namespace Spatial
 			points = ah_h.SelectMany(a => a.Item2.Prepend(a.Item1)).SelectMany(p => p).ToArray();
 			// Point lists here include the closing point, so count is Count - 1 to match the part
 			// layout.
-			parts = ah_h.SelectMany(a => a.Item2.Prepend(a.Item1)).Select(points => ((offset += points.Count) - points.Count, points.Count - 1)).ToArray();
+			parts = ah_h.SelectMany(a => a.Item2.Prepend(a.Item1)).Select(ring => ((offset += ring.Count) - ring.Count, ring.Count - 1)).ToArray();
 
             offset = 0;
             // offset advances by one part for the outer ring plus one for each hole.

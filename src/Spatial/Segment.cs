@@ -13,11 +13,11 @@ namespace Spatial
         /// <summary>
         /// Backing field for Key; the constructor sets it to null.
         /// </summary>
-        private string vs;
+        private string key;
 
         public Segment(Point begin, Point end)
         {
-            this.vs = null;
+            this.key = null;
             this.begin = begin;
             this.end = end;
         }
@@ -75,7 +75,7 @@ namespace Spatial
         /// Используемый источником атрибут, по которому ведется дедубликация
         /// <para/>расширяет интерфейс ISegment (сегмент линии)
         /// </summary>
-        public string Key { readonly get => vs; set => vs = value; }
+        public string Key { readonly get => key; set => key = value; }
 
         /// <summary>
         /// Атрибуты сегмента линии (здесь не определены, служат "заглушкой", чтобы избежать компилятор-варнингов типа "CS0108")

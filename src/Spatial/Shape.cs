@@ -393,7 +393,7 @@ namespace Spatial
 
             // After the 100-byte header, each index entry takes 8 bytes. A 180-byte index
             // therefore holds (180 - 100) / 8 = 10 entries.
-            int offCount = ((int) shx.Length - 100) / 8;
+            int offCount = ((int) shx.Length - HEADER_SIZE) / 8;
             // Offsets and lengths in the index are big-endian counts of 16-bit words, so both are
             // doubled to get bytes. An offset of 50 words points at byte 100.
             shapeIndex = Enumerable.Range(0 , offCount).Select(n => (offset:SpatialUtils.Reverse(r.ReadInt32()) * 2 , length:SpatialUtils.Reverse(r.ReadInt32()) * 2)).ToArray();
@@ -442,7 +442,7 @@ namespace Spatial
       public IEnumerator<(IShape? Shape , DbfIn Attributes)> GetEnumerator()
         {
         // Records begin right after the fixed 100-byte header.
-        SeekStream(shp , 100);
+        SeekStream(shp , HEADER_SIZE);
         SeekStream(sdbf , 0);
         // The init callback runs again on every enumeration, so column lookups and buffers that it
         // sets up are rebuilt against this dbf.

@@ -35,9 +35,9 @@ namespace Spatial {
 		/// Three compare-and-swap steps sort a, b, c by y, then by x, so that A &lt;= B &lt;= C.
 		/// </summary>
 		public Triangle( Point a, Point b, Point c ) {
-			vt( a, b, out var p, out var q );
-			vt( p, c, out var t1, out var t2 );
-			vt( q, t2, out var t3, out var t4 );
+			OrderPair( a, b, out var p, out var q );
+			OrderPair( p, c, out var t1, out var t2 );
+			OrderPair( q, t2, out var t3, out var t4 );
 			A = t1;
 			B = t3;
 			C = t4;
@@ -65,8 +65,7 @@ namespace Spatial {
 			 : a.y > b.y ? 1
 			 : 0;
 
-		// tight verts
-		internal static void vt( Point pa, Point pb, out Point pmin, out Point pmax ) {
+		internal static void OrderPair( Point pa, Point pb, out Point pmin, out Point pmax ) {
 			if ( CompareFunc( pa, pb ) < 0 ) {
 				pmin = pa;
 				pmax = pb;
@@ -149,18 +148,18 @@ namespace Spatial {
 			wShp.Write( SpatialUtils.Reverse( len ) );
 
 			wShp.Write( (int)3 );           // polyline
-			wShp.Write( (double)geo.MBR.xMin );
-			wShp.Write( (double)geo.MBR.yMin );
-			wShp.Write( (double)geo.MBR.xMax );
-			wShp.Write( (double)geo.MBR.yMax );
+			wShp.Write( geo.MBR.xMin );
+			wShp.Write( geo.MBR.yMin );
+			wShp.Write( geo.MBR.xMax );
+			wShp.Write( geo.MBR.yMax );
 
-			wShp.Write( (int)geo.parts.Length );
-			wShp.Write( (int)geo.points.Length );
+			wShp.Write( geo.parts.Length );
+			wShp.Write( geo.points.Length );
 			foreach ( var part in geo.parts )
-				wShp.Write( (int)part );
+				wShp.Write( part );
 			foreach ( var pt in geo.points ) {
-				wShp.Write( (double)pt.x );
-				wShp.Write( (double)pt.y );
+				wShp.Write( pt.x );
+				wShp.Write( pt.y );
 			}
 
 			totalWrittenShp += contLen;
@@ -190,15 +189,15 @@ namespace Spatial {
 			wShp.Write( SpatialUtils.Reverse( len ) );
 
 			wShp.Write( (int)5 );           // polygon
-			wShp.Write( (double)geo.MBR.xMin );
-			wShp.Write( (double)geo.MBR.yMin );
-			wShp.Write( (double)geo.MBR.xMax );
-			wShp.Write( (double)geo.MBR.yMax );
+			wShp.Write( geo.MBR.xMin );
+			wShp.Write( geo.MBR.yMin );
+			wShp.Write( geo.MBR.xMax );
+			wShp.Write( geo.MBR.yMax );
 
-			wShp.Write( (int)geo.parts.Length );
-			wShp.Write( (int)geo.points.Length );
+			wShp.Write( geo.parts.Length );
+			wShp.Write( geo.points.Length );
 			foreach ( var part in geo.parts )
-				wShp.Write( (int)part.firstPtidx );
+				wShp.Write( part.firstPtidx );
 			var isClosewise = geo.OuterClockwise;
 			foreach ( var (off, cnt) in geo.parts )
 				for ( int i = 0; i <= cnt; ++i ) {
@@ -208,8 +207,8 @@ namespace Spatial {
 					// The record length above counts points.Length, not the parts' cnt+1 sums, so
 					// the two only agree if points already holds those counts.
 					var pt = isClosewise ? geo.points[off + i] : geo.points[off + cnt - i];
-					wShp.Write( (double)pt.x );
-					wShp.Write( (double)pt.y );
+					wShp.Write( pt.x );
+					wShp.Write( pt.y );
 				}
 
 			totalWrittenShp += contLen;
@@ -276,10 +275,10 @@ namespace Spatial {
 			wShp.BaseStream.Seek( 24, System.IO.SeekOrigin.Begin );
 			wShp.Write( SpatialUtils.Reverse( totalWrittenShp ) );
 			wShp.BaseStream.Seek( 36, System.IO.SeekOrigin.Begin );
-			wShp.Write( (double)xMin );
-			wShp.Write( (double)yMin );
-			wShp.Write( (double)xMax );
-			wShp.Write( (double)yMax );
+			wShp.Write( xMin );
+			wShp.Write( yMin );
+			wShp.Write( xMax );
+			wShp.Write( yMax );
 
 			// close file
 			wShp.Close();
@@ -289,10 +288,10 @@ namespace Spatial {
 				wShx.BaseStream.Seek( 24, System.IO.SeekOrigin.Begin );
 				wShx.Write( SpatialUtils.Reverse( totalWrittenShx ) );
 				wShx.BaseStream.Seek( 36, System.IO.SeekOrigin.Begin );
-				wShx.Write( (double)xMin );
-				wShx.Write( (double)yMin );
-				wShx.Write( (double)xMax );
-				wShx.Write( (double)yMax );
+				wShx.Write( xMin );
+				wShx.Write( yMin );
+				wShx.Write( xMax );
+				wShx.Write( yMax );
 
 				// close file
 				wShx.Close();

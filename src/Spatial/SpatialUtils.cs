@@ -20,11 +20,9 @@ namespace Spatial {
         /// <param name="props">Liste de propriété à intégrer à la représentation</param>
         public static string ToGeoJSON(this IGeography geo, bool asLine=true, params object[] props) {            
             string GeoJsonProps() {
-                var sb = props.AsPairs()
+                return props.AsPairs()
                         .Aggregate(new StringBuilder("{"), (sb, pair) => sb.Append(sb.Length>1 ? "," : string.Empty)
                             .Append('"').Append(pair.Item1).Append("\":").Append(ToJsonValue(pair.Item2)), sb => sb.Append('}').ToString());
-
-                return sb;
             }
 
             if (asLine) {
@@ -536,23 +534,23 @@ namespace Spatial {
 
         }
 
-        public static bool Intersect(double x1, double ay0, double ax1, double ay1, double bx0, double by0, double bx1, double by1) {
+        public static bool Intersect(double ax0, double ay0, double ax1, double ay1, double bx0, double by0, double bx1, double by1) {
 
-            var av = (ax1 - x1, ay1 - ay0);
+            var av = (ax1 - ax0, ay1 - ay0);
             var bv = (bx1 - bx0, by1 - by0);
             var cv = (-av.Item2, av.Item1);
 
             var d = bv.Item1 * cv.Item1 + bv.Item2 * cv.Item2;
             if (!d.Equals(0)) {
 
-                var t = ((x1 - bx0) * cv.Item1 + (ay0 - by0) * cv.Item2) / d;
+                var t = ((ax0 - bx0) * cv.Item1 + (ay0 - by0) * cv.Item2) / d;
                 if (t >= 0 && t <= 1) {
 
                     // On vérifie que l'intersection en t se produit sur a
                     av = (bx1 - bx0, by1 - by0);
-                    bv = (ax1 - x1, ay1 - ay0);
+                    bv = (ax1 - ax0, ay1 - ay0);
                     cv = (-av.Item2, av.Item1);
-                    t = ((bx0 - x1) * cv.Item1 + (by0 - ay0) * cv.Item2) / (bv.Item1 * cv.Item1 + bv.Item2 * cv.Item2);
+                    t = ((bx0 - ax0) * cv.Item1 + (by0 - ay0) * cv.Item2) / (bv.Item1 * cv.Item1 + bv.Item2 * cv.Item2);
                     return t >= 0 && t <= 1;
 
                 }
@@ -758,12 +756,11 @@ namespace Spatial {
             // minMbrSquare at this zoom.
             return aggPoints.Count == 0 || CalcMbrPixelSquare(zoomLevel, geo) < minMbrSquare ? null : new Geography(geo.Key, geo.Name, geo.Data(), geo.MBR, subRng.ToArray(), aggPoints.ToArray(), aggAreas.ToArray(), null);
 
-            int CalcMbrPixelSquare(int j, IGeography k) {
+            int CalcMbrPixelSquare(int zoom, IGeography geography) {
 
-                CalcPixelCoords(j, k.MBR.NW.x, k.MBR.NW.y, out var xmin, out var ymin);
-                CalcPixelCoords(j, k.MBR.SE.x, k.MBR.SE.y, out var xmax, out var ymax);
-                var square = (xmax - xmin + 1) * (ymax - ymin + 1);
-                return square;
+                CalcPixelCoords(zoom, geography.MBR.NW.x, geography.MBR.NW.y, out var xmin, out var ymin);
+                CalcPixelCoords(zoom, geography.MBR.SE.x, geography.MBR.SE.y, out var xmax, out var ymax);
+                return (xmax - xmin + 1) * (ymax - ymin + 1);
 
             }
 
@@ -986,11 +983,11 @@ namespace Spatial {
         public static Geography CreateGeography(IEnumerable<Point[]> polygons, string key, string name = null, byte[] data = null) {
 
             // cw starts as false, not null, so HasValue is already true and orientation stays 1:
-            // rings with positive area go to outer and the rest to exterior.
+            // rings with positive area go to holes and the rest to exterior.
             bool? cw = false;
             int orientation = 1;
 
-            List<Point[]> outer = new();
+            List<Point[]> holes = new();
             List<(Point[], List<Point[]>)> exterior = new();   // Outer sort
 
             // Determine the outer orientation and save inner polygons
@@ -998,13 +995,13 @@ namespace Spatial {
 
                 var sign = Square(arr);
                 if (!cw.HasValue) { cw = sign < 0; orientation = cw.Value ? 1 : -1; }
-                if (sign * orientation > 0) outer.Add(arr);
+                if (sign * orientation > 0) holes.Add(arr);
                 else exterior.Add((arr, new()));
 
             }
 
             // Sort inner polygons in outer polygons determined above
-            foreach (Point[] pts in outer) {
+            foreach (Point[] pts in holes) {
 
                 // Outer geography containing the current point
                 var cont = exterior.Find(item => IsPointInPolygon(item.Item1, pts[0].x, pts[0].y));

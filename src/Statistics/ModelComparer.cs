@@ -70,7 +70,7 @@ public static class ModelComparer
             : (sortedY[sortedY.Length / 2 - 1] + sortedY[sortedY.Length / 2]) / 2.0;
         // This is the scale for MAE: a model whose MAE matches this spread gets an error score of
         // 0.
-        double medianAbsoluteDeviation = y.Sum(val => Math.Abs(val - median)) / y.Length;
+        double meanAbsoluteDeviationFromMedian = y.Sum(val => Math.Abs(val - median)) / y.Length;
 
         foreach (var kvp in models)
         {
@@ -93,11 +93,11 @@ public static class ModelComparer
             double errorScore = 0.0; // Default if error metric unavailable
             // If the spread is near zero, as with a constant y, the ratio would blow up, so the
             // score stays 0.
-            if (model.MAE.HasValue && medianAbsoluteDeviation > 1e-10)
+            if (model.MAE.HasValue && meanAbsoluteDeviationFromMedian > 1e-10)
             {
                 // Example: MAE 1.0 and deviation 2.5 give 1 − 0.4 = 0.6; an MAE above the spread
                 // goes negative and is clamped below.
-                errorScore = 1.0 - (model.MAE.Value / medianAbsoluteDeviation);
+                errorScore = 1.0 - (model.MAE.Value / meanAbsoluteDeviationFromMedian);
             }
             errorScore = Math.Max(0.0, errorScore); // Clamp to 0
 

@@ -460,7 +460,7 @@ namespace Statistics
             int numberOfColumns = X.ColumnCount;
 
             // Start with an ordinary least squares fit.
-            Vector<double> beta = this.FitOls(X, y, tracker, ref completedWork, out Matrix<double> lastWeightedX); // Initial values
+            Vector<double> beta = this.FitOls(X, y, tracker, ref completedWork, out _); // Initial values
 
             // Starts as the unweighted X, so the final inverse is still defined even if no
             // iteration completes.

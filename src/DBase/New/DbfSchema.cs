@@ -216,7 +216,7 @@ public sealed class DbfSchema
         BitConverter.GetBytes(RecordSize).CopyTo(header, 10);
 
         // --- Field Descriptors (32 bytes each, starting at offset 32) ---
-        ushort fileOffset = 1; // IMPORTANT: Data offset starts at 1 (after flag byte)
+        ushort fieldOffset = 1; // IMPORTANT: Data offset starts at 1 (after flag byte)
         for (int i = 0; i < Fields.Count; i++) {
             var f = Fields[i];
             int p = 32 + (i * 32);
@@ -226,11 +226,11 @@ public sealed class DbfSchema
             // the name.
             Array.Copy(nameBytes, 0, header, p, Math.Min(nameBytes.Length, 10));
             header[p + 11] = (byte)f.Type;
-            BitConverter.GetBytes(fileOffset).CopyTo(header, p + 12);
+            BitConverter.GetBytes(fieldOffset).CopyTo(header, p + 12);
             header[p + 16] = f.Length;
             header[p + 17] = f.Precision;
 
-            fileOffset += f.Length;
+            fieldOffset += f.Length;
         }
 
         // --- End of header ---

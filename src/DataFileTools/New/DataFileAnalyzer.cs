@@ -89,7 +89,7 @@ public static class DataFileAnalyzer
 
 			// DBF keeps the declared field length as both minimum and maximum width, since no rows
 			// are sampled.
-			var dbfSchema = DbfSchema
+			var dbfFields = DbfSchema
 							.Read(isb, encoding)
 							.Fields
 							.Select((f, i) => new DataField(
@@ -107,7 +107,7 @@ public static class DataFileAnalyzer
 				false,
 				fileName,
 				hasHeader: true,
-				dbfSchema,
+				dbfFields,
 				encoding);
 		}
 		else
@@ -350,7 +350,7 @@ public static class DataFileAnalyzer
 	/// <returns>Corresponding DataFileFieldType</returns>
 	private static DataType MapDbfType(char dbfType)
 	{
-		var nameType = dbfType switch
+		return dbfType switch
 		{
 			// Primary string type
 			'C' => DataType.String,        // Character field
@@ -371,7 +371,6 @@ public static class DataFileAnalyzer
 			// Default fallback
 			_ => DataType.String,
 		};
-		return nameType;
 	}
 
 	#endregion

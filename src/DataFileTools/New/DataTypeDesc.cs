@@ -53,9 +53,9 @@ internal sealed class DataTypeDesc
 		}
 
 		//----- numeric detection -------------------------------------------------
-		if (ReadNumber(value, out var num, out var places,provider ?? NumberFormatInfo.InvariantInfo))
+		if (ReadNumber(value, out var numberType, out var places,provider ?? NumberFormatInfo.InvariantInfo))
 		{
-			Promote(num);
+			Promote(numberType);
 			MaxPrecision = Math.Max(MaxPrecision, places);
 			return;
 		}

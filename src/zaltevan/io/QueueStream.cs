@@ -28,8 +28,8 @@ public class QueueStream : Stream
     private readonly ManualResetEvent _bufferHasSpace = new(true);
     private readonly ManualResetEvent _eofSet = new(false);
     private readonly ManualResetEvent _streamClosed = new(false);
-    private readonly WaitHandle[]/*!*/_waiters0;
-    private readonly WaitHandle[]/*!*/_waiters1;
+    private readonly WaitHandle[]/*!*/_readWaiters;
+    private readonly WaitHandle[]/*!*/_writeWaiters;
     private bool _eof;
 
     public override bool CanRead => true;
@@ -49,8 +49,8 @@ public class QueueStream : Stream
         // The read side waits on data, end-of-stream or close, and WaitAny reports the lowest
         // signalled index. Data therefore wins over end-of-stream, and the buffer drains fully
         // before a reader stops.
-        _waiters0 = [_bufferHasData, _eofSet, _streamClosed];
-        _waiters1 = [_bufferHasSpace, _streamClosed];
+        _readWaiters = [_bufferHasData, _eofSet, _streamClosed];
+        _writeWaiters = [_bufferHasSpace, _streamClosed];
     }
 
     public override void Flush() { }
@@ -70,14 +70,14 @@ public class QueueStream : Stream
         {
             // Index 1 (end-of-stream) still enters the lock, so whatever is buffered gets copied.
             // With nothing left, toCopy is 0 and the _eof check returns ret.
-            var i = WaitHandle.WaitAny(_waiters0);
+            var i = WaitHandle.WaitAny(_readWaiters);
             if (i > 1)
             {
                 break;
             }
             lock (_buffer)
             {
-                // [1.3.5.3 补偿] 保证 Read 该函数的返回值是真实读到的记录数量，否则返回值用来在调用循环中判断是否 EoF 是不安全的：https://msdn.microsoft.com/zh-cn/library/dd782970.aspx
+                // 保证 Read 该函数的返回值是真实读到的记录数量，否则返回值用来在调用循环中判断是否 EoF 是不安全的：https://msdn.microsoft.com/zh-cn/library/dd782970.aspx
                 var toCopy = Math.Min(_size, count);
                 // Example: with a 10-byte buffer, _ptr = 27 and _size = 5, reading starts at index
                 // 7. The copy wraps as 3 bytes from 7..9, then 2 bytes from 0..1.
@@ -129,7 +129,7 @@ public class QueueStream : Stream
         }
         while (true)
         {
-            var i = WaitHandle.WaitAny(_waiters1);
+            var i = WaitHandle.WaitAny(_writeWaiters);
             if (i != 0)
             {
                 break;
