@@ -195,8 +195,8 @@ public static class ProductBuilder
 
     // hier_{ds}_{sl}_{gc}_{ci}!!{level}.bin, read by RequestHost.GetAreaList: a 12-byte prefix of int32 l0, l1,
     // format, then one record per area of the level: l0 UTF-16 chars, l1 UTF-16 chars, (format - 2) int32.
-    // The first text is the key and the second the name: GetAreaList reads them into locals it calls name and
-    // key and hands them, in that order, to GeographyHierarchyNodeInfo(key, name, ...).
+    // The first text is the key and the second the name, which GetAreaList hands to
+    // GeographyHierarchyNodeInfo(key, name, ...).
     // Format 3 (deepest level, record i = row i): row. Format 4 (the next level is the deepest): first, last child
     // = first, last row. Format 6: firstChild, lastChild (indices in the next level's file), firstRow, lastRow.
     // An area with no descendants gets the empty range 0, -1.

@@ -1,5 +1,5 @@
 // Stand-in for DevExpress WinForms, written for this project from the project's own callers (DevExpress can't be had here).
-// Namespaces of dx1's part that the program only imports with a using directive; each needs a type to exist.
+// Namespaces that the program only imports with a using directive; each needs a type to exist.
 namespace DevExpress.XtraBars.Ribbon { internal static class Dx1NamespaceMarker { } }
 namespace DevExpress.Utils.Internal { internal static class Dx1NamespaceMarker { } }
 namespace DevExpress.Utils.Serializing { internal static class Dx1NamespaceMarker { } }

@@ -57,9 +57,8 @@ namespace DevExpress.XtraBars
             width = Math.Max(width, MinWidth);
             var panel = new Panel { Height = 22, Margin = Padding.Empty, Padding = Padding.Empty };
             Control editor = CreateEditor(out var show);
-            Action<object?> showAction = show;
-            showValue.Add(showAction);
-            editor.Disposed += (s, e) => showValue.Remove(showAction);
+            showValue.Add(show);
+            editor.Disposed += (s, e) => showValue.Remove(show);
             Label? label = showCaption && !string.IsNullOrEmpty(Caption) ? new Label { Text = Caption, AutoSize = true } : null;
             if (label != null) panel.Controls.Add(label);
             panel.Controls.Add(editor);

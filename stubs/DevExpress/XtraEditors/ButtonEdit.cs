@@ -7,18 +7,18 @@ namespace DevExpress.XtraEditors
     /// <summary>A small button that draws its glyph centred without the text padding a plain Button needs.</summary>
     internal sealed class GlyphButton : Button
     {
-        bool pressed, hot;
+        bool pressed;
 
         public GlyphButton() { SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true); }
 
         protected override void OnMouseDown(MouseEventArgs e) { pressed = e.Button == MouseButtons.Left; Invalidate(); base.OnMouseDown(e); }
         protected override void OnMouseUp(MouseEventArgs e) { pressed = false; Invalidate(); base.OnMouseUp(e); }
-        protected override void OnMouseEnter(EventArgs e) { hot = true; Invalidate(); base.OnMouseEnter(e); }
-        protected override void OnMouseLeave(EventArgs e) { hot = false; pressed = false; Invalidate(); base.OnMouseLeave(e); }
+        protected override void OnMouseEnter(EventArgs e) { Invalidate(); base.OnMouseEnter(e); }
+        protected override void OnMouseLeave(EventArgs e) { pressed = false; Invalidate(); base.OnMouseLeave(e); }
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            ControlPaint.DrawButton(e.Graphics, ClientRectangle, !Enabled ? ButtonState.Inactive : pressed ? ButtonState.Pushed : hot ? ButtonState.Normal : ButtonState.Normal);
+            ControlPaint.DrawButton(e.Graphics, ClientRectangle, !Enabled ? ButtonState.Inactive : pressed ? ButtonState.Pushed : ButtonState.Normal);
             var r = ClientRectangle;
             if (pressed) r.Offset(1, 1);
             TextRenderer.DrawText(e.Graphics, Text, Font, r, Enabled ? SystemColors.ControlText : SystemColors.GrayText,

@@ -141,8 +141,7 @@ namespace DevExpress.XtraGrid
         object? SelectedObjectAt(Point p)
         {
             if (mainView is not GridView v) return null;
-            var hit = v.CalcHitInfo(p);
-            return hit.Column;
+            return v.CalcHitInfo(p).Column;
         }
 
         /// <summary>A column header shows its column's tooltip.</summary>

@@ -434,8 +434,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             var font = GridControl?.Font ?? Control.DefaultFont;
             int width = TextRenderer.MeasureText(column.Caption, font).Width + 20;
-            var list = List;
-            if (list != null)
+            if (List != null)
             {
                 int max = OptionsView.BestFitMaxRowCount > 0 ? OptionsView.BestFitMaxRowCount : 1000;
                 int rows = Math.Min(RowCount, max);

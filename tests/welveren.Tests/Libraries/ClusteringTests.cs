@@ -57,7 +57,7 @@ public class ClusteringTests
     [Fact]
     public void AutomaticModesThrowWhenMaxKExceedsThePointCount()
     {
-        // The viewer passes maxK 10; with 9 points the library rejects k = 10 (Clustering.cs:407).
+        // The viewer passes maxK 10; with 9 points the library rejects k = 10 (Clustering checks k against the point count).
         var nine = Blobs.Take(9).ToList();
         Assert.Throws<ArgumentException>(() => Clustering.ClusterByElbowMethod(nine, 10));
         Assert.Throws<ArgumentException>(() => Clustering.ClusterByGapStatistic(nine, 10));

@@ -8,7 +8,7 @@ namespace welveren.Tests.Libraries;
 
 public class DataExportTests
 {
-	static readonly (string name, bool isStr, int width, int decCount)[] Columns = [("NAME", false, 12, 0), ("POP", true, 6, 0)];
+	static readonly (string name, bool isNumeric, int width, int decCount)[] Columns = [("NAME", false, 12, 0), ("POP", true, 6, 0)];
 	static readonly string[][] Rows = [["Alpha, AK", "10"], ["Say \"hi\"", "2"]];
 
 	[Fact]

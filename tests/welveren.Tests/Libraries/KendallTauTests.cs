@@ -24,7 +24,7 @@ public class KendallTauTests
     static double?[] N(params double[] v) => Array.ConvertAll(v, d => (double?)d);
 
     [Theory]
-    [InlineData(new double[] { 1, 1, 2, 3 }, new double[] { 1, 2, 2, 3 })]          // the reported case
+    [InlineData(new double[] { 1, 1, 2, 3 }, new double[] { 1, 2, 2, 3 })]          // one tie in x and one in y
     [InlineData(new double[] { 1, 2, 3, 4, 5 }, new double[] { 2, 1, 4, 3, 5 })]     // no ties
     [InlineData(new double[] { 3, 1, 2, 2, 5, 1 }, new double[] { 1, 1, 3, 2, 2, 0 })] // ties on both sides
     [InlineData(new double[] { 1, 1, 2, 2 }, new double[] { 5, 5, 1, 1 })]          // pairs tied on x and y at once
@@ -46,11 +46,11 @@ public class KendallTauTests
     }
 
     [Fact]
-    public void TiesNoLongerInflateTauAAndTauC()
+    public void TiesDoNotInflateTauAAndTauC()
     {
         double?[] x = N(1, 1, 2, 3), y = N(1, 2, 2, 3);
-        Assert.Equal(4.0 / 6, KendallTau.TauA_Fast(x, y).Value, 12);   // was 1.0
-        Assert.Equal(0.75, KendallTau.TauC_Fast(x, y).Value, 12);      // was 1.125, above 1
+        Assert.Equal(4.0 / 6, KendallTau.TauA_Fast(x, y).Value, 12);   // 4 concordant pairs of 6; tied pairs count for neither side
+        Assert.Equal(0.75, KendallTau.TauC_Fast(x, y).Value, 12);      // 2·4 / (4²·2/3) with m = 3, inside [-1, 1]
     }
 
     [Fact]

@@ -96,7 +96,7 @@ public class ViewerJobTests
         Press(dialog, Descendants(dialog).OfType<IButtonControl>().Cast<Control>().First(b => b.Text.Replace("&", "") is "Save" or "Open").Text.Replace("&", ""));
     }
 
-    /// <summary>The text of a message box (Mono draws it, so it is read from the box's own field).</summary>
+    /// <summary>Answers the save dialog that <paramref name="act"/> opens with <paramref name="name"/> in the product's folder and returns that path.</summary>
     private string Saved(string name, Action act)
     {
         var path = Path.Combine(product.Dir, name);
@@ -599,8 +599,8 @@ public class ViewerJobTests
                 Press(f, "OK");
             });
             Assert.Equal("Export is not allowed in the Demo mode.", message);
-            var county = product.Ui(() => Get<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>(demo, "repComboSumLevel").Items.Cast<object>().First(i => i.ToString()!.Contains("States")));
-            var changing = (DevExpress.XtraEditors.Controls.ChangingEventArgs)Activator.CreateInstance(typeof(DevExpress.XtraEditors.Controls.ChangingEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, [county], null)!;
+            var statesLevel = product.Ui(() => Get<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>(demo, "repComboSumLevel").Items.Cast<object>().First(i => i.ToString()!.Contains("States")));
+            var changing = (DevExpress.XtraEditors.Controls.ChangingEventArgs)Activator.CreateInstance(typeof(DevExpress.XtraEditors.Controls.ChangingEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, [statesLevel], null)!;
             product.Modal(() =>
             {
                 product.Call(demo, "OnRepComboSumLevelEditValueChanging", demo, changing);
