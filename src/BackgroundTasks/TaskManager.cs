@@ -360,10 +360,10 @@ namespace BackgroundTasks
         {
             var stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
-            OnTaskStarted(new TaskStartedEventArgs(metadata));
-
             try
             {
+                OnTaskStarted(new TaskStartedEventArgs(metadata));
+
                 // Progress<T> posts reports to the synchronization context captured here, so on
                 // the UI thread the handlers run on the UI thread.
                 var progress = new Progress<TaskProgressReport>(report =>

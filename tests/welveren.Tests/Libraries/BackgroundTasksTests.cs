@@ -41,6 +41,11 @@ public class BackgroundTasksTests
 		var ex = await Assert.ThrowsAsync<TaskFailedException>(() => tm.GetTaskResultAsync<int>(task.Id));
 		Assert.IsType<InvalidOperationException>(ex.InnerException);
 		Assert.Equal(TaskStatus.Failed, tm.GetTaskMetadata(task.Id).Status);
+
+		tm.TaskStarted += (_, _) => throw new InvalidOperationException("handler");   // a failing start handler fails the task and frees the global slot
+		var global = tm.RunTask(Value(1), new TaskRunOptions { IsGlobal = true });
+		await Assert.ThrowsAsync<TaskFailedException>(() => tm.GetTaskResultAsync<int>(global.Id));
+		Assert.False(tm.IsGlobalTaskRunning);
 	}
 
 	[Fact]
