@@ -130,6 +130,9 @@ namespace DBase
         /// </summary>
         public void Close()
         {
+            if (closed)
+                return; // Dispose after an explicit Close
+            closed = true;
             WriteHeader(); // A table with no records still needs its header.
             w.Write((byte)0x1a); // End of DBF
             hdr.recordCount = recordCount;
@@ -147,6 +150,7 @@ namespace DBase
         #region private
         private readonly BinaryWriter w;
         private bool writeFlag;
+        private bool closed;
         private uint recordCount;
         #endregion
     }

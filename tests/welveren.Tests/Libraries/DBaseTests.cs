@@ -42,6 +42,7 @@ public class DBaseTests
 		using var dbf = new DbfIn("t.dbf", ms, true);
 		Assert.Equal(new[] { "NAME" }, dbf.Columns());
 		Assert.Empty(dbf.Records());
+		Assert.Equal(bytes, WriteDbf(d => { d.AddColumn("NAME", false, 10); d.Close(); }).ToArray());   // Close, then Dispose
 	}
 
 	[Fact]
