@@ -669,8 +669,9 @@ namespace MiscUtils {
                 cmp = EqualityComparer<T>.Default;
             }
             using IEnumerator<T> enu = src.GetEnumerator();
-            bool complete = false;
-            while (enu.MoveNext()) {
+            bool complete = false, pending = false;
+            while (pending || enu.MoveNext()) {
+                pending = false;
                 // A new pass over find starts at the current element of src.
                 using (IEnumerator<T> subenu = find.GetEnumerator()) {
                     bool matched = true;
@@ -694,10 +695,8 @@ namespace MiscUtils {
                             yield return replacement;
                         }
                         // A match that was not at the very end has already read one element past
-                        // it. That element is queued so it is not lost.
-                        if (!complete) {
-                            queue.Enqueue(enu.Current);
-                        }
+                        // it. That element starts the next pass, so it can begin a match too.
+                        pending = !complete;
                     }
                     while (queue.Count > 0) {
                         yield return queue.Dequeue();

@@ -18,6 +18,13 @@ public class MiscUtilsTests
         Assert.Equal(new[] { 0, 5 }, new[] { 0, 5 }.SkipDuplicates());          // a leading default(T) is kept
     }
 
+    [Fact]
+    public void ReplaceReplacesAdjacentOccurrences()
+    {
+        Assert.Equal(new[] { 9, 9, 2 }, new[] { 1, 1, 2 }.Replace(1, 9));
+        Assert.Equal(new[] { 0, 0, 3 }, new[] { 1, 2, 1, 2, 3 }.Replace(new[] { 1, 2 }, 0));
+    }
+
     [Theory]
     [InlineData(new[] { 1, 2 }, new[] { 1, 2 }, 0)]
     [InlineData(new[] { 1, 2 }, new[] { 1, 3 }, -1)]
