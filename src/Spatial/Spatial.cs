@@ -441,10 +441,9 @@ namespace Spatial {
 		#endregion
 		protected override ulong ResolveNodeID( Point geo ) => (ulong)NodeID.FromPoint( geo );
 		/// <summary>
-		/// All points compare equal, so Remove drops whichever entry the search lands on among
-		/// those with the same node.
+		/// Points of one node are ordered by x, then y, so Remove finds the point asked for.
 		/// </summary>
-		protected override int Compare( Point a, Point b ) => 0;
+		protected override int Compare( Point a, Point b ) => a.CompareTo( b );
 		public void Save( string fileName ) {
 			EnsureSorted();
 

@@ -40,7 +40,7 @@ namespace Spatial {
                     int n = 0;
                     // Each ring is written as its own line string; areas and holes are not kept
                     // apart in line mode.
-                    p.Points(true).ForEach(pt => sb.Append(n++ > 0 ? "," : string.Empty).Append($"[{pt.x:F6},{pt.y:F6}]"));
+                    p.Points(true).ForEach(pt => sb.Append(n++ > 0 ? "," : string.Empty).Append(FormattableString.Invariant($"[{pt.x:F6},{pt.y:F6}]")));
 
                     return sb.Append(']');
 
@@ -71,7 +71,7 @@ namespace Spatial {
                             sequence = Enumerable.Range(0, points.Count).Select(n => points[c - 1 - n]);
                         }
                         foreach (var pt in sequence) {
-                            sb.Append(pointNum++ > 0 ? "," : string.Empty).Append($"[{pt.x:F6},{pt.y:F6}]");
+                            sb.Append(pointNum++ > 0 ? "," : string.Empty).Append(FormattableString.Invariant($"[{pt.x:F6},{pt.y:F6}]"));
                         }
                         sb.Append(']');
                     }
@@ -1120,8 +1120,8 @@ namespace Spatial {
         internal static Point TranslateMetersToLatLon(Point pt, Point ptOrigin) {
             // Meters back to degrees: x moves east or west and y north or south, each from the
             // origin alone.
-            var inter = ReverseHaversine(ptOrigin, pt.x, pt.x > 0 ? 90 : 270);
-            var res = ReverseHaversine(ptOrigin, pt.y, pt.y > 0 ? 0 : 180);
+            var inter = ReverseHaversine(ptOrigin, Math.Abs(pt.x), pt.x > 0 ? 90 : 270);
+            var res = ReverseHaversine(ptOrigin, Math.Abs(pt.y), pt.y > 0 ? 0 : 180);
             return new Point(inter.x, res.y);
         }
 
@@ -1202,7 +1202,7 @@ namespace Spatial {
 
         internal static int FirstNonZero(int a, int b) => a == 0 ? b : a;
 
-        internal static string ToJsonValue(object v) => v != null ? (numericTypes.Contains(v.GetType()) ? v.ToString() : $"\"{v}\"") : "null";
+        internal static string ToJsonValue(object v) => v != null ? (numericTypes.Contains(v.GetType()) ? Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture) : $"\"{v}\"") : "null";
 
         #endregion
 

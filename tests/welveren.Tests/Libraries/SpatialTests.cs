@@ -40,6 +40,8 @@ public class SpatialTests
         g.OuterClockwise = true;
         Assert.True(g.Contains(P(1, 1)) && !g.Contains(P(3, 3)));
         Assert.Equal(111319.49, SpatialUtils.HaversineDistance(P(0, 0), P(1, 0)), 1);   // meters
+        var southWest = P(2.30, 48.80).ToMeters(P(2.35, 48.85)).ToLatLon(P(2.35, 48.85));  // negative meters go west and south
+        Assert.Equal((2.30, 48.80), (Math.Round(southWest.x, 4), Math.Round(southWest.y, 4)));
     }
 
     [Fact]
@@ -82,7 +84,12 @@ public class SpatialTests
     {
         var g = Holed();
         g.OuterClockwise = true;
-        using var doc = JsonDocument.Parse(g.ToGeoJSON(false, "name", "x", "pop", 5));
+        string json = "";
+        var thread = new System.Threading.Thread(() => json = g.ToGeoJSON(false, "name", "x", "pop", 5, "share", 0.5)) { CurrentCulture = new System.Globalization.CultureInfo("de-DE") };   // a comma decimal separator
+        thread.Start();
+        thread.Join();
+        using var doc = JsonDocument.Parse(json);
+        Assert.Equal(0.5, doc.RootElement.GetProperty("properties").GetProperty("share").GetDouble());
         Assert.Equal("x", doc.RootElement.GetProperty("properties").GetProperty("name").GetString());
         Assert.Equal(5, doc.RootElement.GetProperty("properties").GetProperty("pop").GetInt32());
         var geometry = doc.RootElement.GetProperty("geometry");
@@ -137,6 +144,9 @@ public class SpatialTests
         Assert.Equal(P(4.83, 45.76), index.FindClosest(P(5.0, 45.0)));
         Assert.Equal(P(-1.55, 47.22), index.FindClosest(P(-2, 47)));
         Assert.Null(new PointsIndex().FindClosest(P(0, 0)));
+        var sameNode = new PointsIndex(new[] { P(2.35, 48.85), P(2.3500001, 48.8500001) });
+        Assert.True(sameNode.Remove(P(2.3500001, 48.8500001)));
+        Assert.Equal(P(2.35, 48.85), sameNode.FindClosest(P(2.35, 48.85)));   // the point asked for goes, not its neighbour
         var node = NodeID.FromPoint(P(4.83, 45.76));
         Assert.Equal(NodeID.FromPoint(P(4.83, 45.76), true).id, node.id);
         Assert.True(NodeID.CalcNodeRect(node.id).Contains(P(4.83, 45.76)));
