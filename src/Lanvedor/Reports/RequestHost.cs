@@ -317,6 +317,7 @@ namespace Lanvedor.Reports
                 // The counts must be reloaded before SelectDefaultCounts, which reads
                 // TableSource.defcnt against the new IDs.
                 CountNodes = GetCountNodes();
+                _nodeMap = null;
                 Counts = CountNodes.Flatten(cn => cn.subnodes).SelectMany(cn => cn.counts).ToArray();
                 CountMap = Counts.ToDictionary(c => c.key);
                 CountMapByID = Counts.ToDictionary(c => c.id);

@@ -400,7 +400,7 @@ It also disables the meaningless SUM calculation for this variable.",
             if (host is not null) {
                 // A group node focuses the first selected count in its ranges, or nothing if there
                 // is none. A value of -1 leaves the focused variable unchanged.
-                var id = e.Node?.Tag is CountNodeInformation info ? host.FindSelectedCountsInRange(info.ranges).Transform(list => list.Count() > 0 ? list[0] : -1) : e.Node?.Tag is CountInformation ci ? ci.id : -1;
+                var id = e.Node?.Tag is CountNodeInformation info ? host.FindSelectedCountsInRange(info.ranges).Transform(list => list.Count() > 0 ? list[0] : -1) : e.Node?.Tag is LibraryVariable lv ? lv.CountInformation.id : -1;
                 if (id >= 0){
                     host.FocusedVariable = id;
                 }

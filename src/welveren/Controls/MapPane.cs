@@ -412,6 +412,9 @@ namespace welveren.Controls
                 return res;
             }
 
+            // A map load still running reads through the readers disposed below.
+            mapTask?.Wait();
+
             displayedGeographiesZoomLevel = -1;
             displayedGeographies.Clear();
 

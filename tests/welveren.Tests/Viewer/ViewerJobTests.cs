@@ -154,9 +154,11 @@ public class ViewerJobTests
         Assert.Equal(["States", "Counties"], Levels());
         Assert.Equal(("CO", "Counties"), (Host.TableSource.sl, product.Ui(() => Pane<BarEditItem>("barComboSumLevel").EditValue?.ToString())));
         var items = product.Ui(() => Pane<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>("repComboSumLevel").Items.Cast<object>().ToArray());
+        Assert.NotEmpty(Host.CountNodeMap);
         product.Ui(() => Pane<BarEditItem>("barComboSumLevel").EditValue = items.First(i => i.ToString()!.Contains("States")));
         product.Idle();
         Assert.Equal("ST", Host.TableSource.sl);
+        Assert.Same(Host.CountNodes[0], Host.CountNodeMap[Host.CountNodes[0].key]);   // the map follows the new level's counts
         Assert.Equal(["Northland", "Southland"], Column("NAME"));
         Assert.Equal(2, product.Ui(() => Get<TreeList>(Pane<GeoPane>("geoPane"), "tvGeos").Nodes.Count));
         product.Ui(() => Pane<BarEditItem>("barCheckView").EditValue = false);
@@ -408,11 +410,15 @@ public class ViewerJobTests
     public void DetailsAndSummary_ShowAndExportTheFocusedAreaAndTheStatistics()
     {
         Host.FocusedGeography = 1;
+        Thread.Sleep(100);   // the details pane rebuilds on a timer after its 50 ms debounce
         product.Idle();
         var details = Saved("details.csv", () => Run(Pane<GeoDetailsPane>("geoDetailsPane"), "OnExport", "btnExport"));
         var lines = File.ReadAllLines(details);
         Assert.Equal("Count,Description,Weight By,2018,2019,2020", lines[0]);
         Assert.Contains("POP,Total population,,\"48,210\",\"48,905\",\"49,730\"", lines);
+        var detailsTree = Get<TreeList>(Pane<GeoDetailsPane>("geoDetailsPane"), "treeList");
+        product.Ui(() => detailsTree.FocusedNode = Nodes(detailsTree.Nodes).First(n => n.Tag is LibraryVariable { PropertyName: "MEDINC" }));
+        Assert.Equal(Host.CountMap["MEDINC"].id, Host.FocusedVariable);   // a variable row focuses its count
         var summary = Saved("summary.csv", () => Run(Pane<SummaryPane>("summaryPane"), "OnExport", "btnExport"));
         lines = File.ReadAllLines(summary);
         Assert.Contains("POP,Total population,196449,32741.50,17354.50,5372,97950", lines);
