@@ -42,6 +42,14 @@ namespace welveren.Controls {
             CalculatedOnly,
             None
         }
+
+        /// <summary>
+        /// The fullest refresh asked for since the last one ran. The debouncer hands on only its
+        /// newest argument, so each request passes this, and a full refresh is not lost to a
+        /// lighter one asked for after it.
+        /// </summary>
+        private UpdateValuesStrategy requestedUpdate = UpdateValuesStrategy.None;
+        private UpdateValuesStrategy Request(UpdateValuesStrategy strategy) => requestedUpdate = strategy < requestedUpdate ? strategy : requestedUpdate;
         
         public GeoDetailsPane() {
             this.InitializeComponent();
@@ -74,6 +82,7 @@ namespace welveren.Controls {
             // Bursts of host events within 50 ms are merged into a single rebuild.
             this.updateDebouncer = new Debouncer<UpdateValuesStrategy>(
                 (s) => {
+                    requestedUpdate = UpdateValuesStrategy.None;
                     this.UpdateDisplayedData(s);
                 },
                 TimeSpan.FromMilliseconds(50),
@@ -159,15 +168,15 @@ It also disables the meaningless SUM calculation for this variable.",
             treeListGraphics = treeList.CreateGraphics();
             MarkSelectedTimeSeriesColumn();
             host.SubsetData.CalculationStarted
-                += () => { updateDebouncer?.Invoke(UpdateValuesStrategy.CalculatedOnly); };
+                += () => { updateDebouncer?.Invoke(Request(UpdateValuesStrategy.CalculatedOnly)); };
             host.SubsetData.CalculationCompleted += a => {
-                updateDebouncer?.Invoke(UpdateValuesStrategy.CalculatedOnly);
+                updateDebouncer?.Invoke(Request(UpdateValuesStrategy.CalculatedOnly));
                 // A handler is added to the adapter's TaskFinished on every completed calculation,
                 // so after repeated calculations one task finish can trigger several refreshes.
                 // The debouncer absorbs these.
-                host.SubsetData.Value.TaskFinished += (_, _) => updateDebouncer?.Invoke(UpdateValuesStrategy.CalculatedOnly);
+                host.SubsetData.Value.TaskFinished += (_, _) => updateDebouncer?.Invoke(Request(UpdateValuesStrategy.CalculatedOnly));
             };
-            host.SubsetData.CalculationFailed += _ => { updateDebouncer?.Invoke(UpdateValuesStrategy.CalculatedOnly); };
+            host.SubsetData.CalculationFailed += _ => { updateDebouncer?.Invoke(Request(UpdateValuesStrategy.CalculatedOnly)); };
         }
 
         public RequestHost? Host {
@@ -202,12 +211,12 @@ It also disables the meaningless SUM calculation for this variable.",
         }
 
         void OnHostTableSourceChanged(object sender, RequestHost.TableSourceChangedEventArgs e) {
-            this.updateDebouncer?.Invoke(UpdateValuesStrategy.All);
+            this.updateDebouncer?.Invoke(Request(UpdateValuesStrategy.All));
         }
 
         void OnHostFocusedGeographyChanged(object? sender, EventArgs e) {
             lock (this.treeList) {
-                this.updateDebouncer?.Invoke(UpdateValuesStrategy.All);
+                this.updateDebouncer?.Invoke(Request(UpdateValuesStrategy.All));
             }
         }
 
@@ -392,7 +401,7 @@ It also disables the meaningless SUM calculation for this variable.",
                     this.treeList.Nodes.Remove(this.calcColsNode);
                     this.calcColsNode = null;
                 }
-                this.updateDebouncer?.Invoke(UpdateValuesStrategy.None);
+                this.updateDebouncer?.Invoke(Request(UpdateValuesStrategy.None));
             }
         }
 
@@ -442,7 +451,7 @@ It also disables the meaningless SUM calculation for this variable.",
         }
 
         void OnShowPeriodChange(object sender, ItemClickEventArgs e) {
-            updateDebouncer?.Invoke(UpdateValuesStrategy.All);
+            updateDebouncer?.Invoke(Request(UpdateValuesStrategy.All));
             this.treeList.BeginUpdate();
             // Period columns are best-fit again because turning on the change line makes those
             // cells wider.

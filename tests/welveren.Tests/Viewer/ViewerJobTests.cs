@@ -410,7 +410,6 @@ public class ViewerJobTests
     public void DetailsAndSummary_ShowAndExportTheFocusedAreaAndTheStatistics()
     {
         Host.FocusedGeography = 1;
-        Thread.Sleep(100);   // the details pane rebuilds on a timer after its 50 ms debounce
         product.Idle();
         var details = Saved("details.csv", () => Run(Pane<GeoDetailsPane>("geoDetailsPane"), "OnExport", "btnExport"));
         var lines = File.ReadAllLines(details);
@@ -423,6 +422,11 @@ public class ViewerJobTests
         lines = File.ReadAllLines(summary);
         Assert.Contains("POP,Total population,196449,32741.50,17354.50,5372,97950", lines);
         Assert.Contains("MEDINC,Median household income,,62412.87,53200.00,44600,68400", lines); // the average weighted by HH
+        product.Ui(() => Host.SelectGeographies(4, 4, false));
+        product.Idle();
+        product.Ui(() => { Host.SelectGeographies(4, 4, true); Host.FocusedGeography = 4; });   // as a click on an unselected area of the map
+        product.Idle();
+        Assert.Contains("NAME,Geography name,,Elmwood,Elmwood,Elmwood", File.ReadAllLines(Saved("details.csv", () => Run(Pane<GeoDetailsPane>("geoDetailsPane"), "OnExport", "btnExport"))));
     }
 
     [Theory]
