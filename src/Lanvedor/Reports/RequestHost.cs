@@ -282,6 +282,8 @@ namespace Lanvedor.Reports
             if (datasetChanged)
             {
                 dataDictionaries = dataset.dataDictionaries.ToDictionary(dd => dd.columnName);
+                // The period index stays within the new dataset's time series, which may be shorter.
+                selectedTimeSeries = Math.Max(0, Math.Min(selectedTimeSeries, (dataset.timeSeries?.Length ?? 0) - 1));
             }
             if (summaryLevelChanged)
             {

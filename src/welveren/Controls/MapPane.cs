@@ -644,8 +644,8 @@ namespace welveren.Controls
 
                         // When the bounding box reaches a positive x, it is rebuilt from the parts
                         // with negative x only, so an area spanning the antimeridian zooms to its
-                        // main part.
-                        if (mbr.NE.x > 0)
+                        // main part; an area with no such part keeps its own box.
+                        if (mbr.NE.x > 0 && geo.Areas.Any(h => h.MBR.NE.x < 0))
                             mbr = SpatialUtils.CalcMBR(geo.Areas.Where(h => h.MBR.NE.x < 0).SelectMany(j => new[] { j.MBR.NE, j.MBR.SW }));
 
                         var topLeft = mbr.NW.Transform(p => new GeoPoint(p.y, p.x));
@@ -742,7 +742,8 @@ namespace welveren.Controls
                             ct.ThrowIfCancellationRequested();
                             return reader.ReadGeo(pos);
                         })
-                        .Where(g => g != Geography.Empty);
+                        .Where(g => g != Geography.Empty)
+                        .ToList();   // read once, so a cancel cannot come after the set below is recorded
 
                     var newDisplayedGeographies = geos.Select(g => g.Key).ToHashSet();
                     // Skip a rebuild when zoom is unchanged and every area in view is already
