@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Threading;
 using DBase;
 using Spatial;
 using Xunit;
@@ -85,7 +87,7 @@ public class SpatialTests
         var g = Holed();
         g.OuterClockwise = true;
         string json = "";
-        var thread = new System.Threading.Thread(() => json = g.ToGeoJSON(false, "name", "x", "pop", 5, "share", 0.5)) { CurrentCulture = new System.Globalization.CultureInfo("de-DE") };   // a comma decimal separator
+        var thread = new Thread(() => json = g.ToGeoJSON(false, "name", "x", "pop", 5, "share", 0.5)) { CurrentCulture = new CultureInfo("de-DE") };   // a comma decimal separator
         thread.Start();
         thread.Join();
         using var doc = JsonDocument.Parse(json);

@@ -154,7 +154,7 @@ public class ViewerJobTests
         Assert.Equal(["States", "Counties"], Levels());
         Assert.Equal(("CO", "Counties"), (Host.TableSource.sl, product.Ui(() => Pane<BarEditItem>("barComboSumLevel").EditValue?.ToString())));
         var items = product.Ui(() => Pane<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>("repComboSumLevel").Items.Cast<object>().ToArray());
-        Assert.NotEmpty(Host.CountNodeMap);
+        Assert.NotEmpty(Host.CountNodeMap);   // cached at Counties
         product.Ui(() => Pane<BarEditItem>("barComboSumLevel").EditValue = items.First(i => i.ToString()!.Contains("States")));
         product.Idle();
         Assert.Equal("ST", Host.TableSource.sl);
